@@ -1,0 +1,51 @@
+using System.Collections.Generic;
+
+using Android.App;
+using Android.Content;
+using Android.Media;
+using Android.Util;
+using Firebase.Messaging;
+
+using Xamarin.Forms;
+
+namespace infra.firebasenotification.droid
+{
+    [Service(Exported = false), IntentFilter(new[] { "com.google.firebase.MESSAGING_EVENT" })]
+    public class MyFirebaseMessagingService : FirebaseMessagingService
+    {
+        public override void OnNewToken(string p0)
+        {
+            base.OnNewToken(p0);
+
+            // The shared app subscribes with the "RegisterFirebaseTocken" key spelled exactly so;
+            // the sender type must stay object and the payload string.
+            MessagingCenter.Send<object, string>(this, "RegisterFirebaseTocken", p0);
+        }
+
+        public override void OnMessageReceived(RemoteMessage message)
+        {
+            base.OnMessageReceived(message);
+            var notification = message.GetNotification();
+            var data = message.Data;
+            // Null when the push carries only data, so SendNotification can receive a null body.
+            var body = message.GetNotification()?.Body;
+
+            Log.Debug("Firebase", "Message title: " + notification?.Title);
+            Log.Debug("Firebase", "Message body: " + notification?.Body);
+            // Data is never null but may be empty, and then nothing is logged.
+            foreach (string key in data.Keys)
+            {
+                if (data.TryGetValue(key, out string value))
+                {
+                    Log.Debug("Firebase", $"Message key: {key} value = {value}");
+                }
+            }
+            // Passes the raw data dictionary so the display step can read custom keys.
+            SendNotification(body,message.Data);
+        }
+
+        void SendNotification(string messageBody, IDictionary<string, string> data)
+        {
+        }
+    }
+}

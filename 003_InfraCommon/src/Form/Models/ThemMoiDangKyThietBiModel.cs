@@ -1,0 +1,22 @@
+namespace Infra.Common.Form.Models
+{
+    /// <summary>
+    /// Request body for adding a device registration for a staff member.
+    /// </summary>
+    public class ThemMoiDangKyThietBiModel
+    {
+        public string MaCT { get; set; }
+
+        public int LoaiNV { get; set; }
+
+        public string ThietBiID { get; set; }
+
+        public string UserName { get; set; }
+
+        public int NhanVienID { get; set; }
+
+        public int LoaiThietBi { get; set; }
+
+        public string UserID { get; set; }
+    }
+}

@@ -1,0 +1,24 @@
+using System;
+
+namespace Infra.Common.Form.Services
+{
+    /// <summary>
+    /// Event data for download progress; all four values are copied as given by the constructor,
+    /// with no range or consistency check.
+    /// </summary>
+    public class FileDownloadProgressEventArgs:EventArgs
+    {
+        public string FileName;
+        public int ProgressPercentage;
+        public long BytesReceived;
+        public long TotalBytesToReceive;
+
+        public FileDownloadProgressEventArgs(string filename, int _ProgressPercentage, long _BytesReceived, long _TotalBytesToReceive)
+        {
+            FileName = filename;
+            ProgressPercentage = _ProgressPercentage;
+            BytesReceived = _BytesReceived;
+            TotalBytesToReceive = _TotalBytesToReceive;
+        }
+    }
+}

@@ -1,0 +1,33 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace GarsaTec.Authentication.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ForgotPassword : ContentPage
+    {
+        public ForgotPassword()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Clears the row, then turns selection off for that list permanently, so tapped rows never
+        /// stay highlighted.
+        /// </summary>
+        void ListView_ItemTapped(object sender, ItemTappedEventArgs e)
+        {
+            (sender as ListView).SelectedItem = null;
+            (sender as ListView).SelectionMode = ListViewSelectionMode.None;
+        }
+
+        /// <summary>
+        /// Nulling SelectedItem raises ItemSelected again; the repeat just redoes this reset.
+        /// </summary>
+        void ListView_ItemSelected(object sender, SelectedItemChangedEventArgs e)
+        {
+            (sender as ListView).SelectedItem = null;
+            (sender as ListView).SelectionMode = ListViewSelectionMode.None;
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using Xamarin.Forms.Xaml;
+
+namespace GarsaTec.Authentication.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class OAuthLoginPage : Xamarin.Forms.ContentPage
+    {
+        public OAuthLoginPage()
+        {
+            // Builds the compiled XAML layout; named elements stay null until then.
+            InitializeComponent();
+        }
+    }
+}

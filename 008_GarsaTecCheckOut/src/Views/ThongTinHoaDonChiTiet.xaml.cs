@@ -1,0 +1,35 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using GarsaTec.CheckOut.Models;
+
+
+namespace GarsaTec.CheckOut.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ThongTinHoaDonChiTiet : ContentPage
+    {
+        public ThongTinHoaDonChiTiet()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Clears the tap highlight, then turns selection off so the invoice rows stay read-only.
+        /// </summary>
+        void ListView_ItemTapped(object sender, ItemTappedEventArgs e)
+        {
+            (sender as ListView).SelectedItem = null;
+            (sender as ListView).SelectionMode = ListViewSelectionMode.None;
+        }
+
+        /// <summary>
+        /// Clearing SelectedItem raises this event again, and repeating the same assignments then
+        /// does nothing more.
+        /// </summary>
+        void ListView_ItemSelected(object sender, SelectedItemChangedEventArgs e)
+        {
+            (sender as ListView).SelectedItem = null;
+            (sender as ListView).SelectionMode = ListViewSelectionMode.None;
+        }
+    }
+}

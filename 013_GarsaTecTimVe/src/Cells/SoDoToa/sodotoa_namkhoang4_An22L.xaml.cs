@@ -1,0 +1,20 @@
+using GarsaTec.TimVe.ViewModels;
+using Xamarin.Forms;
+
+namespace GarsaTec.TimVe.Cells.SoDoToa
+{
+    public partial class sodotoa_namkhoang4_An22L : ViewCell
+    {
+        /// <summary>
+        /// Bindable link to the page's view model; TwoWay by default, and every change runs
+        /// OnParentContextPropertyChanged so the cell can react to berth selection.
+        /// </summary>
+        public static readonly BindableProperty ParentContextProperty =
+            BindableProperty.Create(propertyName: nameof(ParentContext),
+                returnType: typeof(object),
+                declaringType: typeof(object),
+                defaultValue: null,
+                defaultBindingMode: BindingMode.TwoWay,
+                propertyChanged: OnParentContextPropertyChanged);
+    }
+}
