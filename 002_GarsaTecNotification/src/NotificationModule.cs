@@ -1,5 +1,4 @@
 using GarsaTec.Notification.Services;
-using GarsaTec.Notification.Views;
 using Prism.Ioc;
 using Prism.Modularity;
 
@@ -11,6 +10,11 @@ namespace GarsaTec.Notification
         {
             // Resolving creates the service so it starts handling notifications.
             containerProvider.Resolve<INotificationService>();
+        }
+
+        public void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            containerRegistry.RegisterSingleton<INotificationService, NotificationService>();
         }
     }
 }

@@ -1,4 +1,6 @@
 using GarsaTec.Authentication.Services;
+using GarsaTec.Authentication.ViewModels;
+using GarsaTec.Authentication.Views;
 using Prism.Ioc;
 using Prism.Modularity;
 using Xamarin.Forms;
@@ -11,6 +13,23 @@ namespace GarsaTec.Authentication
         {
             // Result is discarded; resolving here builds the service before first sign-in.
             containerProvider.Resolve<IAuthenticationService>();
+        }
+
+        public void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            // One session for the whole app: both hold it, and the service subscribes in its
+            // constructor.
+            containerRegistry.RegisterSingleton<IDataService, DataService>();
+            containerRegistry.RegisterSingleton<IAuthenticationService, AuthenticationService>();
+            containerRegistry.RegisterSingleton<IExternalLoginProvider, ExternalLoginProvider>();
+
+            containerRegistry.RegisterForNavigation<Login, LoginViewModel>("Login");
+            containerRegistry.RegisterForNavigation<Register, RegisterViewModel>("Register");
+            containerRegistry.RegisterForNavigation<ConfirmRegisterMember, ConfirmRegisterMemberViewModel>("ConfirmRegisterMember");
+            containerRegistry.RegisterForNavigation<ForgotPassword, ForgotPasswordViewModel>("ForgotPassword");
+            containerRegistry.RegisterForNavigation<ChangePassword, ChangePasswordViewModel>("ChangePassword");
+            containerRegistry.RegisterForNavigation<ProfilePage, ProfilePageViewModel>("ProfilePage");
+            containerRegistry.RegisterForNavigation<OAuthLoginPage, OAuthLoginPageViewModel>("OAuthLoginPage");
         }
     }
 }

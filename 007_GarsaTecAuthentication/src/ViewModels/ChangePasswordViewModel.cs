@@ -368,7 +368,7 @@ namespace GarsaTec.Authentication.ViewModels
         {
          if (msg!= null && msg.Code != "ERROR")
             {
-                _taskLogin = _authenticationService.LoginAsync(Settings.Current.UserName, NewPassword);
+                _taskLogin = _authenticationService.LoginAsync(Settings.Current.UserName, NewPassword.Trim());
                 TokenInfo info = await _taskLogin;
                 if(info != null)
                 {
@@ -379,10 +379,11 @@ namespace GarsaTec.Authentication.ViewModels
                        
                         Settings.Current.AccessToken = $"Bearer {info.userClientId}{info.access_token}";
                         Settings.Current.UserName = info.userName;
-                        Settings.Current.PassWord = NewPassword;
+                        Settings.Current.PassWord = NewPassword.Trim();
                         Settings.Current.TaiKhoanID = info.userId;
                         Settings.Current.UserProfile = new NhanVienModel();
                         Settings.Current.UserProfile.Avarta = null; ;
+                        Settings.Current.UserProfile.UserName = info.userName;
                         Settings.Current.UserProfile.TenNV = info.displayName;
                         Settings.Current.UserProfile.Email = info.email;
                         Settings.Current.UserProfile.DienThoai = info.phone;

@@ -584,6 +584,13 @@ namespace GarsaTec.Authentication.ViewModels
         [Obsolete]
         void OnGuiMaXacNhanCommandExecuted()
         {
+            // At the code step a resend asks for a new code for the same e-mail.
+            if (IsResetPassword && !string.IsNullOrEmpty(_Email))
+            {
+                IsLoading = true;
+                _authenticationService.ForgotPasswordWithOTPAsync(_Email.Trim());
+                return;
+            }
             OnXacNhanCommandExecuted();
         }
 
@@ -658,6 +665,10 @@ namespace GarsaTec.Authentication.ViewModels
                     _ConfirmPasswordMsg = TranslateExtension.GetStringTransplated("Valid_password");
                     isSuccess = false;
                 }
+                else
+                {
+                    _ConfirmPasswordMsg = "";
+                }
                 
                 // Leading and trailing spaces are ignored in the comparison, in line with the
                 // trimmed value sent to the service. Both fields are non-empty here because
@@ -666,10 +677,6 @@ namespace GarsaTec.Authentication.ViewModels
                 {
                     _ConfirmPasswordMsg = TranslateExtension.GetStringTransplated("Register_password_message");
                     isSuccess = false;
-                }
-                else
-                {
-                    _ConfirmPasswordMsg = "";
                 }
 
                 if (string.IsNullOrEmpty(_otpCode))
@@ -693,7 +700,7 @@ namespace GarsaTec.Authentication.ViewModels
                     return;
                 }
                 HidenKeyboard();
-                await _authenticationService.RessetPasswordUseOTPAsync(_Email, _otpCode, _newPassword.Trim());
+                await _authenticationService.RessetPasswordUseOTPAsync(_Email.Trim(), _otpCode, _newPassword.Trim());
             }
         }
         #endregion
@@ -729,6 +736,8 @@ namespace GarsaTec.Authentication.ViewModels
                         // The timer is kept in Settings rather than on this instance, and a new
                         // one is created on every successful request. An interval of 1000 ms gives
                         // one tick per second of countdown.
+                        // A resend replaces the running countdown rather than adding a second one.
+                        Settings.TimerFogotPassword?.Stop();
                         Settings.TimerFogotPassword = new System.Timers.Timer();
                         Settings.TimerFogotPassword.Elapsed += new ElapsedEventHandler(timer_Tick);
                         Settings.TimerFogotPassword.Interval = 1000;

@@ -222,6 +222,8 @@ namespace GarsaTec.Authentication.ViewModels
                 if (answer)
                 {
                     _eventAggregator.GetEvent<DoLogout>().Publish(true);
+                    // Signed out: the next sign-in starts a new session instead of renewing.
+                    IsRenewSession = false;
                 }
                 else
                 {
@@ -262,6 +264,11 @@ namespace GarsaTec.Authentication.ViewModels
                         Settings.Current.UserProfile = null;
 
                         //Nếu là login phiên mới thì yêu cầu Main khởi tạo app
+                        // Start-up has already completed the task once; this session needs its own.
+                        if (Settings.FinishInitAppTask == null || Settings.FinishInitAppTask.Task.IsCompleted)
+                        {
+                            Settings.FinishInitAppTask = new TaskCompletionSource<bool>();
+                        }
                         _eventAggregator.GetEvent<Start_InitApp>().Publish();
 
                         if (await Settings.FinishInitAppTask.Task)

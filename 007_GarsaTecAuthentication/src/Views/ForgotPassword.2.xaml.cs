@@ -6,27 +6,15 @@ using Xamarin.Forms.Xaml;
 
 namespace GarsaTec.Authentication.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ForgotPassword : ContentPage
     {
         private static readonly Color HeaderColor = Color.FromHex("#2FA4E7");
 
         private ContentPage cov;
 
-        public ForgotPassword()
-        {
-            InitializeComponent();
-            if(Device.RuntimePlatform == Device.iOS)
-            {
-            }
-            else
-            {
-                // cov is assigned inside InitializeComponent, so this line depends on that call
-                // running first; swapping the two would dereference a null field.
-                cov.BackgroundColor = Color.White;
-            }
-        }
-
+        /// <summary>
+        /// The page has no markup file: the layout is built here in code.
+        /// </summary>
         private void InitializeComponent()
         {
             cov = this;

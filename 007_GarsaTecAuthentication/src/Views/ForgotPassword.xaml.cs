@@ -9,6 +9,15 @@ namespace GarsaTec.Authentication.Views
         public ForgotPassword()
         {
             InitializeComponent();
+            if(Device.RuntimePlatform == Device.iOS)
+            {
+            }
+            else
+            {
+                // cov is assigned inside InitializeComponent, so this line depends on that call
+                // running first; swapping the two would dereference a null field.
+                cov.BackgroundColor = Color.White;
+            }
         }
 
         /// <summary>

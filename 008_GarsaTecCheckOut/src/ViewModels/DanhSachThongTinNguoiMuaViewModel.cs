@@ -70,7 +70,8 @@ namespace GarsaTec.CheckOut.ViewModels
 
         public override async void OnNavigatedTo(INavigationParameters parameters)
         {
-            if (parameters.GetNavigationMode() == NavigationMode.Back)
+            // The first arrival carries the buyer and the passengers; the list is loaded then.
+            if (parameters.GetNavigationMode() == NavigationMode.New)
             {
                 _dsNguoiDiTau = parameters.GetValue<ObservableCollection<ThongTinHanhKhach>>("dsnguoiditau");
                 // ToList forces the lazy Select to run; without it the IsActive reset and the
@@ -83,8 +84,7 @@ namespace GarsaTec.CheckOut.ViewModels
                 }).ToList();
 
                 _nguoiDatVe = parameters.GetValue<BookingPerson>("nguoidatve");
-                // The list is rebuilt from the shared cache on each return, filtered to the
-                // current user name, so entries added or deleted on the detail page appear here. A
+                // The list is built from the shared cache, filtered to the current user name. A
                 // guest's entries carry an empty or null user name and only match while no one is
                 // signed in.
                 _dsNguoiGarsaTec = new ObservableCollection<BookingPerson>(_dataService.getListNguoiDatVeCache().Where(x => x.UserName == Settings.Current.UserName));
@@ -118,10 +118,9 @@ namespace GarsaTec.CheckOut.ViewModels
                 RaisePropertyChanged("DSNguoiGarsaTec");
             }
 
-            // A New-mode arrival with "isupdate" is the detail page handing back its result; this
-            // screen applies the change and then pops itself, returning to the page that opened
-            // the list.
-            if (parameters.GetNavigationMode() == NavigationMode.New)
+            // A return with "isupdate" is the detail page handing back its result; this screen
+            // applies the change and then pops itself, returning to the page that opened the list.
+            if (parameters.GetNavigationMode() == NavigationMode.Back)
             {
                 if (parameters.TryGetValue<bool>("isupdate", out bool param) == true)
                 {

@@ -259,6 +259,16 @@ namespace GarsaTec.CheckOut.ViewModels
                             thongTinHK.VeChieuDi.RefTicketID = thongTinHK.VeChieuVe.TicketId;
                         }
                     }
+                    // The local discount reads the tickets' LoaiKhach, so it follows the passenger
+                    // type, including a type restored above.
+                    if (thongTinHK.VeChieuDi != null)
+                    {
+                        thongTinHK.VeChieuDi.LoaiKhach = thongTinHK.DoiTuong;
+                    }
+                    if (thongTinHK.VeChieuVe != null)
+                    {
+                        thongTinHK.VeChieuVe.LoaiKhach = thongTinHK.DoiTuong;
+                    }
                     _danhSachHK.Add(thongTinHK);
                 }
 
@@ -317,6 +327,7 @@ namespace GarsaTec.CheckOut.ViewModels
                                     IsVeChieuVe = true
 
                                 });
+                                VeChieuVe.LoaiKhach = thongTinHK.DoiTuong;
                                 _danhSachHK.Add(thongTinHK);
                             }
                         }

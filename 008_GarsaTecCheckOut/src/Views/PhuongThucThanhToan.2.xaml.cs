@@ -9,19 +9,8 @@ using Xamarin.Forms.Xaml;
 
 namespace GarsaTec.CheckOut.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PhuongThucThanhToan : ContentPage
     {
-        /// <summary>
-        /// Builds the checkout payment-method page entirely in code; the view model is expected to
-        /// come from BindingContext, since every binding here is a path name.
-        /// </summary>
-        public PhuongThucThanhToan()
-        {
-            InitializeComponent();
-            On<iOS>().SetUseSafeArea(true);
-        }
-
         private static string Translate(string key)
         {
             // ProvideValue receives null, so the translation must not depend on a service
@@ -38,6 +27,9 @@ namespace GarsaTec.CheckOut.Views
         private void InitializeComponent()
         {
             cov = this;
+            var nameScope = Xamarin.Forms.Internals.NameScope.GetNameScope(this) ?? new Xamarin.Forms.Internals.NameScope();
+            Xamarin.Forms.Internals.NameScope.SetNameScope(this, nameScope);
+            nameScope.RegisterName("cov", this);
             On<iOS>().SetUseSafeArea(true);
             BackgroundColor = Color.FromHex("#2FA4E7");
 
@@ -78,7 +70,7 @@ namespace GarsaTec.CheckOut.Views
             {
                 Text = "\uF053",
                 FontSize = 20,
-                FontFamily = (string)Xamarin.Forms.Application.Current.Resources["FontAwesomeSolid"],
+                FontFamily = (OnPlatform<string>)Xamarin.Forms.Application.Current.Resources["FontAwesomeSolid"],
                 TextColor = Color.White,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 VerticalOptions = LayoutOptions.FillAndExpand,
@@ -229,7 +221,7 @@ namespace GarsaTec.CheckOut.Views
                 HasShadow = false,
                 Margin = new Thickness(5, 0)
             };
-            payLaterFrame.SetBinding(VisualElement.BackgroundColorProperty, "PhuongThucTTTraSau.BackGroundColor");
+            payLaterFrame.SetBinding(Xamarin.Forms.VisualElement.BackgroundColorProperty, "PhuongThucTTTraSau.BackGroundColor");
             var payLaterTap = new TapGestureRecognizer { NumberOfTapsRequired = 1 };
             payLaterTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.TapThanhToanTraSauCommand", source: cov));
             payLaterTap.SetBinding(TapGestureRecognizer.CommandParameterProperty, "PhuongThucTTTraSau");
@@ -303,7 +295,7 @@ namespace GarsaTec.CheckOut.Views
             };
             Grid.SetRow(warningLabel, 2);
             Grid.SetColumn(warningLabel, 1);
-            warningLabel.SetBinding(VisualElement.IsVisibleProperty, "IsVisibleCanhBao");
+            warningLabel.SetBinding(Xamarin.Forms.VisualElement.IsVisibleProperty, "IsVisibleCanhBao");
             payLaterGrid.Children.Add(warningLabel);
 
             payLaterFrame.Content = payLaterGrid;

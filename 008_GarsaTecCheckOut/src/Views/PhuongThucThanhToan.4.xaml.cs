@@ -10,6 +10,17 @@ namespace GarsaTec.CheckOut.Views
 		sealed partial class b
 		{
 			/// <summary>
+			/// The page that owns the template; set by the page when it builds the list.
+			/// </summary>
+			internal PhuongThucThanhToan root;
+
+			/// <summary>
+			/// The template and its enclosing elements, nearest first, searched by FindReference
+			/// and FindResource.
+			/// </summary>
+			internal object[] parentValues;
+
+			/// <summary>
 			/// Builds one payment-method row; each call returns a fresh tree, so no element is
 			/// shared between list items.
 			/// </summary>

@@ -2,6 +2,8 @@ using Infra.Common.Form;
 using GarsaTec.CheckOut.ViewModels;
 using Prism.Navigation;
 using Xamarin.Forms;
+using Xamarin.Forms.PlatformConfiguration;
+using static Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page;
 using Xamarin.Forms.Xaml;
 
 namespace GarsaTec.CheckOut.Views
@@ -9,9 +11,21 @@ namespace GarsaTec.CheckOut.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PhuongThucThanhToan : ContentPage
     {
+        /// <summary>
+        /// The page itself, registered in its name scope under "cov", so the row template's
+        /// bindings reach the page view model.
+        /// </summary>
+        private ContentPage cov;
+
+        /// <summary>
+        /// Builds the checkout payment-method page entirely in code; the view model is expected to
+        /// come from BindingContext, since every binding here is a path name.
+        /// </summary>
         public PhuongThucThanhToan()
         {
+            // Must run first: it builds the content before anything touches it.
             InitializeComponent();
+            On<iOS>().SetUseSafeArea(true);
         }
 
         /// <summary>

@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 
 namespace GarsaTec.CheckOut.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ThongTinHanhKhachChiTiet : ContentPage
     {
         /// <summary>
@@ -17,11 +16,10 @@ namespace GarsaTec.CheckOut.Views
         private ThongTinHanhKhachChiTiet cov;
         private Label lblHoTen;
         private Label lblSoGiayTo;
-
-        public ThongTinHanhKhachChiTiet()
-        {
-            InitializeComponent ();
-        }
+        /// <summary>
+        /// The saved-passenger list; its row template is set by the constructor.
+        /// </summary>
+        private ListView cvs;
 
         private static object GetResource(string key)
         {
@@ -92,7 +90,7 @@ namespace GarsaTec.CheckOut.Views
             {
                 Text = "\uF053",
                 FontSize = 20,
-                FontFamily = (string)GetResource("FontAwesomeSolid"),
+                FontFamily = (OnPlatform<string>)GetResource("FontAwesomeSolid"),
                 TextColor = Color.White,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 VerticalOptions = LayoutOptions.FillAndExpand,
@@ -431,6 +429,7 @@ namespace GarsaTec.CheckOut.Views
                 SeparatorVisibility = SeparatorVisibility.Default,
                 Margin = new Thickness(0)
             };
+            cvs = passengerList;
             passengerList.SetBinding(ListView.ItemsSourceProperty, new Binding("DanhSachHK"));
             passengerList.ItemTapped += ListView_ItemTapped;
             passengerList.ItemSelected += ListView_ItemSelected;

@@ -4,7 +4,6 @@ using Xamarin.Forms;
 
 namespace GarsaTec.CheckOut.Views
 {
-    [Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
     public partial class ThongTinHoaDonChiTiet : ContentPage
     {
         /// <summary>
@@ -14,25 +13,13 @@ namespace GarsaTec.CheckOut.Views
         private static readonly Color HeaderColor = Color.FromHex("#2FA4E7");
         private static readonly Color LineColor = Color.FromHex("#CCD0D4");
 
-        public ThongTinHoaDonChiTiet()
-        {
-            InitializeComponent();
-        }
-
-        /// <summary>
-        /// Clearing the selection after each tap lets the same saved invoice be tapped again; the
-        /// tap itself reaches ItemSelectedCommand through the EventToCommandBehavior.
-        /// </summary>
-        private void ListView_ItemTapped(object sender, ItemTappedEventArgs e)
-        {
-            ((ListView)sender).SelectedItem = null;
-        }
-
         private void InitializeComponent()
         {
             var nameScope = Xamarin.Forms.Internals.NameScope.GetNameScope(this) ?? new Xamarin.Forms.Internals.NameScope();
             Xamarin.Forms.Internals.NameScope.SetNameScope(this, nameScope);
             nameScope.RegisterName("cov", this);
+            // Must follow the registration; before it, the lookup finds nothing.
+            cov = this.FindByName<ContentPage>("cov");
             if (StyleId == null)
             {
                 StyleId = "cov";
@@ -74,7 +61,7 @@ namespace GarsaTec.CheckOut.Views
             {
                 Text = "\uF053",
                 FontSize = 20,
-                FontFamily = (string)GetResource("FontAwesomeSolid"),
+                FontFamily = (OnPlatform<string>)GetResource("FontAwesomeSolid"),
                 TextColor = Color.White,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 VerticalOptions = LayoutOptions.FillAndExpand,
@@ -223,7 +210,7 @@ namespace GarsaTec.CheckOut.Views
             };
             itemTappedBehavior.SetBinding(Prism.Behaviors.EventToCommandBehavior.CommandProperty, "ItemSelectedCommand");
             invoiceList.Behaviors.Add(itemTappedBehavior);
-            invoiceList.ItemTemplate = new DataTemplate(LoadDataTemplate);
+            invoiceList.ItemTemplate = TaoMauHoaDon();
             body.Children.Add(invoiceList);
 
             root.Children.Add(body);

@@ -4,14 +4,8 @@ using Xamarin.Forms.Xaml;
 
 namespace GarsaTec.CheckOut.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ThongTinHoaDonChiTiet : ContentPage
     {
-        public ThongTinHoaDonChiTiet()
-        {
-            InitializeComponent();
-        }
-
         // Builds one invoice row: company, tax number, address and a delete icon.
         private DataTemplate TaoMauHoaDon()
         {
@@ -43,7 +37,7 @@ namespace GarsaTec.CheckOut.Views
                 {
                     Text = "\uF1F8",
                     FontSize = 16,
-                    FontFamily = (string)TimTaiNguyen("FontAwesomeSolid"),
+                    FontFamily = (OnPlatform<string>)TimTaiNguyen("FontAwesomeSolid"),
                     TextColor = Color.FromRgb(152, 152, 152),
                     HorizontalOptions = LayoutOptions.FillAndExpand,
                     VerticalOptions = LayoutOptions.FillAndExpand,

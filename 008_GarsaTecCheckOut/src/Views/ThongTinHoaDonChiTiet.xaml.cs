@@ -8,13 +8,20 @@ namespace GarsaTec.CheckOut.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ThongTinHoaDonChiTiet : ContentPage
     {
+        /// <summary>
+        /// The page itself, found under the name "cov"; the row template binds through it to
+        /// reach the page view model.
+        /// </summary>
+        private ContentPage cov;
+
         public ThongTinHoaDonChiTiet()
         {
             InitializeComponent();
         }
 
         /// <summary>
-        /// Clears the tap highlight, then turns selection off so the invoice rows stay read-only.
+        /// Clears the tap highlight, then turns selection off so the invoice rows stay read-only;
+        /// the tap itself reaches ItemSelectedCommand through the EventToCommandBehavior.
         /// </summary>
         void ListView_ItemTapped(object sender, ItemTappedEventArgs e)
         {

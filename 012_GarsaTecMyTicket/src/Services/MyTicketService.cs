@@ -144,8 +144,8 @@ namespace GarsaTec.MyTicket.Services
         }
 
         /// <summary>
-        /// Never returns null. When the call fails, callers get an empty BookingStatusOutput and
-        /// must tell it apart by its default field values.
+        /// Returns null when the call fails, so callers keep the status they already have instead
+        /// of taking the empty status (unpaid) as the answer.
         /// </summary>
         public async Task<BookingStatusOutput> GetBookingStatusAsync(BookingStatusInput input)
         {
@@ -154,7 +154,7 @@ namespace GarsaTec.MyTicket.Services
             {
                 return result.Data;
             }
-            return new BookingStatusOutput();
+            return null;
         }
 
         /// <summary>
@@ -176,12 +176,14 @@ namespace GarsaTec.MyTicket.Services
                             ve.PDFUrl = b.PDFUrl;
                         else
                         {
+                            HideProgressBar(ve);
                             _eventAggregator.GetEvent<FinishDownLoadPDFEvent>().Publish(new BackGrndMsg("ERROR", "Waiting_for_ticket_issuance_please_wait_for_the_ticket_re-download_5_minutes_or_contact_the_operator_for_support".GetStringTransplated()));
                             return;
                         }
                     }
                     else
                     {
+                        HideProgressBar(ve);
                         _eventAggregator.GetEvent<FinishDownLoadPDFEvent>().Publish(new BackGrndMsg("ERROR", "Waiting_for_ticket_issuance_please_wait_for_the_ticket_re-download_5_minutes_or_contact_the_operator_for_support".GetStringTransplated()));
                         return;
                     }
@@ -189,16 +191,36 @@ namespace GarsaTec.MyTicket.Services
 
                 if (ve != null && !string.IsNullOrEmpty(ve.PDFUrl))
                 {
-                    _downloader = DependencyService.Get<IDownloader>();
-                    if (_downloader != null)
+                    IDownloader downloader = DependencyService.Get<IDownloader>();
+                    _downloader = downloader;
+                    if (downloader != null)
                     {
-                        _downloader.OnFileDownloaded += (object s, FileDownloadEventArgs e) => FinishDownLoadPDFFile(s, e, ve, isDownLoadAll);
-                        _downloader.OnFileDownloadedProgress += (object s, FileDownloadProgressEventArgs e) => FinishFileDownloadedProgress(s, e, ve);
-                        _downloader.DownloadFileToAlbum(ve.PDFUrl, ve.TicketId.ToString());
+                        // The downloader is shared by every download, so each ticket's handlers
+                        // answer only for its own file and are removed once it is done; otherwise
+                        // a later download would run them again.
+                        string fileName = ve.TicketId.ToString();
+                        EventHandler<FileDownloadEventArgs> onDownloaded = null;
+                        EventHandler<FileDownloadProgressEventArgs> onProgress = (object s, FileDownloadProgressEventArgs e) =>
+                        {
+                            if (e.FileName == fileName)
+                                FinishFileDownloadedProgress(s, e, ve);
+                        };
+                        onDownloaded = (object s, FileDownloadEventArgs e) =>
+                        {
+                            if (e.FileName != fileName)
+                                return;
+                            downloader.OnFileDownloaded -= onDownloaded;
+                            downloader.OnFileDownloadedProgress -= onProgress;
+                            FinishDownLoadPDFFile(s, e, ve, isDownLoadAll);
+                        };
+                        downloader.OnFileDownloaded += onDownloaded;
+                        downloader.OnFileDownloadedProgress += onProgress;
+                        downloader.DownloadFileToAlbum(ve.PDFUrl, fileName);
                     }
                 }
                 else
                 {
+                    HideProgressBar(ve);
                     _eventAggregator.GetEvent<FinishDownLoadPDFEvent>().Publish(new BackGrndMsg("ERROR", "Waiting_for_ticket_issuance_please_wait_for_the_ticket_re-download_5_minutes_or_contact_the_operator_for_support".GetStringTransplated()));
                 }
             });
@@ -220,16 +242,19 @@ namespace GarsaTec.MyTicket.Services
                 {
                     foreach (var ve in booking.VeChieuDi.DanhSachVe)
                     {
-                        // Tickets with status 14 or with no local PDFUrl are left out of the
-                        // batch, so they never hold back the completion check in timer_Tick.
-                        if (ve.Status != 14 && !string.IsNullOrEmpty(ve.PDFUrl))
+                        if (ve.Status != 14)
                         {
                             BookingInfoItem b = result.Data.BookingInfos.Where(x => x.TicketId == ve.TicketId).FirstOrDefault();
                             // The server URL replaces the local one only when the server has a
                             // non-empty value; otherwise the ticket keeps its local URL.
                             if (b != null && !string.IsNullOrEmpty(b.PDFUrl))
                                 ve.PDFUrl = b.PDFUrl;
-
+                        }
+                        // Tickets with status 14 or with no PDFUrl, after the server's URL was
+                        // taken, are left out of the batch, so they never hold back the
+                        // completion check in timer_Tick.
+                        if (ve.Status != 14 && !string.IsNullOrEmpty(ve.PDFUrl))
+                        {
                             dsVe.Add(ve);
                         }
                     }
@@ -239,12 +264,14 @@ namespace GarsaTec.MyTicket.Services
                 {
                     foreach (var ve in booking.VeChieuVe.DanhSachVe)
                     {
-                        if (ve.Status != 14 && !string.IsNullOrEmpty(ve.PDFUrl))
+                        if (ve.Status != 14)
                         {
                             BookingInfoItem b = result.Data.BookingInfos.Where(x => x.TicketId == ve.TicketId).FirstOrDefault();
                             if (b != null && !string.IsNullOrEmpty(b.PDFUrl))
                                 ve.PDFUrl = b.PDFUrl;
-
+                        }
+                        if (ve.Status != 14 && !string.IsNullOrEmpty(ve.PDFUrl))
+                        {
                             dsVe.Add(ve);
                         }
                     }
@@ -382,6 +409,18 @@ namespace GarsaTec.MyTicket.Services
                 {
                     _eventAggregator.GetEvent<FinishDownLoadPDFEvent>().Publish(new BackGrndMsg("ERROR", e.FilePath));
                 }
+            }
+        }
+
+        /// <summary>
+        /// Hides the spinner the page showed for a single download that cannot start.
+        /// </summary>
+        void HideProgressBar(BookingInfoItem ve)
+        {
+            if (ve != null)
+            {
+                ve.IsShowProgressBar = false;
+                ve.RaisePropertyChange(nameof(ve.IsShowProgressBar));
             }
         }
 

@@ -96,8 +96,9 @@ namespace GarsaTec.MyTicket.ViewModels
 
         public string TimeOutText
         {
-            // Example: a timeout of 14:05 on 3 March 2024 shows as "14:05 03/03/2024".
-            get => _timeOut.ToString("HH:mm dd/MM/yyyy");
+            // Example: a timeout of 14:05 on 3 March 2024 shows as "14:05 03/03/2024". The
+            // server sends it in UTC, like its other times, so it is shown in local time.
+            get => _timeOut.ToLocalTime().ToString("HH:mm dd/MM/yyyy");
         }
 
         public string GuiLaiMaText
@@ -298,8 +299,12 @@ namespace GarsaTec.MyTicket.ViewModels
                         _requestGuid     = req.RequestGuid;
                         _countDownResend = req.CountDownResend;
                         _isSendedRequestTraVe = true;
+                        // The new code may be resent again once its countdown has run out.
+                        _isSendMaXacNhan = false;
                         // A new one-second timer is created for each successful request. It drives
-                        // the resend countdown from req.CountDownResend.
+                        // the resend countdown from req.CountDownResend; the previous one is
+                        // stopped, so only one timer counts down.
+                        _timer?.Stop();
                         _timer = new Timer();
                         _timer.Elapsed +=
                             new ElapsedEventHandler(timer_Tick);

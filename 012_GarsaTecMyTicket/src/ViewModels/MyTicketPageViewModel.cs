@@ -113,16 +113,16 @@ namespace GarsaTec.MyTicket.ViewModels
             TapVeDienTuCommand = new DelegateCommand<object>(OnTapVeDienTuCommandExecuted);
             LoadMoreCommand = new DelegateCommand<object>(OnLoadMoreCommandExecuted);
 
-            // Every handler runs on a background thread, so anything it touches on bound
-            // collections happens off the UI thread.
-            _eventAggregator.GetEvent<FinishGetBookingsEvent>().Subscribe(onFinishGetBookingsEvent, ThreadOption.BackgroundThread);
-            _eventAggregator.GetEvent<FinishGetBookingCacheEvent>().Subscribe(onFinishGetBookingCacheEvent, ThreadOption.BackgroundThread);
-            _eventAggregator.GetEvent<FinishDownLoadPDFEvent>().Subscribe(onFinishDownLoadPDFEvent, ThreadOption.BackgroundThread);
-            _eventAggregator.GetEvent<FinishDownLoadPDFAllEvent>().Subscribe(onFinishDownLoadPDFAllEvent, ThreadOption.BackgroundThread);
-            _eventAggregator.GetEvent<FinishOpenPDFEvent>().Subscribe(onFinishOpenPDFEvent, ThreadOption.BackgroundThread);
+            // Every handler runs on the UI thread, because it shows dialogs and changes the
+            // collections the lists are bound to.
+            _eventAggregator.GetEvent<FinishGetBookingsEvent>().Subscribe(onFinishGetBookingsEvent, ThreadOption.UIThread);
+            _eventAggregator.GetEvent<FinishGetBookingCacheEvent>().Subscribe(onFinishGetBookingCacheEvent, ThreadOption.UIThread);
+            _eventAggregator.GetEvent<FinishDownLoadPDFEvent>().Subscribe(onFinishDownLoadPDFEvent, ThreadOption.UIThread);
+            _eventAggregator.GetEvent<FinishDownLoadPDFAllEvent>().Subscribe(onFinishDownLoadPDFAllEvent, ThreadOption.UIThread);
+            _eventAggregator.GetEvent<FinishOpenPDFEvent>().Subscribe(onFinishOpenPDFEvent, ThreadOption.UIThread);
             // RefreshDataEvent is subscribed here but not unsubscribed in Destroy, unlike the five
             // events above it.
-            _eventAggregator.GetEvent<RefreshDataEvent>().Subscribe(RefreshDanhSach, ThreadOption.BackgroundThread);
+            _eventAggregator.GetEvent<RefreshDataEvent>().Subscribe(RefreshDanhSach, ThreadOption.UIThread);
             //lua chon hanh dong tren view menu booking
             MessagingCenter.Subscribe<MenuBookingPopup, BookingInfo>(this, "thongtintrave", async (sender, booking) =>
             {
@@ -145,6 +145,8 @@ namespace GarsaTec.MyTicket.ViewModels
                     _bookingCodeAll.RaiseObjChange();
                     _bookingCodeChuaDi.RaiseObjChange();
                     _bookingCodeChuaTT.RaiseObjChange();
+                    RaisePropertyChanged(nameof(IsNotShowDanhSach));
+                    RaisePropertyChanged(nameof(ThongBaoText));
                 }
             });
 
@@ -161,6 +163,8 @@ namespace GarsaTec.MyTicket.ViewModels
                     _bookingCodeAll.RaiseObjChange();
                     _bookingCodeChuaDi.RaiseObjChange();
                     _bookingCodeChuaTT.RaiseObjChange();
+                    RaisePropertyChanged(nameof(IsNotShowDanhSach));
+                    RaisePropertyChanged(nameof(ThongBaoText));
                 }
             });
 
@@ -176,6 +180,8 @@ namespace GarsaTec.MyTicket.ViewModels
                     _bookingCodeAll.RaiseObjChange();
                     _bookingCodeChuaDi.RaiseObjChange();
                     _bookingCodeChuaTT.RaiseObjChange();
+                    RaisePropertyChanged(nameof(IsNotShowDanhSach));
+                    RaisePropertyChanged(nameof(ThongBaoText));
                 }
             });
 
@@ -190,6 +196,8 @@ namespace GarsaTec.MyTicket.ViewModels
                 _bookingCodeAll.RaiseObjChange();
                 _bookingCodeChuaDi.RaiseObjChange();
                 _bookingCodeChuaTT.RaiseObjChange();
+                RaisePropertyChanged(nameof(IsNotShowDanhSach));
+                RaisePropertyChanged(nameof(ThongBaoText));
             });
 
             //hanhkhach_thanhtoanloi
@@ -201,6 +209,8 @@ namespace GarsaTec.MyTicket.ViewModels
                 _bookingCodeAll.RaiseObjChange();
                 _bookingCodeChuaDi.RaiseObjChange();
                 _bookingCodeChuaTT.RaiseObjChange();
+                RaisePropertyChanged(nameof(IsNotShowDanhSach));
+                RaisePropertyChanged(nameof(ThongBaoText));
             });
 
             //Yeu Cau Dowload Pdf
@@ -279,8 +289,9 @@ namespace GarsaTec.MyTicket.ViewModels
         }
 
         /// <summary>
-        /// Only the Prism event subscriptions are released here; the MessagingCenter subscriptions
-        /// and the timer stay attached to this instance.
+        /// The Prism event and MessagingCenter subscriptions are released here, so a main page
+        /// built again (after a sign-in) does not act twice on one message; the timer stays
+        /// attached to this instance.
         /// </summary>
         public override void Destroy()
         {
@@ -289,6 +300,15 @@ namespace GarsaTec.MyTicket.ViewModels
             _eventAggregator.GetEvent<FinishDownLoadPDFEvent>().Unsubscribe(onFinishDownLoadPDFEvent);
             _eventAggregator.GetEvent<FinishDownLoadPDFAllEvent>().Unsubscribe(onFinishDownLoadPDFAllEvent);
             _eventAggregator.GetEvent<FinishOpenPDFEvent>().Unsubscribe(onFinishOpenPDFEvent);
+            MessagingCenter.Unsubscribe<MenuBookingPopup, BookingInfo>(this, "thongtintrave");
+            MessagingCenter.Unsubscribe<CongThanhToanPopup, string>(this, "vecuatoi_thanhtoanthanhcong");
+            MessagingCenter.Unsubscribe<CongThanhToanPopup, string>(this, "vecuatoi_thanhtoanloi");
+            MessagingCenter.Unsubscribe<CongThanhToanPopup, string>(this, "hanhkhach_thanhtoanthanhcong");
+            MessagingCenter.Unsubscribe<CongThanhToanPopup, string>(this, "hanhkhach_thanhtoanloi");
+            MessagingCenter.Unsubscribe<ThongTinHanhKhachViewModel, string>(this, "hanhkhach_thanhtoanloi");
+            MessagingCenter.Unsubscribe<MenuBookingPopup, BookingInfo>(this, "booking_download");
+            MessagingCenter.Unsubscribe<MenuBookingPopup, BookingInfo>(this, "layhoadon");
+            MessagingCenter.Unsubscribe<CommonDataService, string>(this, "language");
         }
 
         public override void OnNavigatedTo(INavigationParameters parameters)

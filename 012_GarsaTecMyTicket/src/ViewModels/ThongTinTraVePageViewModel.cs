@@ -55,8 +55,9 @@ namespace GarsaTec.MyTicket.ViewModels
             ItemSelectedCommand= new DelegateCommand<Object>(OnItemSelectedCommandExecuted);
 
             // Results arrive through this event, not from the service call's return value;
-            // PublisherThread runs the handler on whatever thread publishes it.
-            _eventAggregator.GetEvent<FinishGetBookingTraVeEvent>().Subscribe(onFinishGetThongTinTraVeOnlineEvent, ThreadOption.PublisherThread);
+            // UIThread runs the handler on the UI thread, since it updates the page and shows
+            // dialogs.
+            _eventAggregator.GetEvent<FinishGetBookingTraVeEvent>().Subscribe(onFinishGetThongTinTraVeOnlineEvent, ThreadOption.UIThread);
             // The page starts in the loading state and only leaves it once a non-error result with
             // data arrives.
             _isLoading = true;
@@ -289,12 +290,15 @@ namespace GarsaTec.MyTicket.ViewModels
                             }
                         }
 
-                        // Call service status
+                        // Call service status, with the payment of the booking this page was
+                        // opened for.
+                        if (_booking != null)
+                        {
+                            _bookingTraVe.PaymentId = _booking.PaymentId;
+                        }
                         var statusOutput = await _myTicketServices.GetBookingStatusAsync(new BookingStatusInput { BookingCode = _bookingTraVe.BookingPerson.BookingCode, PaymentId = _bookingTraVe.PaymentId });
                         if (statusOutput != null)
                         {
-                            // This runs after an await, so the update may land on another thread
-                            // before the property-changed calls below.
                             _bookingTraVe.Status = (short)statusOutput.PaymentStatus;
                         }
 

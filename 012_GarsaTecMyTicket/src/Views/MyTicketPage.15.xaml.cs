@@ -3,36 +3,12 @@ using System.Diagnostics;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Infra.Common.Views;
-using IxraRa;
 using FFImageLoading.Forms;
 
 namespace GarsaTec.MyTicket.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MyTicketPage : ChildContentPage
     {
-        public MyTicketPage()
-        {
-            Logger.WriteLine($"Bắt đầu Constructor MyTicketPage", LogLevel.Trace);
-
-            InitializeComponent();
-            Logger.WriteLine($"Kết thúc Constructor MyTicketPage", LogLevel.Trace);
-        }
-
-        /// <summary>
-        /// Looks in the page's own resources first, then the application's, so a page-level style
-        /// overrides an app-wide one with the same key. Returns null when neither has the key,
-        /// which leaves the cast style or font family unset instead of throwing.
-        /// </summary>
-        private object FindResource(string key)
-        {
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-                return value;
-            if (Application.Current != null && Application.Current.Resources.TryGetValue(key, out value))
-                return value;
-            return null;
-        }
-
         /// <summary>
         /// Builds each ticket row in code. The factory runs once per realised row, so every view
         /// and binding below is created fresh per item.

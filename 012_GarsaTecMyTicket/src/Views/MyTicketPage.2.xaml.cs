@@ -1,5 +1,4 @@
 using System;
-using Prism.Navigation;
 using Prism.Behaviors;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -11,11 +10,6 @@ namespace GarsaTec.MyTicket.Views
 {
     public partial class MyTicketPage : Infra.Common.Views.ChildContentPage
     {
-        public MyTicketPage()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// The page is built in code, and every binding path is a string resolved against the
         /// BindingContext. Renaming a view-model property therefore breaks its binding silently,
@@ -282,30 +276,6 @@ namespace GarsaTec.MyTicket.Views
             listView.Footer = footer;
 
             return listView;
-        }
-
-        private async void ListView_ItemTapped(object sender, ItemTappedEventArgs e)
-        {
-            try
-            {
-                // A tapped item that is not a BookingItem throws here and lands in the catch
-                // below.
-                BookingItem item = (BookingItem)e.Item;
-                var payload = new NavigationParameters
-                    {
-                        { "id", item.Id }
-                    };
-                await NavigationService.NavigateAsync("CheckoutDetailPage", payload);
-            }
-            catch (Exception ex)
-            {
-                await DisplayAlert("Thông báo", ex.StackTrace, "OK");
-            }
-        }
-
-        private void ListView_ItemSelected(object sender, SelectedItemChangedEventArgs e)
-        {
-
         }
     }
 }

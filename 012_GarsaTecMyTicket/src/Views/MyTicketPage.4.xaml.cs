@@ -6,46 +6,15 @@ using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Infra.Common.Views;
 using Prism.Navigation;
 using MonkeyCache.FileStore;
-using FFImageLoading;
 using FFImageLoading.Forms;
 using Infra.Common.Form.Resources;
 using Infra.Common.Core.ViewModelBases;
 
 namespace GarsaTec.MyTicket.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class MyTicketPage : ChildContentPage
 	{
-		#region contructor
-
-		/// <summary>
-		/// The cov element used by the row template bindings must come from InitializeComponent
-		/// before any template is built.
-		/// </summary>
-		public MyTicketPage()
-		{
-			InitializeComponent();
-		}
-
-		#endregion contructor
-
-		#region public method
-
-		public void OverrideWhenHavingTkDd(DangKyLichTrinhOut tkUpdateDd)
-        {
-			
-        }
-
-        #endregion
-
 		#region private method
-
-		private DataTemplate CreateTicketItemTemplate()
-		{
-			// The factory runs once per realised row, so every row gets its own views and
-			// bindings.
-			return new DataTemplate(CreateTicketItemView);
-		}
 
 		/// <summary>
 		/// Builds one ticket row. Item fields bind against the ticket, and captions and the tap

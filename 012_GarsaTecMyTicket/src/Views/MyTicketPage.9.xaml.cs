@@ -10,6 +10,11 @@ namespace GarsaTec.MyTicket.Views
             internal sealed partial class TicketItemTemplate
             {
                 /// <summary>
+                /// The elements around the row, nearest first, searched for names and resources.
+                /// </summary>
+                internal object[] parentValues;
+
+                /// <summary>
                 /// Builds the visual tree for one ticket row. Every binding without an explicit
                 /// source resolves against that row's ticket item, and bindings whose source is cov
                 /// resolve against the page instead.

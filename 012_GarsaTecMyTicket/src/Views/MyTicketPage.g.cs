@@ -251,13 +251,5 @@ namespace GarsaTec.MyTicket.Views {
             root.Children.Add(grid);
             return root;
         }
-
-        private object FindResource(string key) {
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-                return value;
-            if (Application.Current?.Resources != null && Application.Current.Resources.TryGetValue(key, out value))
-                return value;
-            return null;
-        }
     }
 }

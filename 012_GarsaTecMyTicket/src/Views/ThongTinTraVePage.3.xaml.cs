@@ -85,11 +85,11 @@ namespace GarsaTec.MyTicket.Views
                 stack2.Children.Add(frame);
                 grid2.Children.Add(stack2);
 
-                // Styles are looked up by key in the page's Resources with an indexer; a missing
-                // key throws when the first row is built, not at page load.
+                // Styles are looked up by key in the application's Resources with an indexer; a
+                // missing key throws when the first row is built, not at page load.
                 var label2 = new Label
                 {
-                    Style = (Style)Resources["MedReg"],
+                    Style = (Style)Application.Current.Resources["MedReg"],
                 };
                 Grid.SetRow(label2, 1);
                 Grid.SetColumn(label2, 1);
@@ -98,7 +98,7 @@ namespace GarsaTec.MyTicket.Views
                 grid2.Children.Add(label2);
                 var label3 = new Label
                 {
-                    Style = (Style)Resources["MedLight"],
+                    Style = (Style)Application.Current.Resources["MedLight"],
                     VerticalTextAlignment = (Xamarin.Forms.TextAlignment)new Xamarin.Forms.TextAlignmentConverter().ConvertFromInvariantString("Center"),
                 };
                 Grid.SetRow(label3, 2);
@@ -108,7 +108,7 @@ namespace GarsaTec.MyTicket.Views
                 grid2.Children.Add(label3);
                 var label4 = new Label
                 {
-                    Style = (Style)Resources["MedReg"],
+                    Style = (Style)Application.Current.Resources["MedReg"],
                     VerticalTextAlignment = (Xamarin.Forms.TextAlignment)new Xamarin.Forms.TextAlignmentConverter().ConvertFromInvariantString("Center"),
                     HorizontalTextAlignment = (Xamarin.Forms.TextAlignment)new Xamarin.Forms.TextAlignmentConverter().ConvertFromInvariantString("Start")
                 };
@@ -120,7 +120,7 @@ namespace GarsaTec.MyTicket.Views
                 var stack3 = new StackLayout { Orientation = StackOrientation.Horizontal, VerticalOptions = LayoutOptions.FillAndExpand, HorizontalOptions = LayoutOptions.End, Spacing = 0 };
                 Grid.SetRow(stack3, 1);
                 Grid.SetColumn(stack3, 2);
-                var label5 = new Label { Style = (Style)Resources["MedReg"], VerticalOptions = LayoutOptions.CenterAndExpand, LineBreakMode = LineBreakMode.WordWrap, HorizontalOptions = LayoutOptions.EndAndExpand, HorizontalTextAlignment = (Xamarin.Forms.TextAlignment)new Xamarin.Forms.TextAlignmentConverter().ConvertFromInvariantString("End"), VerticalTextAlignment = (Xamarin.Forms.TextAlignment)new Xamarin.Forms.TextAlignmentConverter().ConvertFromInvariantString("Center") };
+                var label5 = new Label { Style = (Style)Application.Current.Resources["MedReg"], VerticalOptions = LayoutOptions.CenterAndExpand, LineBreakMode = LineBreakMode.WordWrap, HorizontalOptions = LayoutOptions.EndAndExpand, HorizontalTextAlignment = (Xamarin.Forms.TextAlignment)new Xamarin.Forms.TextAlignmentConverter().ConvertFromInvariantString("End"), VerticalTextAlignment = (Xamarin.Forms.TextAlignment)new Xamarin.Forms.TextAlignmentConverter().ConvertFromInvariantString("Center") };
                 var toaSoSpan = new Span();
                 toaSoSpan.SetBinding(Span.TextProperty, "ToaSo");
                 var choSoSpan = new Span();
@@ -132,7 +132,7 @@ namespace GarsaTec.MyTicket.Views
                 stack3.Children.Add(label5);
 
                 grid2.Children.Add(stack3);
-                var label9 = new Label { Style = (Style)Resources["MedLight"], LineBreakMode = LineBreakMode.WordWrap, VerticalTextAlignment = (Xamarin.Forms.TextAlignment)new Xamarin.Forms.TextAlignmentConverter().ConvertFromInvariantString("Center"), HorizontalTextAlignment = (Xamarin.Forms.TextAlignment)new Xamarin.Forms.TextAlignmentConverter().ConvertFromInvariantString("End") };
+                var label9 = new Label { Style = (Style)Application.Current.Resources["MedLight"], LineBreakMode = LineBreakMode.WordWrap, VerticalTextAlignment = (Xamarin.Forms.TextAlignment)new Xamarin.Forms.TextAlignmentConverter().ConvertFromInvariantString("Center"), HorizontalTextAlignment = (Xamarin.Forms.TextAlignment)new Xamarin.Forms.TextAlignmentConverter().ConvertFromInvariantString("End") };
                 Grid.SetRow(label9, 2);
                 Grid.SetColumn(label9, 2);
                 label9.SetBinding(Label.TextProperty, "TenLoaiChoText");
@@ -143,11 +143,11 @@ namespace GarsaTec.MyTicket.Views
                 var label6 = new Label { HorizontalOptions = LayoutOptions.EndAndExpand, VerticalOptions = LayoutOptions.FillAndExpand, VerticalTextAlignment = (Xamarin.Forms.TextAlignment)new Xamarin.Forms.TextAlignmentConverter().ConvertFromInvariantString("Center"), HorizontalTextAlignment = (Xamarin.Forms.TextAlignment)new Xamarin.Forms.TextAlignmentConverter().ConvertFromInvariantString("End"), Margin = new Thickness(0, 0, 0, 0) };
                 // Only the ID value uses the MedReg style, while its caption uses MedLight, so the
                 // number stands out from the label.
-                var ticketIdSpan = new Span { Style = (Style)Resources["MedReg"] };
+                var ticketIdSpan = new Span { Style = (Style)Application.Current.Resources["MedReg"] };
                 ticketIdSpan.SetBinding(Span.TextProperty, "TicketID");
                 // A FormattedString keeps caption and value in one label, so they wrap together
                 // instead of being laid out as two separate views.
-                label6.FormattedText = new FormattedString { Spans = { new Span { Text = "TicketID".Translate(), Style = (Style)Resources["MedLight"] }, new Span { Text = ": ", Style = (Style)Resources["MedLight"] }, ticketIdSpan } };
+                label6.FormattedText = new FormattedString { Spans = { new Span { Text = "TicketID".Translate(), Style = (Style)Application.Current.Resources["MedLight"] }, new Span { Text = ": ", Style = (Style)Application.Current.Resources["MedLight"] }, ticketIdSpan } };
                 stack4.Children.Add(label6);
                 grid2.Children.Add(stack4);
                 var stack5 = new StackLayout { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.StartAndExpand, VerticalOptions = LayoutOptions.FillAndExpand, Spacing = 0, Margin = new Thickness(0) };
@@ -156,26 +156,26 @@ namespace GarsaTec.MyTicket.Views
                 Grid.SetRow(stack5, 4);
                 Grid.SetColumn(stack5, 1);
                 var label7 = new Label { HorizontalOptions = LayoutOptions.StartAndExpand, VerticalOptions = LayoutOptions.FillAndExpand, VerticalTextAlignment = (Xamarin.Forms.TextAlignment)new Xamarin.Forms.TextAlignmentConverter().ConvertFromInvariantString("Start"), HorizontalTextAlignment = (Xamarin.Forms.TextAlignment)new Xamarin.Forms.TextAlignmentConverter().ConvertFromInvariantString("Start"), LineBreakMode = LineBreakMode.WordWrap, Margin = new Thickness(0, 0, 0, 0) };
-                var messageSpan = new Span { Style = (Style)Resources["MedLight"] };
+                var messageSpan = new Span { Style = (Style)Application.Current.Resources["MedLight"] };
                 messageSpan.SetBinding(Span.TextProperty, "Message");
                 // Here the styles are the reverse of the ticket ID line: the caption is MedReg and
                 // the bound note text is MedLight.
-                label7.FormattedText = new FormattedString { Spans = { new Span { Text = "Return_content_ticket".Translate(), Style = (Style)Resources["MedReg"] }, new Span { Text = ": ", Style = (Style)Resources["MedReg"] }, messageSpan } };
+                label7.FormattedText = new FormattedString { Spans = { new Span { Text = "Return_content_ticket".Translate(), Style = (Style)Application.Current.Resources["MedReg"] }, new Span { Text = ": ", Style = (Style)Application.Current.Resources["MedReg"] }, messageSpan } };
                 stack5.Children.Add(label7);
                 grid2.Children.Add(stack5);
                 var stack6 = new StackLayout { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.EndAndExpand, VerticalOptions = LayoutOptions.FillAndExpand, Spacing = 0, Margin = new Thickness(0) };
                 Grid.SetRow(stack6, 4);
                 Grid.SetColumn(stack6, 2);
                 var label8 = new Label { HorizontalOptions = LayoutOptions.EndAndExpand, VerticalOptions = LayoutOptions.FillAndExpand, VerticalTextAlignment = (Xamarin.Forms.TextAlignment)new Xamarin.Forms.TextAlignmentConverter().ConvertFromInvariantString("Center"), HorizontalTextAlignment = (Xamarin.Forms.TextAlignment)new Xamarin.Forms.TextAlignmentConverter().ConvertFromInvariantString("End"), Margin = new Thickness(0, 0, 0, 0) };
-                var tienThuSpan = new Span { Style = (Style)Resources["MedLight"], TextColor = Color.FromHex("#7588E2") };
+                var tienThuSpan = new Span { Style = (Style)Application.Current.Resources["MedLight"], TextColor = Color.FromHex("#7588E2") };
                 tienThuSpan.SetBinding(Span.TextProperty, "TienThuText");
-                var lePhiSpan = new Span { Style = (Style)Resources["MedLight"], TextColor = Color.FromHex("#7588E2") };
+                var lePhiSpan = new Span { Style = (Style)Application.Current.Resources["MedLight"], TextColor = Color.FromHex("#7588E2") };
                 lePhiSpan.SetBinding(Span.TextProperty, "LePhiText");
                 // The NewLine span puts the fee on a second line inside the same label, so the
                 // price and fee stay right-aligned as one block. For example, this gives "Price:
                 // <TienThuText>" above "Fee_return_ticket:  <LePhiText>", each caption followed by
                 // two spaces.
-                label8.FormattedText = new FormattedString { Spans = { new Span { Text = "Price".Translate(), Style = (Style)Resources["MedReg"] }, new Span { Text = ":  ", Style = (Style)Resources["MedReg"] }, tienThuSpan, new Span { Text = Environment.NewLine }, new Span { Text = "Fee_return_ticket".Translate(), Style = (Style)Resources["MedReg"] }, new Span { Text = ":  ", Style = (Style)Resources["MedReg"] }, lePhiSpan } };
+                label8.FormattedText = new FormattedString { Spans = { new Span { Text = "Price".Translate(), Style = (Style)Application.Current.Resources["MedReg"] }, new Span { Text = ":  ", Style = (Style)Application.Current.Resources["MedReg"] }, tienThuSpan, new Span { Text = Environment.NewLine }, new Span { Text = "Fee_return_ticket".Translate(), Style = (Style)Application.Current.Resources["MedReg"] }, new Span { Text = ":  ", Style = (Style)Application.Current.Resources["MedReg"] }, lePhiSpan } };
                 stack6.Children.Add(label8);
                 grid2.Children.Add(stack6);
 

@@ -6,6 +6,11 @@ namespace GarsaTec.MyTicket.Views {
     public partial class ThongTinTraVePage : global::Infra.Common.Views.ChildContentPage {
         private sealed partial class q {
             /// <summary>
+            /// The elements around the row, nearest first, searched for names and styles.
+            /// </summary>
+            internal object[] parentValues;
+
+            /// <summary>
             /// Builds one ticket row for the return list and returns its root StackLayout; each
             /// call creates a new tree, so no view is shared between rows. Every binding path here
             /// is read from the row's BindingContext, the passenger ticket, except the tap command,

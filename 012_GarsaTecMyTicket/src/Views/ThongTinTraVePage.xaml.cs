@@ -14,6 +14,9 @@ namespace GarsaTec.MyTicket.Views
         public ThongTinTraVePage()
         {
             InitializeComponent();
+            // The ticket rows are built in code, one template per leg's list.
+            BindableLayout.SetItemTemplate(lstVeChieuDi, LoadDataTemplate());
+            BindableLayout.SetItemTemplate(lstVeChieuVe, LoadDataTemplate());
         }
     }
 }

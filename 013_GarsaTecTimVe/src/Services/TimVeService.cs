@@ -111,9 +111,9 @@ namespace GarsaTec.TimVe.Services
 
                         toaxe.ChoPhus = new List<DMLoaiChoVatLy>();
                         // The extra-seat list is only filled when the server returns at least one
-                        // extra seat; otherwise the coach ends up with an empty extra-seat list. A
-                        // null ChoPhus here would throw inside the task.
-                        if (result.Data.ChoPhus.Count > 0)
+                        // extra seat; otherwise, or when ChoPhus is null, the coach ends up with an
+                        // empty extra-seat list.
+                        if (result.Data.ChoPhus != null && result.Data.ChoPhus.Count > 0)
                         {
                             // Twenty placeholder extra seats numbered 1 to 20, each with status 1
                             // and price 0, stand in for seats the server did not return.
@@ -233,15 +233,18 @@ namespace GarsaTec.TimVe.Services
                             mes = new BackGrndMsg("Finish_XinVe", TranslateExtension.GetStringTransplated("Ticket_unopened"), cho);
                             break;
                         default:
-                            // For an unknown status an "ERROR" event is published here, and then
-                            // mes is still null when it is published again below, so subscribers
-                            // get a second, null message.
+                            // For an unknown status an "ERROR" event is published here, and mes
+                            // stays null, so nothing more is published below.
                             _eventAggregator.GetEvent<FinishXinVeEvent>().Publish(new BackGrndMsg("ERROR", (string)null, cho));
                             break;
                     }
                     cho.RaiseObjChange();
                     await Task.Delay(DelayForUIUpdate);
-                    _eventAggregator.GetEvent<FinishXinVeEvent>().Publish(mes);
+                    // An unknown status has already been reported as "ERROR" above.
+                    if (mes != null)
+                    {
+                        _eventAggregator.GetEvent<FinishXinVeEvent>().Publish(mes);
+                    }
                 }
                 else
                 {
@@ -255,11 +258,14 @@ namespace GarsaTec.TimVe.Services
             return Task.Run(async () =>
             {
                 var result = await DatabaseApiAdapter.NhaVeListAsync(input, "");
-                // Nothing is published when this call fails, so a caller waiting on the event gets
-                // no reply.
                 if(result.StatusCode == 0 && result.Data != null)
                 {
                     _eventAggregator.GetEvent<FinishNhaVeListEvent>().Publish(new BackGrndMsg("Finish_NhaVeList", "Kết quả nhả danh sách vé", result.Data));
+                }
+                else
+                {
+                    // The page waits for this event to leave, so a failure is reported too.
+                    _eventAggregator.GetEvent<FinishNhaVeListEvent>().Publish(new BackGrndMsg("ERROR", "Nhả danh sách vé không thành công", null));
                 }
             });
         }

@@ -143,6 +143,15 @@ namespace GarsaTec.TimVe.ViewModels
             _eventAggregator.GetEvent<FinishXinVeEvent>().Unsubscribe(onFinishXinVeEvent);
             _eventAggregator.GetEvent<FinishNhaVeListEvent>().Unsubscribe(onFinishNhaVeListEvent);
             _eventAggregator.GetEvent<FinishGetBangGiaVeByTauIdEvent>().Unsubscribe(onFinishGetBangGiaVeEvent);
+            // The timer and the messages would otherwise keep this page alive and ticking, so the
+            // next visit would count the hold down twice as fast and release a seat twice.
+            if (Settings.TimerDuration != null)
+            {
+                Settings.TimerDuration.Stop();
+                Settings.TimerDuration.Elapsed -= timer_Tick;
+            }
+            MessagingCenter.Unsubscribe<CommonDataService, string>(this, "language");
+            MessagingCenter.Unsubscribe<object, DMLoaiChoVatLy>(this, "nhave");
         }
         [Obsolete]
         public override async void OnNavigatedTo(INavigationParameters parameters)
@@ -218,6 +227,7 @@ namespace GarsaTec.TimVe.ViewModels
                         { "isbackroot", true }
                     };
                     await _navigationService.GoBackAsync(backRootParams, null, false);
+                    return;
                 }
                 IsLoading = false;
                 RaisePropertyChanged("IsShow");
@@ -528,6 +538,11 @@ namespace GarsaTec.TimVe.ViewModels
                     }
                     else
                     {
+                        // The group was left above; the user stays on the page, so it is joined again.
+                        if (_toaXeHienTai != null && _toaXeHienTai.DMTauVatLyId > 0 && _toaXeHienTai.Id > 0)
+                        {
+                            await JoinGroupByName("JoinGroupTauCount", _toaXeHienTai.DMTauVatLyId.ToString() + _toaXeHienTai.Id.ToString());
+                        }
                         return;
                     }
                 }
@@ -555,7 +570,7 @@ namespace GarsaTec.TimVe.ViewModels
                 _tau = TauDi;
 
                 await _timVeServices.GetBangGiaVeByTauIdAsync(new GetBangGiaVeByTauInput { BookingCode = Settings.BookingCode, DMTauId = _tau.Id });
-                _danhSachToaXe = new ObservableCollection<DMToaXeVatLy>(_tau.ToaXes);
+                _danhSachToaXe = new ObservableCollection<DMToaXeVatLy>(_tau.ToaXes.OrderBy(x => x.ToaNo));
                 RaisePropertyChanged("IsShowNhomGiuongNam");
                 var toaxe = _danhSachToaXe.Where(x => x.IsActive).FirstOrDefault();
                 if (toaxe != null)
@@ -572,8 +587,9 @@ namespace GarsaTec.TimVe.ViewModels
                     {
                         await LeaveGroupByName("LeaveGroup", _toaXeHienTai.DMTauVatLyId.ToString() + _toaXeHienTai.Id.ToString());
                     }
-                    // Indexing [0] assumes the outbound train has at least one coach.
-                    _toaXeHienTai = _danhSachToaXe[0];
+                    // Indexing [0] assumes the outbound train has at least one coach. A coach with
+                    // free seats is preferred, as when the train is first opened.
+                    _toaXeHienTai = _danhSachToaXe.Where(x => x.ToaXeStatus == 1).FirstOrDefault() ?? _danhSachToaXe[0];
                     _toaXeHienTai.IsActive = true;
                 }
                 await JoinGroupByName("JoinGroupTauCount", _toaXeHienTai.DMTauVatLyId.ToString() + _toaXeHienTai.Id.ToString());
@@ -599,14 +615,17 @@ namespace GarsaTec.TimVe.ViewModels
             {
                 if (item.Task == null || (item.Task != null && item.Task.IsCompleted))
                 {
+                    // The seat may belong to the other direction (a card of the held list, or a
+                    // release asked by the passenger page), so the train is taken from the seat.
+                    var tau = item.IsChieuDi ? (TauDi ?? _tau) : (TauVe ?? _tau);
                     NhaVeInput nhaveInput = new NhaVeInput
                     {
                         TicketId = item.TicketId,
                         BookingCode = Settings.BookingCode,
-                        DMTauId = _tau.Id,
+                        DMTauId = tau.Id,
                         DMToaVLId = item.DMToaXeVatLyId,
                         DMChoVLId = item.Id,
-                        DMTauVLId = _tau.DMTauVatLyId
+                        DMTauVLId = tau.DMTauVatLyId
                     };
                     item.Task = _timVeServices.NhaVeAsync(nhaveInput, item);
                 }
@@ -682,7 +701,7 @@ namespace GarsaTec.TimVe.ViewModels
             {
                 if (cho.Task == null || (cho.Task != null && cho.Task.IsCompleted))
                 {
-                    if (cho.Status.Status == 3 && cho.GiaVe > 0)
+                    if (cho.Status.Status == 3)
                     {
                         if (cho.GiaVe > 0)
                         {
@@ -811,9 +830,9 @@ namespace GarsaTec.TimVe.ViewModels
                 {
                     if (_toaXeHienTai != null)
                     {
-                        // Leave, join and seat search are not awaited in this handler, so they can
-                        // finish in any order relative to the UI updates that follow.
-                        LeaveGroupByName("LeaveGroup", _toaXeHienTai.DMTauVatLyId.ToString() + _toaXeHienTai.Id.ToString());
+                        // The group is left before the next one is joined; the seat search below
+                        // is not awaited, so it can finish after the UI updates that follow.
+                        await LeaveGroupByName("LeaveGroup", _toaXeHienTai.DMTauVatLyId.ToString() + _toaXeHienTai.Id.ToString());
                     }
                     var toaxes = _danhSachToaXe.Where(x => x.ToaXeStatus == 1);
                     if (toaxes != null && toaxes.Count() > 0)
@@ -824,7 +843,7 @@ namespace GarsaTec.TimVe.ViewModels
                     {
                         _toaXeHienTai = _danhSachToaXe[0];
                     }
-                    JoinGroupByName("JoinGroupTauCount", _toaXeHienTai.DMTauVatLyId.ToString() + _toaXeHienTai.Id.ToString());
+                    await JoinGroupByName("JoinGroupTauCount", _toaXeHienTai.DMTauVatLyId.ToString() + _toaXeHienTai.Id.ToString());
                     _toaXeHienTai.IsActive = true;
                     RaisePropertyChanged("ToaXeHienTai");
                     RaisePropertyChanged("DanhSachToaXe");
@@ -868,7 +887,7 @@ namespace GarsaTec.TimVe.ViewModels
                 {
                     if (_toaXeHienTai != null)
                     {
-                        LeaveGroupByName("LeaveGroup", _toaXeHienTai.DMTauVatLyId.ToString() + _toaXeHienTai.Id.ToString());
+                        await LeaveGroupByName("LeaveGroup", _toaXeHienTai.DMTauVatLyId.ToString() + _toaXeHienTai.Id.ToString());
                     }
                     var toaxes = _danhSachToaXe.Where(x => x.ToaXeStatus == 1);
                     if (toaxes != null && toaxes.Count() > 0)
@@ -922,7 +941,7 @@ namespace GarsaTec.TimVe.ViewModels
                 {
                     if (_toaXeHienTai != null)
                     {
-                        LeaveGroupByName("LeaveGroup", _toaXeHienTai.DMTauVatLyId.ToString() + _toaXeHienTai.Id.ToString());
+                        await LeaveGroupByName("LeaveGroup", _toaXeHienTai.DMTauVatLyId.ToString() + _toaXeHienTai.Id.ToString());
                     }
                     var toaxes = _danhSachToaXe.Where(x => x.ToaXeStatus == 1);
                     if (toaxes != null && toaxes.Count() > 0)
@@ -933,7 +952,7 @@ namespace GarsaTec.TimVe.ViewModels
                     {
                         _toaXeHienTai = _danhSachToaXe[0];
                     }
-                    JoinGroupByName("JoinGroupTauCount", _toaXeHienTai.DMTauVatLyId.ToString() + _toaXeHienTai.Id.ToString());
+                    await JoinGroupByName("JoinGroupTauCount", _toaXeHienTai.DMTauVatLyId.ToString() + _toaXeHienTai.Id.ToString());
                     _toaXeHienTai.IsActive = true;
                     RaisePropertyChanged("ToaXeHienTai");
                     RaisePropertyChanged("DanhSachToaXe");
@@ -976,7 +995,7 @@ namespace GarsaTec.TimVe.ViewModels
                 {
                     if (_toaXeHienTai != null)
                     {
-                        LeaveGroupByName("LeaveGroup", _toaXeHienTai.DMTauVatLyId.ToString() + _toaXeHienTai.Id.ToString());
+                        await LeaveGroupByName("LeaveGroup", _toaXeHienTai.DMTauVatLyId.ToString() + _toaXeHienTai.Id.ToString());
                     }
                     var toaxes = _danhSachToaXe.Where(x => x.ToaXeStatus == 1);
                     if (toaxes != null && toaxes.Count() > 0)
@@ -987,7 +1006,7 @@ namespace GarsaTec.TimVe.ViewModels
                     {
                         _toaXeHienTai = _danhSachToaXe[0];
                     }
-                    JoinGroupByName("JoinGroupTauCount", _toaXeHienTai.DMTauVatLyId.ToString() + _toaXeHienTai.Id.ToString());
+                    await JoinGroupByName("JoinGroupTauCount", _toaXeHienTai.DMTauVatLyId.ToString() + _toaXeHienTai.Id.ToString());
                     _toaXeHienTai.IsActive = true;
                     RaisePropertyChanged("ToaXeHienTai");
                     RaisePropertyChanged("DanhSachToaXe");
@@ -1071,7 +1090,7 @@ namespace GarsaTec.TimVe.ViewModels
                     }
                     else
                     {
-                        _toaXeHienTai = _danhSachToaXe[0];
+                        _toaXeHienTai = _danhSachToaXe.Where(x => x.ToaXeStatus == 1).FirstOrDefault() ?? _danhSachToaXe[0];
                         _toaXeHienTai.IsActive = true;
                     }
                     await JoinGroupByName("JoinGroupTauCount", _toaXeHienTai.DMTauVatLyId.ToString() + _toaXeHienTai.Id.ToString());
@@ -1185,11 +1204,11 @@ namespace GarsaTec.TimVe.ViewModels
                         _danhSachVeXin = new ObservableCollection<DMLoaiChoVatLy>();
                     }
                     _danhSachVeXin.Add(cho);
-                    // Only holds whose deadline is still ahead count. The seat with the lowest
-                    // Status.Duration is chosen, and the countdown is its ThoiHanGiuVe minus now,
+                    // Only holds whose deadline is still ahead count. The seat whose hold ends first
+                    // is chosen, and the countdown is its ThoiHanGiuVe minus now,
                     // truncated to whole seconds. For example, 95.7 seconds left sets Duration to
                     // 95.
-                    var min = Settings.DanhSachVeXinChieuDi.Concat(Settings.DanhSachVeXinChieuVe).Where(x => (x.ThoiHanGiuVe - DateTime.Now).TotalSeconds > 0).OrderBy(x => x.Status.Duration).FirstOrDefault();
+                    var min = Settings.DanhSachVeXinChieuDi.Concat(Settings.DanhSachVeXinChieuVe).Where(x => (x.ThoiHanGiuVe - DateTime.Now).TotalSeconds > 0).OrderBy(x => x.ThoiHanGiuVe).FirstOrDefault();
                     if (min == null)
                     {
                         Settings.Duration = 0;
@@ -1221,8 +1240,17 @@ namespace GarsaTec.TimVe.ViewModels
         /// there. The seat is then reset to status 3 with a deadline of now, and the countdown is
         /// recomputed from whatever holds remain.
         /// </summary>
-        private void onFinishNhaVeEvent(BackGrndMsg msg)
+        private async void onFinishNhaVeEvent(BackGrndMsg msg)
         {
+            // A release the server refused leaves the seat held there, so it stays in the list.
+            if (msg.Code == "ERROR")
+            {
+                if (!string.IsNullOrEmpty(msg.Message))
+                {
+                    await _pageDialogService.DisplayAlertAsync("Error_message".GetStringTransplated(), msg.Message, "Close".GetStringTransplated());
+                }
+                return;
+            }
             // msg.Data must be a DMLoaiChoVatLy; the cast throws otherwise, and both Settings
             // lists must be non-null.
             var cho = (DMLoaiChoVatLy)msg.Data;
@@ -1245,7 +1273,7 @@ namespace GarsaTec.TimVe.ViewModels
             // Unlike the hold handler, this pick does not filter out expired holds. If the chosen
             // seat is already past its deadline, Duration turns negative; the tick treats any
             // value of zero or less as expired.
-            var min = Settings.DanhSachVeXinChieuDi.Concat(Settings.DanhSachVeXinChieuVe).OrderBy(x => x.Status.Duration).FirstOrDefault();
+            var min = Settings.DanhSachVeXinChieuDi.Concat(Settings.DanhSachVeXinChieuVe).OrderBy(x => x.ThoiHanGiuVe).FirstOrDefault();
             if (min == null)
             {
                 Settings.Duration = 0;
@@ -1304,6 +1332,12 @@ namespace GarsaTec.TimVe.ViewModels
             if (msg.Code != "ERROR")
             {
                 var res = (DMToaXeVatLy)msg.Data;
+                // The seats stay stored on their coach; they are shown only if the user has not
+                // picked another coach meanwhile.
+                if (_toaXeHienTai != null && _toaXeHienTai.Id != res.Id)
+                {
+                    return;
+                }
                 _toaXeHienTai = res;
 
                 _isLoading = false;
@@ -1499,6 +1533,55 @@ namespace GarsaTec.TimVe.ViewModels
 
                     case ToaXeExtensions.CoachCategory.N:
                         return 150;
+
+                    // The layouts that GetCoachCategory gives for the coach type codes, one height
+                    // each, roughly their rows of seats or compartments.
+                    case ToaXeExtensions.CoachCategory.ChairSoftCode:
+                        return 1100;
+                    case ToaXeExtensions.CoachCategory.ChairSoftCode56:
+                        return 1000;
+                    case ToaXeExtensions.CoachCategory.ChairSoftA2TCode:
+                        return 1250;
+                    case ToaXeExtensions.CoachCategory.ChairSoftA2T108Code:
+                        return 1700;
+                    case ToaXeExtensions.CoachCategory.ChairSoftA2T80LCode:
+                        return 1350;
+                    case ToaXeExtensions.CoachCategory.ChairSoftA2T84LCode:
+                        return 1350;
+                    case ToaXeExtensions.CoachCategory.ChairSoftA2THLCode:
+                        return 1250;
+                    case ToaXeExtensions.CoachCategory.ChairSoftA2TTLCode:
+                        return 1250;
+                    case ToaXeExtensions.CoachCategory.ChairSoftA44LCode:
+                        return 900;
+                    case ToaXeExtensions.CoachCategory.ChairSoftCDCode:
+                        return 1000;
+
+                    case ToaXeExtensions.CoachCategory.ChairHardCode:
+                        return 1150;
+                    case ToaXeExtensions.CoachCategory.ChairHardBr104Code:
+                        return 1700;
+                    case ToaXeExtensions.CoachCategory.ChairHardBr124Code:
+                        return 2000;
+                    case ToaXeExtensions.CoachCategory.ChairHardC70Code:
+                        return 1100;
+                    case ToaXeExtensions.CoachCategory.ChairHardNCKCCode:
+                        return 1100;
+
+                    case ToaXeExtensions.CoachCategory.Bed4Code:
+                        return 1000;
+                    case ToaXeExtensions.CoachCategory.Bed20Code:
+                        return 800;
+                    case ToaXeExtensions.CoachCategory.Bed22LCode:
+                        return 900;
+                    case ToaXeExtensions.CoachCategory.Bed22LGCode:
+                        return 900;
+                    case ToaXeExtensions.CoachCategory.Bed24L2VCode:
+                        return 900;
+                    case ToaXeExtensions.CoachCategory.Bed6Code:
+                        return 1100;
+                    case ToaXeExtensions.CoachCategory.Bed6BDCode:
+                        return 1100;
 
                     default:
                         return 200;

@@ -198,7 +198,7 @@ namespace GarsaTec.TimVe.ViewModels
                 }
                 if (_isChieuDi)
                 {
-                    if (_currentDate.Date <= Settings.NgayVe)
+                    if (_currentDate.Date < Settings.NgayVe)
                     {
                         return true;
                     }
@@ -253,7 +253,7 @@ namespace GarsaTec.TimVe.ViewModels
                 }
                 if (_isChieuDi)
                 {
-                    if (_currentDate.Date <= Settings.NgayVe)
+                    if (_currentDate.Date < Settings.NgayVe)
                     {
                         return 1.0f;
                     }
@@ -352,10 +352,19 @@ namespace GarsaTec.TimVe.ViewModels
             {
                 _isChieuDi = true;
                 _currentDate.Date = Settings.NgayDi;
+                _currentDate.DayofWeekText = _currentDate.Date.DayOfWeek.ToString().GetStringTransplated();
                 _input.NgayDi = Settings.NgayDi;
                 _input.MaGaDi = Settings.GaDi.MaGa;
                 _input.MaGaDen = Settings.GaDen.MaGa;
-                _danhSachTau = new ObservableCollection<DMTau>(DanhSachTauDi.OrderByDescending(x => x.NgayDi));
+                // The outbound list is shown by departure, earliest first, the same order and sort
+                // state a search result gets.
+                _danhSachTau = new ObservableCollection<DMTau>(DanhSachTauDi.OrderBy(x => x.NgayDi));
+                _isNotShowDanhSach = false;
+                _gioDiOrder.IsActive = true;
+                _gioDiOrder.IsDesc = true;
+                _choConOrder.IsActive = false;
+                _thoigianOrder.IsActive = false;
+                _gioDenOrder.IsActive = false;
                 RaiseChanged();
             }
             else
@@ -673,7 +682,7 @@ namespace GarsaTec.TimVe.ViewModels
                     }
                     else
                     {
-                        if(TauDi!=null)
+                        if(tauDi!=null)
                         {
                             await _pageDialogService.DisplayAlertAsync("Notification".GetStringTransplated(),
                               "The_train_has_no_vacancies_Please_choose_another_train".GetStringTransplated(), "Close".GetStringTransplated());
@@ -709,13 +718,14 @@ namespace GarsaTec.TimVe.ViewModels
                             _input.MaGaDen = Settings.GaDi.MaGa;
                             Settings.NgayDi = _currentDate.Date;
                             _currentDate.Date = Settings.NgayVe.Value;
+                            _currentDate.DayofWeekText = _currentDate.Date.DayOfWeek.ToString().GetStringTransplated();
                             _timVeServices.GetDSTauAsync(_input);
                             RaiseChanged();
                         }
                     }
                     else
                     {
-                        if (TauDi != null)
+                        if (tauDi != null)
                         {
                             await _pageDialogService.DisplayAlertAsync("Notification".GetStringTransplated(),
                               "The_departure_train_has_not_finished_its_journey_or_has_no_vacant_space"
@@ -737,6 +747,9 @@ namespace GarsaTec.TimVe.ViewModels
             {
 
                 _isLoading = false;
+                // Cleared on every result, so the empty panel of an earlier day does not stay over
+                // a list that has trains.
+                _isNotShowDanhSach = false;
                 if (_isChieuDi)
                 {
                     DanhSachTauDi = (ObservableCollection<DMTau>)msg.Data;

@@ -14,6 +14,13 @@ namespace GarsaTec.TimVe.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ChiTietTau : ContentPage
     {
+        public ChiTietTau()
+        {
+            InitializeComponent();
+            // The held-seat cards are built in code, one per seat of DanhSachVeXin.
+            BindableLayout.SetItemTemplate(dsVeXin, new DataTemplate(LoadToaTemplate));
+        }
+
         private View LoadToaTemplate()
         {
             var toaLayout = new StackLayout

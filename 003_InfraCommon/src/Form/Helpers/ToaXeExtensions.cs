@@ -7,7 +7,7 @@ namespace Infra.Common.Form.Helpers
     /// Sorts carriage codes into layout categories. A code that sits in more than one array gets
     /// the category that GetCoachCategory checks first.
     /// </summary>
-    public class ToaXeExtensions
+    public static class ToaXeExtensions
     {
         /// <summary>
         /// Nhóm toa ghế ngồi mềm
@@ -217,11 +217,12 @@ namespace Infra.Common.Form.Helpers
         };
 
         /// <summary>
-        /// Parsing ignores case, so "a64l" matches A64L. A null, unknown or unparsable code becomes
-        /// OTHER, and OTHER falls into ChairHardCode because the hard chair group is checked first.
-        /// The order of the checks below decides the result wherever arrays overlap.
+        /// Parsing ignores case, so "a64l" matches A64L. A code that is no CoachType may name a
+        /// layout category itself (e.g. "NKV"); anything else, null included, throws, and callers
+        /// fall back to an empty cell. The order of the checks below decides the result wherever
+        /// arrays overlap.
         /// </summary>
-        public static CoachCategory GetCoachCategory(string toaxe)
+        public static CoachCategory GetCoachCategory(this string toaxe)
         {
             CoachType coachType;
 
@@ -232,6 +233,17 @@ namespace Infra.Common.Form.Helpers
             catch
             {
                 coachType = CoachType.OTHER;
+            }
+            // Enum.Parse also accepts numbers, so a value outside the enum counts as unknown too.
+            if (!Enum.IsDefined(typeof(CoachType), coachType)
+                || (coachType == CoachType.OTHER && !string.Equals(toaxe, nameof(CoachType.OTHER), StringComparison.OrdinalIgnoreCase)))
+            {
+                var category = (CoachCategory)Enum.Parse(typeof(CoachCategory), toaxe, true);
+                if (!Enum.IsDefined(typeof(CoachCategory), category))
+                {
+                    throw new ArgumentException("Unknown coach type: " + toaxe, nameof(toaxe));
+                }
+                return category;
             }
 
             // Nhóm toa ghế ngồi cứng
@@ -355,7 +367,7 @@ namespace Infra.Common.Form.Helpers
             }
 
             // Reached only by an enum value that is in no array; unknown strings never get here
-            // because they already became OTHER.
+            // because they were read as a category above or threw.
             return CoachCategory.ChairSoftCode;
         }
 
@@ -386,7 +398,31 @@ namespace Infra.Common.Form.Helpers
             Bed22LGCode,
             Bed24L2VCode,
             Bed6Code,
-            Bed6BDCode
+            Bed6BDCode,
+
+            // Seat-map layouts named by the code itself
+            NKV,
+            WL,
+            NKS,
+            NDL,
+            NPV,
+            AC2,
+            AC4,
+            MLNX,
+            MLN6,
+            MLNK,
+            MLND,
+            MLND3,
+            MLND4,
+            DLVIP,
+            DLVIP2,
+            CLKHÔNGĐIỀUHÒA,
+            CLKHÔNGĐIỀUHÒA2,
+            CLĐIỀUHÒA2,
+            CLĐIỀUHÒA,
+            CLĐIỀUHÒA3,
+            VPHN,
+            N
         }
     }
 }

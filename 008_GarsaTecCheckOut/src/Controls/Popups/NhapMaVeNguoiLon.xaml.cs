@@ -53,10 +53,11 @@ namespace GarsaTec.CheckOut.Controls.Popups
                 return;
             }
 
-            // The return code is required whenever Settings.IsKhuHoi is set.
+            // The return code is required only while its row is shown, that is on a round trip
+            // with at least one returning child.
             if (string.IsNullOrEmpty(txtMaVeNguoiLonChieuVe.Text) || (!string.IsNullOrEmpty(txtMaVeNguoiLonChieuVe.Text) && txtMaVeNguoiLonChieuVe.Text.Trim() == null))
             {
-                if (Settings.IsKhuHoi)
+                if (StackChieuVe.IsVisible)
                 {
                     await _pageDialogService.DisplayAlertAsync(TranslateExtension.GetStringTransplated("Notification"), TranslateExtension.GetStringTransplated("You_need_to_enter_the_return_ticket_adult_ticket_code"), "Đóng");
                     return;
@@ -74,7 +75,7 @@ namespace GarsaTec.CheckOut.Controls.Popups
                     // and shown as a wrong ticket number.
                     _inputCheckTreEm.AdultTicketID = long.Parse(txtMaVeNguoiLon.Text);
 
-                    if (Settings.IsKhuHoi)
+                    if (StackChieuVe.IsVisible)
                     {
                         _inputCheckTreEm.ReturnAdultTicketID = long.Parse(txtMaVeNguoiLonChieuVe.Text);
                     }

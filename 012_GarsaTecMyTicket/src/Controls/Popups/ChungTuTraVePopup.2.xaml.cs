@@ -19,33 +19,8 @@ using Xamarin.Forms.Xaml;
 
 namespace GarsaTec.MyTicket.Controls.Popups
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ChungTuTraVePopup : PopupPage
     {
-        public ChungTuTraVePopup()
-        {
-            InitializeComponent();
-            // Reads the voucher saved under this cache key before the popup opens; if nothing is
-            // cached, every label stays empty and the ticket list is never loaded.
-            var chungtu = Barrel.Current.Get<ChungTuTraVeEntity>(key: BaseGarsaTecCommonHelper.PREFIX + BaseGarsaTecCommonHelper.SELECTED_CHUNGTUTRAVE);
-            if (chungtu != null)
-            {
-                lblMaBBTraVe.Text = chungtu.MA_BBTRA;
-                lblThongTinTraVe.Text = chungtu.INFOR_CU_DONG;
-                lblNguoiTra.Text = chungtu.NGUOI_TRA + "";
-                lblNgayTra.Text = Convert.ToDateTime(chungtu.NGAY_DUYET).ToString("dd/MM/yyyy HH:mm");
-                // The "##0" tail keeps a zero total visible as "0" instead of an empty string; the
-                // commas group thousands using the current culture's separator.
-                lblTongTien.Text = chungtu.TONG_TIEN.ToString("###,###,###,##0") + " VNĐ";
-                lblTongLePhi.Text = chungtu.TONG_LEPHI.ToString("###,###,###,##0") + " VNĐ";
-                lblTongTienTra.Text = chungtu.TONG_THUC_TRA.ToString("###,###,###,##0") + " VNĐ";
-                lblThongBao.Text = Constant.Language.TicketIsReturned;
-                // Must run after the status message is set, because LoadVeTra overwrites
-                // lblThongBao with an empty string or the no-bill message.
-                LoadVeTra();
-            }
-        }
-
         private void InitializeComponent()
         {
             chungtutrave = this;
@@ -176,7 +151,7 @@ namespace GarsaTec.MyTicket.Controls.Popups
                 SeparatorVisibility = SeparatorVisibility.Default,
                 Margin = new Thickness(0, 5, 0, 0),
                 VerticalOptions = LayoutOptions.StartAndExpand,
-                ItemTemplate = new DataTemplate(LoadDataTemplate)
+                ItemTemplate = new DataTemplate(new ChungTuItemTemplate().LoadDataTemplate)
             };
             lvVeTra.ItemTapped += ListView_ItemTapped;
             lvVeTra.ItemSelected += ListView_ItemSelected;
@@ -332,40 +307,6 @@ namespace GarsaTec.MyTicket.Controls.Popups
         private static Style GetStyle(string key)
         {
             return (Style)Application.Current.Resources[key];
-        }
-
-        private void LoadVeTra()
-        {
-            var veTras =
-                Barrel.Current.Get<List<VeTheoDoanhNghiepEntity>>(BaseGarsaTecCommonHelper.PREFIX +
-                                                                  BaseGarsaTecCommonHelper.VETRA_FROM_CHUNGTUTRAVE);
-            // A missing list and an empty list are treated the same way: the status shows the
-            // no-bill message and ItemsSource stays unset.
-            if (veTras == null || veTras.Count == 0)
-                lblThongBao.Text = Constant.Language.NotHaveBill;
-            else
-            {
-                lblThongBao.Text = "";
-                lvVeTra.ItemsSource = veTras;
-            }
-        }
-
-        private async void ImageButton_Clicked(object sender, EventArgs e)
-        {
-            await new NavigationService().PopPopupAsync(true).ConfigureAwait(false);
-        }
-
-        /// <summary>
-        /// Clearing the selection straight away keeps rows from staying highlighted, so tapping the
-        /// same row again raises the event again.
-        /// </summary>
-        private void ListView_ItemSelected(object sender, SelectedItemChangedEventArgs e)
-        {
-            ((ListView)sender).SelectedItem = null;
-        }
-
-        private void ListView_ItemTapped(object sender, ItemTappedEventArgs e)
-        {
         }
     }
 }

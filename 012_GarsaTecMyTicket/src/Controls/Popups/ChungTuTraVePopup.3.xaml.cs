@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace GarsaTec.MyTicket.Controls.Popups
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     [XamlFilePath("Controls/Popups/ChungTuTraVePopup.xaml")]
     public partial class ChungTuTraVePopup : PopupPage
     {

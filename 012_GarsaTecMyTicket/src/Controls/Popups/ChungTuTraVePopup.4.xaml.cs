@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace GarsaTec.MyTicket.Controls.Popups
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ChungTuTraVePopup : Rg.Plugins.Popup.Pages.PopupPage
     {
         private sealed partial class ChungTuItemTemplate

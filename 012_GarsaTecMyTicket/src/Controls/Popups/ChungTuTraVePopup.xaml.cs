@@ -7,6 +7,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using GarsaTec.Common;
 using GarsaTec.Common.ServiceGate;
+using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 
 namespace GarsaTec.MyTicket.Controls.Popups
@@ -15,6 +16,19 @@ namespace GarsaTec.MyTicket.Controls.Popups
     public partial class ChungTuTraVePopup : Rg.Plugins.Popup.Pages.PopupPage
     {
         ObservableCollection<VeBan> _danhSachVe;
+
+        // The named views; InitializeComponent builds them.
+        PopupPage chungtutrave;
+        Span lblMaBBTraVe;
+        Span lblNguoiTra;
+        Span lblNgayTra;
+        Label lblThongTinTraVe;
+        Label lblTongTien;
+        Label lblTongLePhi;
+        Label lblTongTienTra;
+        Label lblThongBao;
+        ListView lvVeTra;
+
         /// <summary>
         /// Requires a non-null booking. Only tickets marked IsCheckedTraVe are listed, outbound
         /// before return.
@@ -45,7 +59,8 @@ namespace GarsaTec.MyTicket.Controls.Popups
             lblMaBBTraVe.Text = maBBTraVe.ToString();
             lblNguoiTra.Text = nguoiTra;
             // In a custom format, "/" and ":" take the current culture's date and time separators.
-            lblNgayTra.Text = ngayTra.ToString("HH:mm dd/MM/yyyy");
+            // The server sends the time in UTC, like its other times, so it is shown in local time.
+            lblNgayTra.Text = ngayTra.ToLocalTime().ToString("HH:mm dd/MM/yyyy");
             lblThongBao.Text = "Refund_amount".GetStringTransplated() + " " + BookingTraVe.TongTienTraText
                 + " " + "Message_notify_return_ticket".GetStringTransplated();
         }

@@ -16,5 +16,28 @@ namespace GarsaTec.TimVe.Cells.SoDoToa
                 defaultValue: null,
                 defaultBindingMode: BindingMode.TwoWay,
                 propertyChanged: OnParentContextPropertyChanged);
+
+        public sodotoa_namkhoang4_An22L()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// The detail page's view model, which every seat of the map binds to through x:Reference
+        /// cov; the template selector binds it.
+        /// </summary>
+        public ChiTietTauPageViewModel ParentContext
+        {
+            get { return (ChiTietTauPageViewModel)GetValue(ParentContextProperty); }
+            set { SetValue(ParentContextProperty, value); }
+        }
+
+        private static void OnParentContextPropertyChanged(BindableObject bindable, object oldValue, object newValue)
+        {
+            if (newValue != oldValue && newValue != null)
+            {
+                (bindable as sodotoa_namkhoang4_An22L).ParentContext = (ChiTietTauPageViewModel)newValue;
+            }
+        }
     }
 }

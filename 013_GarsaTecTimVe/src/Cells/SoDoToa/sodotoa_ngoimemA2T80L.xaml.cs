@@ -17,5 +17,28 @@ namespace GarsaTec.TimVe.Cells.SoDoToa
                                     defaultValue: null,
                                     defaultBindingMode: BindingMode.TwoWay,
                                     propertyChanged: OnParentContextPropertyChanged);
+
+        public sodotoa_ngoimemA2T80L()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// The detail page's view model, which every seat of the map binds to through x:Reference
+        /// cov; the template selector binds it.
+        /// </summary>
+        public ChiTietTauPageViewModel ParentContext
+        {
+            get { return (ChiTietTauPageViewModel)GetValue(ParentContextProperty); }
+            set { SetValue(ParentContextProperty, value); }
+        }
+
+        private static void OnParentContextPropertyChanged(BindableObject bindable, object oldValue, object newValue)
+        {
+            if (newValue != oldValue && newValue != null)
+            {
+                (bindable as sodotoa_ngoimemA2T80L).ParentContext = (ChiTietTauPageViewModel)newValue;
+            }
+        }
     }
 }

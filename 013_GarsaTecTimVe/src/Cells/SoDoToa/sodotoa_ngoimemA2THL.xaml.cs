@@ -10,5 +10,28 @@ namespace GarsaTec.TimVe.Cells.SoDoToa
         /// OnParentContextPropertyChanged.
         /// </summary>
         public static readonly BindableProperty ParentContextProperty = BindableProperty.Create(nameof(ParentContext), typeof(object), typeof(object), propertyChanged: OnParentContextPropertyChanged);
+
+        public sodotoa_ngoimemA2THL()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// The detail page's view model, which every seat of the map binds to through x:Reference
+        /// cov; the template selector binds it.
+        /// </summary>
+        public ChiTietTauPageViewModel ParentContext
+        {
+            get { return (ChiTietTauPageViewModel)GetValue(ParentContextProperty); }
+            set { SetValue(ParentContextProperty, value); }
+        }
+
+        private static void OnParentContextPropertyChanged(BindableObject bindable, object oldValue, object newValue)
+        {
+            if (newValue != oldValue && newValue != null)
+            {
+                (bindable as sodotoa_ngoimemA2THL).ParentContext = (ChiTietTauPageViewModel)newValue;
+            }
+        }
 	}
 }

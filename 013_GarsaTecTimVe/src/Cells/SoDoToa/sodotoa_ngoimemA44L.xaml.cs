@@ -23,5 +23,28 @@ namespace GarsaTec.TimVe.Cells.SoDoToa
                                   propertyChanging: null,
                                   coerceValue: null,
                                   defaultValueCreator: null);
+
+        public sodotoa_ngoimemA44L()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// The detail page's view model, which every seat of the map binds to through x:Reference
+        /// cov; the template selector binds it.
+        /// </summary>
+        public GarsaTec.TimVe.ViewModels.ChiTietTauPageViewModel ParentContext
+        {
+            get { return (GarsaTec.TimVe.ViewModels.ChiTietTauPageViewModel)GetValue(ParentContextProperty); }
+            set { SetValue(ParentContextProperty, value); }
+        }
+
+        private static void OnParentContextPropertyChanged(BindableObject bindable, object oldValue, object newValue)
+        {
+            if (newValue != oldValue && newValue != null)
+            {
+                (bindable as sodotoa_ngoimemA44L).ParentContext = (GarsaTec.TimVe.ViewModels.ChiTietTauPageViewModel)newValue;
+            }
+        }
     }
 }

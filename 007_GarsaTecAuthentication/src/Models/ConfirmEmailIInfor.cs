@@ -1,0 +1,7 @@
+namespace GarsaTec.Authentication.Models
+{
+    public class ConfirmEmailIInfor
+    {
+        public string Email { get; set; }
+    }
+}

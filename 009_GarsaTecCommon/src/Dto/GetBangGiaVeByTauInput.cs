@@ -1,0 +1,8 @@
+namespace GarsaTec.Common.Dto
+{
+    public class GetBangGiaVeByTauInput
+    {
+        public string BookingCode { get; set; }
+        public int DMTauId { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace GarsaTec.Common.Dto
+{
+    public class OutputKhuyenMaiOnly
+    {
+        public List<CalcListKhuyenMai> CalcListKhuyenMai { get; set; }
+    }
+}
