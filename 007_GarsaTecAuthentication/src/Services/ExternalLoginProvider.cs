@@ -6,9 +6,9 @@ using System.Threading.Tasks;
 namespace GarsaTec.Authentication.Services
 {
     /// <summary>
-    /// The provider's access token is "provider:account" in lower case, the same for every
-    /// sign-in of one account, so the account server can tie it to the local account registered
-    /// with it.
+    /// The provider's access token is "provider:id:email", the id being the account in lower
+    /// case: the same for every sign-in of one account, so the account server can tie it to the
+    /// local account registered with it.
     /// </summary>
     public class ExternalLoginProvider : IExternalLoginProvider
     {
@@ -25,7 +25,7 @@ namespace GarsaTec.Authentication.Services
                 Provider = provider,
                 Email = email,
                 Name = at > 0 ? email.Substring(0, at) : email,
-                ExternalAccessToken = (provider + ":" + email).ToLowerInvariant()
+                ExternalAccessToken = (provider + ":" + email).ToLowerInvariant() + ":" + email
             });
         }
     }

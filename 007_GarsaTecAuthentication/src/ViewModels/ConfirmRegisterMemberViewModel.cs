@@ -41,6 +41,7 @@ namespace GarsaTec.Authentication.ViewModels
             _pageDialogService = pageDialogService;
             BackCommand = new DelegateCommand(OnBackCommandExecuted);
             XacNhanCommand = new DelegateCommand(OnXacNhanCommandExecuted);
+            GuiMaXacNhanCommand = new DelegateCommand(OnGuiMaXacNhanCommandExecuted);
             _eventAggregator.GetEvent<ConfirmRegisterMemberEvent>().Subscribe(onConfirmRegisterMemberPassEvent, ThreadOption.UIThread);
         }
 
@@ -52,6 +53,7 @@ namespace GarsaTec.Authentication.ViewModels
                 _email = parameters.GetValue<string>("Email");
                 _password = parameters.GetValue<string>("password");
                 var otptime = parameters.GetValue<int>("otptime");
+                _otpTime = otptime;
                 _countDownResend = otptime * 60;
                 _timer = new System.Timers.Timer();
                 _timer.Elapsed += timer_Tick;
@@ -70,6 +72,7 @@ namespace GarsaTec.Authentication.ViewModels
         private bool _isClickedXacNhan { get; set; }
         private bool _isSendMaXacNhan { get; set; }
         private System.Timers.Timer _timer { get; set; }
+        private int _otpTime { get; set; }
         private DateTime _timeOut { get; set; }
         
         public int CountDownResend
@@ -180,6 +183,40 @@ namespace GarsaTec.Authentication.ViewModels
                  _task = _authenticationService.ConfirmEmailUseOTPAsync(_email, _otpCode, _password);
             }
             
+        }
+
+        /// <summary>
+        /// Resends the code: the account is registered again with the same e-mail and password,
+        /// which the server answers with a new code, and the countdown starts over.
+        /// </summary>
+        public DelegateCommand GuiMaXacNhanCommand { get; }
+        async void OnGuiMaXacNhanCommandExecuted()
+        {
+            if (_isSendMaXacNhan)
+            {
+                return;
+            }
+            _isSendMaXacNhan = true;
+            IsLoading = true;
+            var info = await _authenticationService.RegisterMember(new RegisterModel { Email = _email, Password = _password, ConfirmPassword = _password });
+            IsLoading = false;
+            _isSendMaXacNhan = false;
+            if (!string.IsNullOrEmpty(info.error_description))
+            {
+                await _pageDialogService.DisplayAlertAsync(TranslateExtension.GetStringTransplated("Notification"),
+                    TranslateExtension.GetStringTransplated(info.error_description), TranslateExtension.GetStringTransplated("Agree"));
+                return;
+            }
+            if (info.OTP_Time > 0)
+            {
+                _otpTime = info.OTP_Time;
+            }
+            _countDownResend = _otpTime * 60;
+            _timeOut = DateTime.Now.AddMinutes(_otpTime);
+            RaisePropertyChanged(nameof(TimeOutText));
+            RaisePropertyChanged(nameof(GuiLaiMaText));
+            RaisePropertyChanged(nameof(IsDisabledGuiMa));
+            _timer.Start();
         }
 
         public DelegateCommand BackCommand { get; }

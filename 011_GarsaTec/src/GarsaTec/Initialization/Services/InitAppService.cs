@@ -85,9 +85,8 @@ namespace GarsaTec.Initialization.Services
                 var userNameSetting = _dataService.GetSettings();
                var firebasetocken = _dataService.GetFirebaseToken();
 
-                // A missing stored profile gives null here, so the data is cleared unless the
-                // current UserName is also null.
-                if (Settings.Current.UserName != userNameSetting?.UserProfile?.UserName)
+                // The data is cleared when another user than the stored one signs in.
+                if (Settings.Current.UserName != userNameSetting?.UserName)
                     _dataService.ClearAll();
 
                 userNameSetting = null;
