@@ -250,12 +250,12 @@ namespace GarsaTec.CheckOut.Services
         }
 
         /// <summary>
-        /// Reloads the list from the barrel, dropping any unsaved changes in memory, and the new
-        /// instance has no change handler, so later edits to it do not set the update flag.
+        /// Removes the entry from the list in memory (loading it first if needed), so the list
+        /// keeps its change handler, and writes the list at once.
         /// </summary>
         public void DeleteNguoiDatVeCacheByKey(string key)
         {
-            _listNguoiDatVeCache = TryGetCache<ObservableCollection<BookingPerson>>(_keyNguoiDatVeCache) ?? new ObservableCollection<BookingPerson>();
+            getListNguoiDatVeCache();
             if (_listNguoiDatVeCache != null)
             {
                 var item = _listNguoiDatVeCache.Where(x => x.Key == key)?.FirstOrDefault();

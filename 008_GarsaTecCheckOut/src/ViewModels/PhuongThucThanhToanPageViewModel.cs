@@ -308,6 +308,9 @@ namespace GarsaTec.CheckOut.ViewModels
         public override void Destroy()
         {
             _eventAggregator.GetEvent<FinishUpdatePaymentMethodEvent>().Unsubscribe(onFinishUpdatePaymentMethodEvent);
+            // A page that has gone must not go back again on a later payment message.
+            MessagingCenter.Unsubscribe<CongThanhToanPopup, string>(this, "vecuatoi_thanhtoanthanhcong");
+            MessagingCenter.Unsubscribe<KetQuaThanhToan, string>(this, "backvecuatoi");
         }
 
         #region --Command--

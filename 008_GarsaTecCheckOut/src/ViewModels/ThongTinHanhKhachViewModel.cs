@@ -1013,7 +1013,7 @@ namespace GarsaTec.CheckOut.ViewModels
                                 {
                                     HoTen = item.HoTen,
                                     SoGiayTo = item.SoGiayTo,
-                                    Id = item.Id,
+                                    Id = hk.Id,
                                     PThuc = item.DoiTuong.MaPT
                                 });
                         }
@@ -1112,9 +1112,9 @@ namespace GarsaTec.CheckOut.ViewModels
                     ObservableCollection<ThongTinHoaDon> listHoaDonCache = _dataService.getListHoaDonCache();
                     if (listHoaDonCache.Count > 0)
                     {
-                        // Invoices are matched by tax code and user. For a changed invoice, the
-                        // server update is sent with the values still held in the cache, and the
-                        // cache is given the new values only after that call.
+                        // Invoices are matched by tax code and user. A changed invoice is sent to
+                        // the server under the cached Id, and the cache is then given the new
+                        // values.
                         var hoaDon = listHoaDonCache.Where(x => x.MST == _nguoiDatVe.MST && x.UserName == Settings.Current.UserName).FirstOrDefault();
                         if (hoaDon == null)
                         {
@@ -1150,9 +1150,9 @@ namespace GarsaTec.CheckOut.ViewModels
                                     await _checkOutServices.UpdateThongTinHoaDonByUserAsync(new ThongTinHoaDonItem()
                                     {
                                         Id = hoaDon.Id,
-                                        CongTy = hoaDon.CongTy,
-                                        MST = hoaDon.MST,
-                                        DiaChi = hoaDon.DiaChi
+                                        CongTy = _nguoiDatVe.CongTy,
+                                        MST = _nguoiDatVe.MST,
+                                        DiaChi = _nguoiDatVe.DiaChi
                                     });
                                 }
                             }
