@@ -135,9 +135,11 @@ namespace GarsaTec.TimVe.Views
         {
             // Checks the page's resources first, then the application's; a key missing in both
             // throws from the indexer.
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-                return (string)value;
-            return (string)Application.Current.Resources[key];
+            if (Resources == null || !Resources.TryGetValue(key, out var value))
+                value = Application.Current.Resources[key];
+            // A resource written as OnPlatform (the icon font) holds one value per platform; its
+            // conversion picks the value of this one.
+            return value is OnPlatform<string> onPlatform ? onPlatform : (string)value;
         }
     }
 }

@@ -311,7 +311,10 @@ namespace GarsaTec.TimVe.Views
 
         private static T GetResource<T>(string key)
         {
-            return (T)Application.Current.Resources[key];
+            // A resource written as OnPlatform (the icon font) holds one value per platform; its
+            // conversion picks the value of this one.
+            var value = Application.Current.Resources[key];
+            return value is OnPlatform<T> onPlatform ? (T)onPlatform : (T)value;
         }
 
         private static string Translate(string key)
@@ -560,7 +563,7 @@ namespace GarsaTec.TimVe.Views
                 {
                     Text = "\uf054",
                     FontSize = 14,
-                    FontFamily = (string)Application.Current.Resources["FontAwesomeSolid"],
+                    FontFamily = GetResource<string>("FontAwesomeSolid"),
                     TextColor = Color.FromRgba(152, 152, 152, 255),
                     HorizontalOptions = LayoutOptions.End,
                     VerticalOptions = LayoutOptions.Center,                        
