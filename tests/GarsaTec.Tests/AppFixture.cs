@@ -23,7 +23,8 @@ namespace GarsaTec.Tests
             var serverDll = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory,
                 "../../../../../stubs/GarsaTec.Server/bin", new DirectoryInfo(AppContext.BaseDirectory).Parent.Name,
                 "net10.0/GarsaTec.Server.dll"));
-            server = Process.Start(new ProcessStartInfo("dotnet", $"\"{serverDll}\" --urls http://127.0.0.1:0")
+            // Seat holds last 30 s instead of the data file's 600, so that a test can see one expire.
+            server = Process.Start(new ProcessStartInfo("dotnet", $"\"{serverDll}\" --urls http://127.0.0.1:0 --HoldSeconds=30")
             {
                 RedirectStandardOutput = true,
                 UseShellExecute = false,
