@@ -1,0 +1,361 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Threading.Tasks;
+using GarsaTec.Authentication.ViewModels;
+using GarsaTec.CheckOut.Controls.Popups;
+using GarsaTec.CheckOut.ViewModels;
+using GarsaTec.Common.Helpers;
+using GarsaTec.Common.Models;
+using GarsaTec.MyTicket.ViewModels;
+using GarsaTec.TimVe.ViewModels;
+using GarsaTec.ViewModels;
+using GarsaTec.Views;
+using Infra.Common.Form.Helpers;
+using Newtonsoft.Json.Linq;
+using Rg.Plugins.Popup.Services;
+using Xamarin.Forms;
+using Xunit;
+
+namespace GarsaTec.Tests
+{
+    /// <summary>
+    /// Checkout, reached as a user does: stations and a date on the Home tab, a train, free seats
+    /// tapped on its seat map, Continue. Then passengers, promotions, buyer, invoice, payment
+    /// method, the booking and the gateway.
+    /// </summary>
+    [Collection("app")]
+    public class CheckOutTests
+    {
+        private const string DemoUser = "demo@garsatec.vn";
+        private const string DemoPassword = "Demo@123";
+        private readonly AppFixture app;
+
+        public CheckOutTests(AppFixture app)
+        {
+            this.app = app;
+        }
+
+        [Fact]
+        public async Task ListsOneRowPerHeldSeatAndRestoresEntriesWithTheCountdown()
+        {
+            var train = await TrainWithHeldSeatsAsync(2);
+            var held = await Get(() => Settings.DanhSachVeXinChieuDi.Select(x => x.TicketId).ToList());
+            var page = await PassengersAsync(train);
+            Assert.Equal(held, await Get(() => page.DanhSachHK.Select(x => x.VeChieuDi.TicketId).ToList()));
+            Assert.All(page.DanhSachHK, x => Assert.Null(x.VeChieuVe));
+            // The hold countdown of the train page goes on here.
+            var countdown = await Get(() => page.XacNhanText);
+            Assert.Matches(T("Continue") + @" \((0\d|10):\d\d\)", countdown);
+            await app.WaitUntil(() => page.XacNhanText != countdown);
+
+            await Run(() => { page.DanhSachHK[0].HoTen = "Trần Văn An"; page.DanhSachHK[0].SoGiayTo = "012345678"; page.GoBackCommand.Execute(); });
+            page = await PassengersAsync(train);
+            Assert.Equal("Trần Văn An", page.DanhSachHK[0].HoTen);
+            Assert.Equal("012345678", page.DanhSachHK[0].SoGiayTo);
+            Assert.Null(page.DanhSachHK[1].HoTen);
+            await LeaveAsync();
+        }
+
+
+        [Fact]
+        public async Task SavesTheBookingGoesToMyTicketsSendsTheUsersDataToTheAccountServerAndOpensThePayment()
+        {
+            await SignInAsync();
+            var page = await PassengersAsync(await TrainWithHeldSeatsAsync(1));
+            var name = NewName();
+            var mst = "01" + Random.Shared.Next(10000000, 99999999);
+            await PassengerAsync(page, 0, name, "0" + mst);
+            await BuyerAsync(page, name, "0" + mst, "0912345678", "mua@garsatec.vn");
+            await InvoiceAsync(page, "Công ty " + name, mst, "1 Tràng Tiền, Hà Nội");
+            await PaymentMethodAsync(page, "VNP");
+            var gateway = await SaveAsync(page);
+
+            var code = await Get(() => page.NguoiDatVe.BookingCode);
+            Assert.Contains("bookingCode=" + code, Url(gateway));
+            Assert.Contains("congTT=VNP", Url(gateway));
+            await app.WaitUntil(() => ((MainTabPage)Application.Current.MainPage).CurrentPage == ((MainTabPage)Application.Current.MainPage).Children[1]
+                                      && Application.Current.MainPage.Navigation.ModalStack.Count == 0);
+            var data = await AccountDataAsync();
+            Assert.Contains(data["ListThongTinNguoiDiTau"], x => (string)x["HoTen"] == name && (int)x["PThuc"] == 1);
+            Assert.Contains(data["ListThongTinHoaDon"], x => (string)x["MST"] == mst && (string)x["CongTy"] == "Công ty " + name);
+            Assert.Contains(data["ListThongTinNguoiDatVe"], x => (string)x["HoTen"] == name && (string)x["Mobile"] == "0912345678");
+            Assert.Contains(data["ListCungChang"], x => (string)x["MaGaDi"] == "HNO" && (string)x["MaGaDen"] == "VIN");
+            Assert.Contains(data["ListBooking"], x => (string)x["BookingCode"] == code);
+            await Run(() => PopupNavigation.Instance.PopAllAsync());
+            await SignOutAsync();
+        }
+
+        [Fact]
+        public async Task PaysAtTheGatewayAndTheResultLeadsToMyTickets()
+        {
+            var page = await PassengersAsync(await TrainWithHeldSeatsAsync(1));
+            var gateway = await ReadyAndSaveAsync(page, "SML");
+            var code = await Get(() => page.NguoiDatVe.BookingCode);
+            Assert.Contains("cardScheme=AtmCard", Url(gateway));
+
+            using (var http = new HttpClient())
+                (await http.PostAsync(app.ServerUrl + "test/markPaid?bookingCode=" + code, null)).EnsureSuccessStatusCode();
+            var result = await GatewayGoesOnAsync(gateway);
+            Assert.Equal(T("Successful_transaction"), await Get(() => result.FindByName<Label>("lblKetQuaTT").Text));
+            Assert.Equal(code, await Get(() => result.FindByName<Label>("lblBookingCode").Text));
+            await Run(() => ((IButtonController)result.FindByName<Button>("btnOk")).SendClicked());
+            var tickets = await MyTicketsAsync();
+            await app.WaitUntil(() => tickets.DanhSachBooking.Any(x => x.BookingPerson.BookingCode == code && x.Status == (short)BookingStatus.Paid));
+        }
+
+        [Fact]
+        public async Task AnUnpaidGatewayShowsTheFailure()
+        {
+            var page = await PassengersAsync(await TrainWithHeldSeatsAsync(1));
+            var gateway = await ReadyAndSaveAsync(page, "VNP");
+            var result = await GatewayGoesOnAsync(gateway);
+            Assert.Equal(T("Transaction_failed"), await Get(() => result.FindByName<Label>("lblKetQuaTT").Text));
+            Assert.False(await Get(() => result.FindByName<Button>("btnThanhToanLai").IsVisible));
+            await Run(() => ((IButtonController)result.FindByName<Button>("btnOk")).SendClicked());
+            await MyTicketsAsync();
+        }
+
+        // ------------------------------------------------------------------ helpers
+
+        private static string T(string key) => TranslateExtension.GetStringTransplated(key);
+
+        private static string NewName() => "Khách " + new string(Guid.NewGuid().ToString("N").Where(char.IsLetter).Take(6).ToArray()).ToUpperInvariant();
+
+        private static string Url(CongThanhToanPopup gateway) => ((UrlWebViewSource)gateway.FindByName<WebView>("webviewPage").Source)?.Url;
+
+        /// <summary>Returns once the page on top (popup or page) has <paramref name="vm"/> as its binding context.</summary>
+        private Task OnTopAsync(object vm) => app.WaitUntil(() => app.Host.CurrentPage?.BindingContext == vm);
+
+        /// <summary>Name and ID of one passenger row, through the passenger details page.</summary>
+        private async Task PassengerAsync(ThongTinHanhKhachViewModel page, int row, string name, string id)
+        {
+            var detail = await OpenAsync<ThongTinHanhKhachChiTietViewModel>(() => page.ChonHanhKhachCommand.Execute(page.DanhSachHK[row]));
+            await Run(() => { detail.HoTen = name; detail.SoGiayTo = id; detail.OkCommand.Execute(); });
+            await OnTopAsync(page);
+        }
+
+        /// <summary>The buyer through the buyer pages: the form, or the list's "add" when this user has saved buyers.</summary>
+        private async Task BuyerAsync(ThongTinHanhKhachViewModel page, string name, string id, string phone, string email)
+        {
+            var from = app.Host.PagesShown.Count;
+            await Run(() => page.ChonNhapThongTinNguoiMuaCommand.Execute());
+            object opened = null;
+            await app.WaitUntil(() => (opened = app.Host.PagesShown.Skip(from).FirstOrDefault()?.BindingContext) != null);
+            var form = opened as ThongTinNguoiMuaChiTietViewModel
+                       ?? await OpenAsync<ThongTinNguoiMuaChiTietViewModel>(() => ((DanhSachThongTinNguoiMuaViewModel)opened).TapThemNguoiDatVeCommand.Execute());
+            await Run(() => { form.HoTen = name; form.SoGiayTo = id; form.SoDienThoai = phone; form.Email = email; form.OkCommand.Execute(); });
+            await OnTopAsync(page);
+        }
+
+        /// <summary>The invoice switch on, then company, tax code and address on the invoice page.</summary>
+        private async Task InvoiceAsync(ThongTinHanhKhachViewModel page, string company, string mst, string address)
+        {
+            var invoice = await OpenAsync<ThongTinHoaDonChiTietViewModel>(() => page.IsCheckedHoaDon = true);
+            await Run(() => { invoice.CongTy = company; invoice.MaSoThue = mst; invoice.DiaChi = address; invoice.OkCommand.Execute(); });
+            await OnTopAsync(page);
+            Assert.True(await Get(() => page.IsCheckedHoaDon));
+        }
+
+        private async Task<PhuongThucThanhToanPageViewModel> PaymentMethodAsync(ThongTinHanhKhachViewModel page, string code)
+        {
+            var methods = await OpenAsync<PhuongThucThanhToanPageViewModel>(() => page.ChonPhuongThucThanhToanCommand.Execute());
+            await Run(() => { methods.ItemSelectedCommand.Execute(methods.DSPhuongThucThanhToanTrucTuyen.Single(x => x.MaPTTT == code)); methods.OkCommand.Execute(); });
+            await OnTopAsync(page);
+            Assert.Equal(code, await Get(() => page.PhuongThucThanhToan.MaPTTT));
+            return methods;
+        }
+
+        /// <summary>Agrees to the rules and confirms; returns the gateway popup the saved booking opens.</summary>
+        private async Task<CongThanhToanPopup> SaveAsync(ThongTinHanhKhachViewModel page)
+        {
+            if (!await Get(() => page.IsCheckedXacThuc))
+                await Run(() => page.ChonXacThucThongTinCommand.Execute());
+            var from = app.Host.PagesShown.Count;
+            await Run(() => page.OkCommand.Execute());
+            await app.WaitUntil(() => app.Host.PagesShown.Skip(from).OfType<CongThanhToanPopup>().Any());
+            return app.Host.PagesShown.Skip(from).OfType<CongThanhToanPopup>().First();
+        }
+
+        /// <summary>One adult with a buyer, the method <paramref name="code"/>, saved.</summary>
+        private async Task<CongThanhToanPopup> ReadyAndSaveAsync(ThongTinHanhKhachViewModel page, string code)
+        {
+            var name = NewName();
+            await PassengerAsync(page, 0, name, "079123456");
+            await BuyerAsync(page, name, "079123456", "0987654321", "");
+            await PaymentMethodAsync(page, code);
+            return await SaveAsync(page);
+        }
+
+        /// <summary>
+        /// The gateway page follows its redirect. In a headless host the WebView loads nothing, so the
+        /// address the gateway redirects to is read from the server and raised as the platform would.
+        /// </summary>
+        private async Task<KetQuaThanhToan> GatewayGoesOnAsync(CongThanhToanPopup gateway)
+        {
+            string next;
+            using (var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
+                next = (await http.GetAsync(await Get(() => Url(gateway)))).Headers.Location.ToString();
+            var from = app.Host.PagesShown.Count;
+            await Run(() => ((IWebViewController)gateway.FindByName<WebView>("webviewPage")).SendNavigating(
+                new WebNavigatingEventArgs(WebNavigationEvent.NewPage, new UrlWebViewSource { Url = next }, next)));
+            await app.WaitUntil(() => app.Host.PagesShown.Skip(from).OfType<KetQuaThanhToan>().Any(), 30);
+            return app.Host.PagesShown.Skip(from).OfType<KetQuaThanhToan>().First();
+        }
+
+        private async Task<MyTicketPageViewModel> MyTicketsAsync()
+        {
+            await app.WaitUntil(() => Application.Current.MainPage is MainTabPage tabs && tabs.CurrentPage == tabs.Children[1]
+                                      && tabs.Navigation.ModalStack.Count == 0 && PopupNavigation.Instance.PopupStack.Count == 0);
+            return await Get(() => (MyTicketPageViewModel)((MainTabPage)Application.Current.MainPage).Children[1].BindingContext);
+        }
+
+        private async Task SignInAsync()
+        {
+            var tabs = await Get(() => (MainTabPage)Application.Current.MainPage);
+            var menu = await Get(() => (MenuPageViewModel)tabs.Children[2].BindingContext);
+            var login = await OpenAsync<LoginViewModel>(() => menu.NavigateCommand.Execute(menu.MenuItems.Single(x => x.Name == "Login")));
+            await Run(() => { login.UserName = DemoUser; login.Password = DemoPassword; login.LoginCommand.Execute(); });
+            await app.WaitUntil(() => Application.Current.MainPage != tabs && Application.Current.MainPage is MainTabPage);
+            await HomeAsync();
+        }
+
+        private async Task SignOutAsync()
+        {
+            var menu = await Get(() => (MenuPageViewModel)((MainTabPage)Application.Current.MainPage).Children[2].BindingContext);
+            await Run(() => menu.NavigateCommand.Execute(menu.MenuItems.Single(x => x.Name == "Logout")));
+            await app.WaitUntil(() => string.IsNullOrEmpty(Settings.Current.UserName));
+            await HomeAsync();
+        }
+
+        /// <summary>What the account server keeps for the signed-in demo user.</summary>
+        private async Task<JObject> AccountDataAsync()
+        {
+            using var http = new HttpClient();
+            var token = JObject.Parse(await (await http.PostAsync(app.ServerUrl + "token", new FormUrlEncodedContent(new Dictionary<string, string>
+            {
+                ["grant_type"] = "password", ["username"] = DemoUser, ["password"] = DemoPassword,
+            }))).Content.ReadAsStringAsync());
+            http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", (string)token["access_token"]);
+            return (JObject)JObject.Parse(await (await http.PostAsync(app.ServerUrl + "api/TaiKhoan/GetDataSyncByTaiKhoanID", null)).Content.ReadAsStringAsync())["Data"];
+        }
+
+        private Task Run(Action action) => app.Host.InvokeAsync(action);
+
+        private Task<T> Get<T>(Func<T> func) => app.Host.InvokeAsync(func);
+
+        /// <summary>Runs <paramref name="action"/> and returns the view model of the page (or popup) it brings on screen.</summary>
+        private async Task<TViewModel> OpenAsync<TViewModel>(Action action) where TViewModel : class
+        {
+            var from = app.Host.PagesShown.Count;
+            await Run(action);
+            TViewModel vm = null;
+            await app.WaitUntil(() => (vm = app.Host.PagesShown.Skip(from).Select(x => x.BindingContext).OfType<TViewModel>().FirstOrDefault()) != null);
+            return vm;
+        }
+
+        private async Task<HomePageViewModel> HomeAsync()
+        {
+            Assert.True(await Settings.FinishInitAppTask.Task);
+            await app.WaitUntil(() => Application.Current.MainPage is MainTabPage tabs && tabs.Navigation.ModalStack.Count == 0
+                                      && PopupNavigation.Instance.PopupStack.Count == 0);
+            return await Get(() =>
+            {
+                var tabs = (MainTabPage)Application.Current.MainPage;
+                tabs.CurrentPage = tabs.Children[0];
+                return (HomePageViewModel)tabs.Children[0].BindingContext;
+            });
+        }
+
+        /// <summary>
+        /// From the Home tab: Hà Nội → Vinh on the day <paramref name="days"/> ahead (and back a day
+        /// later when <paramref name="returnSeats"/> is given), search, open the first train of
+        /// each leg and tap free seats on its seat map. Returns the train page with the seats held.
+        /// </summary>
+        private async Task<ChiTietTauPageViewModel> TrainWithHeldSeatsAsync(int seats, int days = 3, int? returnSeats = null)
+        {
+            var home = await HomeAsync();
+            if (await Get(() => home.IsKhuHoi) != (returnSeats != null))
+                await Run(() => home.ChonKhuHoiCommand.Execute());
+            var stations = await OpenAsync<DanhSachGaPageViewModel>(() => home.ChonGaCommand.Execute(true));
+            await app.WaitUntil(() => stations.DanhSachGa.Any(x => x.MaGa == "HNO"));
+            await Run(() => stations.ItemSelectedGaCommand.Execute(stations.DanhSachGa.First(x => x.MaGa == "HNO")));
+            await app.WaitUntil(() => home.GaDi.MaGa == "HNO" || (Application.Current.MainPage.Navigation.ModalStack.LastOrDefault()?.BindingContext == stations && home.GaDen.Id == 0));
+            if (await Get(() => home.GaDi.MaGa != "HNO"))
+                await Run(() => stations.ItemSelectedGaCommand.Execute(stations.DanhSachGa.First(x => x.MaGa == "VIN")));
+            else if (await Get(() => home.GaDen.MaGa != "VIN"))
+            {
+                stations = await OpenAsync<DanhSachGaPageViewModel>(() => home.ChonGaCommand.Execute(false));
+                await app.WaitUntil(() => stations.DanhSachGa.Any(x => x.MaGa == "VIN"));
+                await Run(() => stations.ItemSelectedGaCommand.Execute(stations.DanhSachGa.First(x => x.MaGa == "VIN")));
+            }
+            await app.WaitUntil(() => home.GaDi.MaGa == "HNO" && home.GaDen.MaGa == "VIN");
+            await PickDateAsync(() => home.ChonNgayDiCommand.Execute(), DateTime.Today.AddDays(days));
+            await app.WaitUntil(() => home.NgayDi?.Date == DateTime.Today.AddDays(days));
+            if (returnSeats != null)
+            {
+                await PickDateAsync(() => home.ChonNgayVeCommand.Execute(), DateTime.Today.AddDays(days + 1));
+                await app.WaitUntil(() => home.NgayVe?.Date == DateTime.Today.AddDays(days + 1));
+            }
+
+            var trains = await OpenAsync<DanhSachTauPageViewModel>(() => home.TimKiemTauCommand.Execute());
+            if (returnSeats != null)
+            {
+                await app.WaitUntil(() => !trains.IsLoading && trains.DanhSachTau?.Any(x => x.IsEnabled) == true);
+                await Run(() => trains.ItemSelectedCommand.Execute(trains.DanhSachTau.First(x => x.IsEnabled)));
+                await app.WaitUntil(() => !trains.IsChieuDi);
+            }
+            await app.WaitUntil(() => !trains.IsLoading && trains.DanhSachTau?.Any(x => x.IsEnabled) == true);
+            var train = await OpenAsync<ChiTietTauPageViewModel>(() => trains.ItemSelectedCommand.Execute(trains.DanhSachTau.First(x => x.IsEnabled)));
+            await TapFreeSeatsAsync(train, Settings.DanhSachVeXinChieuDi, seats);
+            if (returnSeats != null)
+            {
+                var coach = await Get(() => train.ToaXeHienTai);
+                await Run(() => train.OkCommand.Execute());
+                await app.WaitUntil(() => train.ToaXeHienTai != coach);
+                await TapFreeSeatsAsync(train, Settings.DanhSachVeXinChieuVe, returnSeats.Value);
+            }
+            return train;
+        }
+
+        private async Task PickDateAsync(Action open, DateTime day)
+        {
+            var date = await OpenAsync<ThongTinNgayPageViewModel>(open);
+            await Run(() => { date.NgayChon = day; date.ChonNgayCommand.Execute(); });
+        }
+
+        private async Task TapFreeSeatsAsync(ChiTietTauPageViewModel train, IEnumerable<DMLoaiChoVatLy> held, int count)
+        {
+            await app.WaitUntil(() => !train.IsLoading && train.ToaXeHienTai?.Chos != null);
+            var free = await Get(() => train.ToaXeHienTai.Chos.Where(x => x.Status?.Status == 3 && x.GiaVe > 0).Take(count).ToList());
+            foreach (var seat in free)
+                await Run(() => train.ChonChoCommand.Execute(seat));
+            await app.WaitUntil(() => held.Count() == count);
+        }
+
+        /// <summary>Continue on the train page: the passenger page, once its promotions have come in.</summary>
+        private async Task<ThongTinHanhKhachViewModel> PassengersAsync(ChiTietTauPageViewModel train)
+        {
+            var page = await OpenAsync<ThongTinHanhKhachViewModel>(() => train.OkCommand.Execute());
+            await app.WaitUntil(() => page.DanhSachHK.Count > 0 && page.DanhSachHK.All(x => (x.VeChieuDi ?? x.VeChieuVe).ListKhuyenMai != null));
+            return page;
+        }
+
+        /// <summary>Back to the main tabs, dropping the held seats (answering the train page's question).</summary>
+        private async Task LeaveAsync()
+        {
+            for (var i = 0; i < 10 && await Get(() => Application.Current.MainPage.Navigation.ModalStack.Count > 0 || PopupNavigation.Instance.PopupStack.Count > 0); i++)
+            {
+                app.Host.Answers.Enqueue(T("Yes"));
+                await app.Host.PressBackAsync();
+                await Task.Delay(300);
+            }
+            await HomeAsync();
+            while (app.Host.Answers.TryDequeue(out _))
+            {
+            }
+        }
+    }
+}
