@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using GarsaTec.Authentication.ViewModels;
 using GarsaTec.CheckOut.Controls.Popups;
 using GarsaTec.CheckOut.ViewModels;
+using GarsaTec.Common.Dto;
 using GarsaTec.Common.Helpers;
 using GarsaTec.Common.Models;
 using GarsaTec.MyTicket.ViewModels;
@@ -61,6 +62,124 @@ namespace GarsaTec.Tests
 
 
         [Fact]
+        public async Task PassengerDetailsTakeNameIdAndTypeWithItsBirthDateChecks()
+        {
+            var page = await PassengersAsync(await TrainWithHeldSeatsAsync(1));
+            var row = await Get(() => page.DanhSachHK[0]);
+            var detail = await OpenAsync<ThongTinHanhKhachChiTietViewModel>(() => page.ChonHanhKhachCommand.Execute(row));
+            var lines = app.Host.Lines.Count;
+            await Run(() => { detail.HoTen = "Bình"; detail.SoGiayTo = "012345678"; detail.OkCommand.Execute(); });
+            await AlertAsync(T("Full_name_must_contain_2_words_or_more_Check_the_information"), lines);
+
+            // The elderly are 60 or more on the day of departure, children under 10 (under 6 with a warning).
+            var departure = await Get(() => page.TauDi.NgayDi.Date);
+            lines = app.Host.Lines.Count;
+            Assert.Equal(1, await TypeAsync(detail, 13, departure.AddYears(-60).AddDays(1)));
+            await AlertAsync(T("Confirm_select_object1"), lines);
+            Assert.Equal(13, await TypeAsync(detail, 13, departure.AddYears(-60)));
+            Assert.Equal(1, await TypeAsync(detail, 2, departure.AddYears(-10).AddDays(-1)));
+            lines = app.Host.Lines.Count;
+            Assert.Equal(2, await TypeAsync(detail, 2, departure.AddYears(-5)));
+            await AlertAsync(T("Confirm_select_object"), lines);
+            Assert.Equal(departure.AddYears(-5).ToShortDateString(), await Get(() => detail.SoGiayTo));
+            Assert.False(await Get(() => detail.IsEnabledSoGiayTo));
+            Assert.Equal(T("Date_of_birth"), await Get(() => detail.SoGiayToTitle));
+
+            // The help on a type.
+            var types = await PopupAsync<DoiTuongPopup>(() => detail.TapDoiTuongCommand.Execute(null));
+            var help = await PopupAsync<ChiTietDoiTuongPopup>(() => ((IButtonController)TypeRow(types, 2).Descendants().OfType<ImageButton>().Single()).SendClicked());
+            Assert.Equal(string.Join("\n", new[] { "Warning_select object3", "Warning_select object4", "Warning_select object5", "Warning_select object6" }.Select(T)),
+                await Get(() => help.FindByName<Label>("lblMoTa").Text));
+            await Run(() => PopupNavigation.Instance.PopAllAsync());
+
+            // OK writes the row, and the child's price comes back from the promotions server.
+            await Run(() => { detail.HoTen = " Lê Thị Bình "; detail.OkCommand.Execute(); });
+            await OnTopAsync(page);
+            Assert.Equal("Lê Thị Bình", row.HoTen);
+            Assert.Equal(2, row.DoiTuong.MaPT);
+            var ve = row.VeChieuDi;
+            await app.WaitUntil(() => ve.GiamGiaPT == (int)Math.Round(ve.GiaVe * 0.25 - 0.0001));
+            Assert.Equal(ve.GiaVe - ve.GiamGiaPT + ve.BaoHiem, ve.TienThu);
+            await LeaveAsync();
+        }
+
+        [Fact]
+        public async Task AppliesTheBestPromotionPerTicketAndTheOneChosenInThePopup()
+        {
+            // Twenty days ahead on a round trip: 10 % off for the round trip and 5 % for booking early.
+            var page = await PassengersAsync(await TrainWithHeldSeatsAsync(1, 20, 1));
+            var row = await Get(() => page.DanhSachHK.Single());
+            Assert.Equal(row.VeChieuDi.TicketId, row.VeChieuVe.RefTicketID);
+            Assert.Equal(row.VeChieuVe.TicketId, row.VeChieuDi.RefTicketID);
+            foreach (var ve in new[] { row.VeChieuDi, row.VeChieuVe })
+            {
+                Assert.Equal(new[] { "Không sử dụng", "Giảm 10% vé khứ hồi", "Đặt trước 15 ngày giảm 5%" }, ve.ListKhuyenMaiApDung.Select(x => x.TenKhuyenMai));
+                Assert.Equal("Giảm 10% vé khứ hồi", ve.KhuyenMaiApDung.TenKhuyenMai);
+                Assert.Equal(ve.GiaVe - Percent(ve.GiaVe, 10) + ve.BaoHiem, ve.TienThu);
+            }
+            Assert.Equal(Money(row.VeChieuDi.TienThu + row.VeChieuVe.TienThu), await Get(() => page.TongTienText));
+
+            var di = row.VeChieuDi;
+            await PickPromotionAsync(page, di, "Đặt trước 15 ngày giảm 5%");
+            Assert.Equal(di.GiaVe - Percent(di.GiaVe, 5) + di.BaoHiem, di.TienThu);
+            Assert.Equal(Money(di.TienThu + row.VeChieuVe.TienThu), await Get(() => page.TongTienText));
+            await PickPromotionAsync(page, di, "Không sử dụng");
+            Assert.Equal(di.GiaVe + di.BaoHiem, di.TienThu);
+            Assert.Empty(di.ListKhuyenMai);
+            Assert.Equal(Money(di.TienThu + row.VeChieuVe.TienThu), await Get(() => page.TongTienText));
+            await LeaveAsync();
+        }
+
+        [Fact]
+        public async Task DroppingATicketReleasesItsSeatOnTheTrainPage()
+        {
+            var train = await TrainWithHeldSeatsAsync(2);
+            var page = await PassengersAsync(train);
+            var first = await Get(() => page.DanhSachHK[0].VeChieuDi);
+            var second = await Get(() => page.DanhSachHK[1].VeChieuDi);
+            var seat = await Get(() => train.ToaXeHienTai.Chos.Single(x => x.TicketId == first.TicketId));
+
+            app.Host.Answers.Enqueue(T("Yes"));
+            await Run(() => page.NhaVeCommand.Execute(first));
+            await app.WaitUntil(() => page.DanhSachHK.Count == 1 && Settings.DanhSachVeXinChieuDi.Count == 1 && seat.Status.Status == 3);
+            Assert.Equal(second.TicketId, Settings.DanhSachVeXinChieuDi[0].TicketId);
+            Assert.Equal(Money(second.TienThu), await Get(() => page.TongTienText));
+
+            // Dropping the last ticket leaves the page for the train page.
+            app.Host.Answers.Enqueue(T("Yes"));
+            await Run(() => page.NhaVeCommand.Execute(second));
+            await OnTopAsync(train);
+            await app.WaitUntil(() => Settings.DanhSachVeXinChieuDi.Count == 0);
+            await LeaveAsync();
+        }
+
+        [Fact]
+        public async Task ConfirmChecksEachEntryInTurnAndTheHoldTime()
+        {
+            var page = await PassengersAsync(await TrainWithHeldSeatsAsync(1));
+            var buyer = await Get(() => page.NguoiDatVe);
+            var row = await Get(() => page.DanhSachHK[0]);
+            await ConfirmShowsAsync(page, "You_need_to_fill_in_the_full_name_of_the_buyer_with_the_same_ID_card", () => buyer.HoTen = " ");
+            await ConfirmShowsAsync(page, "Full_name_must_contain_2_words_or_more_Check_the_information", () => buyer.HoTen = "An");
+            await ConfirmShowsAsync(page, "Please_enter_buyer_information", () => { buyer.HoTen = "Ngô Văn An"; buyer.SoGiayTo = null; });
+            await ConfirmShowsAsync(page, "Please_enter_the_information_of_the_buyer_phone_number", () => { buyer.SoGiayTo = "001"; buyer.Mobile = ""; });
+            await ConfirmShowsAsync(page, "Full_name_cannot_be_left_blank", () => buyer.Mobile = "0912345678");
+            await ConfirmShowsAsync(page, "Full_name_must_contain_2_words_or_more_Check_the_information", () => row.HoTen = "An");
+            await ConfirmShowsAsync(page, "ID_card_cannot_be_left_blank", () => row.HoTen = "Ngô Văn An");
+            await ConfirmShowsAsync(page, "Please_choose_your_payment_method", () => row.SoGiayTo = "001");
+            await PaymentMethodAsync(page, "VNP");
+            if (await Get(() => page.IsCheckedXacThuc))
+                await Run(() => page.ChonXacThucThongTinCommand.Execute());
+            await ConfirmShowsAsync(page, "You_have_not_agreed_to_the_online_ticket_purchase_rules", () => { });
+
+            // Once the hold has run out the page says so, and Confirm goes back to the train page.
+            await app.WaitUntil(() => page.XacNhanText == T("Out_of_holding_time"), 40);
+            await ConfirmShowsAsync(page, "Booking_time_has_expired_please_re_select_your_ticket", () => { });
+            await app.WaitUntil(() => app.Host.CurrentPage.BindingContext is ChiTietTauPageViewModel);
+            await LeaveAsync();
+        }
+
+        [Fact]
         public async Task SavesTheBookingGoesToMyTicketsSendsTheUsersDataToTheAccountServerAndOpensThePayment()
         {
             await SignInAsync();
@@ -85,6 +204,7 @@ namespace GarsaTec.Tests
             Assert.Contains(data["ListCungChang"], x => (string)x["MaGaDi"] == "HNO" && (string)x["MaGaDen"] == "VIN");
             Assert.Contains(data["ListBooking"], x => (string)x["BookingCode"] == code);
             await Run(() => PopupNavigation.Instance.PopAllAsync());
+            await MyTicketsAsync();
             await SignOutAsync();
         }
 
@@ -121,6 +241,58 @@ namespace GarsaTec.Tests
         // ------------------------------------------------------------------ helpers
 
         private static string T(string key) => TranslateExtension.GetStringTransplated(key);
+
+        private static int Percent(int price, int percent) => (int)Math.Round(price * percent / 100.0 - 0.0001);
+
+        private static string Money(int thousands) => (thousands * 1000).ToString("#,###,###") + " đ";
+
+        private Task AlertAsync(string text, int from)
+            => app.Host.WaitForLineAsync(x => x.StartsWith("ALERT:") && x.Contains(text), from: from);
+
+        /// <summary>Runs <paramref name="action"/> and returns the popup of type <typeparamref name="TPopup"/> it opens.</summary>
+        private async Task<TPopup> PopupAsync<TPopup>(Action action) where TPopup : Page
+        {
+            var from = app.Host.PagesShown.Count;
+            await Run(action);
+            return await app.Host.WaitForPageAsync<TPopup>(from: from);
+        }
+
+        private static View TypeRow(DoiTuongPopup popup, int maPT)
+            => popup.FindByName<StackLayout>("listDoiTuong").Children.Single(x => ((PThuc)x.BindingContext).MaPT == maPT);
+
+        /// <summary>Taps a passenger type in its popup and picks the birth date; returns the type the details page then has.</summary>
+        private async Task<int> TypeAsync(ThongTinHanhKhachChiTietViewModel detail, int maPT, DateTime birth)
+        {
+            var popup = await PopupAsync<DoiTuongPopup>(() => detail.TapDoiTuongCommand.Execute(null));
+            await Run(() =>
+            {
+                var row = TypeRow(popup, maPT);
+                ((TapGestureRecognizer)row.GestureRecognizers[0]).SendTapped(row);
+                popup.FindByName<DatePicker>("dpNgaySinh").Date = birth;
+            });
+            await app.WaitUntil(() => !PopupNavigation.Instance.PopupStack.Contains(popup));
+            return await Get(() => detail.DoiTuong.MaPT);
+        }
+
+        private async Task PickPromotionAsync(ThongTinHanhKhachViewModel page, HanhKhach ve, string name)
+        {
+            var popup = await PopupAsync<KhuyenMaiPopup>(() => page.TapChonKhuyenMaiCommand.Execute(ve));
+            await Run(() =>
+            {
+                var row = popup.FindByName<StackLayout>("listKhuyenMai").Children.Single(x => ((CalcListKhuyenMai)x.BindingContext).TenKhuyenMai == name);
+                ((TapGestureRecognizer)row.GestureRecognizers[0]).SendTapped(row);
+            });
+            await app.WaitUntil(() => PopupNavigation.Instance.PopupStack.Count == 0 && ve.KhuyenMaiApDung.TenKhuyenMai == name);
+        }
+
+        /// <summary>Changes the entries, taps Confirm and waits for the message <paramref name="key"/>.</summary>
+        private async Task ConfirmShowsAsync(ThongTinHanhKhachViewModel page, string key, Action change)
+        {
+            var lines = app.Host.Lines.Count;
+            await Run(() => { change(); page.OkCommand.Execute(); });
+            await AlertAsync(T(key), lines);
+            await app.WaitUntil(() => !page.IsLoading);
+        }
 
         private static string NewName() => "Khách " + new string(Guid.NewGuid().ToString("N").Where(char.IsLetter).Take(6).ToArray()).ToUpperInvariant();
 
@@ -205,10 +377,12 @@ namespace GarsaTec.Tests
             return app.Host.PagesShown.Skip(from).OfType<KetQuaThanhToan>().First();
         }
 
+        /// <summary>The My Tickets tab, once it has taken in the booking the checkout last asked for.</summary>
         private async Task<MyTicketPageViewModel> MyTicketsAsync()
         {
             await app.WaitUntil(() => Application.Current.MainPage is MainTabPage tabs && tabs.CurrentPage == tabs.Children[1]
-                                      && tabs.Navigation.ModalStack.Count == 0 && PopupNavigation.Instance.PopupStack.Count == 0);
+                                      && tabs.Navigation.ModalStack.Count == 0 && PopupNavigation.Instance.PopupStack.Count == 0
+                                      && !Settings.IsAddBookingToForm);
             return await Get(() => (MyTicketPageViewModel)((MainTabPage)Application.Current.MainPage).Children[1].BindingContext);
         }
 
@@ -309,13 +483,13 @@ namespace GarsaTec.Tests
             }
             await app.WaitUntil(() => !trains.IsLoading && trains.DanhSachTau?.Any(x => x.IsEnabled) == true);
             var train = await OpenAsync<ChiTietTauPageViewModel>(() => trains.ItemSelectedCommand.Execute(trains.DanhSachTau.First(x => x.IsEnabled)));
-            await TapFreeSeatsAsync(train, Settings.DanhSachVeXinChieuDi, seats);
+            await TapFreeSeatsAsync(train, () => Settings.DanhSachVeXinChieuDi, seats);
             if (returnSeats != null)
             {
                 var coach = await Get(() => train.ToaXeHienTai);
                 await Run(() => train.OkCommand.Execute());
                 await app.WaitUntil(() => train.ToaXeHienTai != coach);
-                await TapFreeSeatsAsync(train, Settings.DanhSachVeXinChieuVe, returnSeats.Value);
+                await TapFreeSeatsAsync(train, () => Settings.DanhSachVeXinChieuVe, returnSeats.Value);
             }
             return train;
         }
@@ -326,13 +500,13 @@ namespace GarsaTec.Tests
             await Run(() => { date.NgayChon = day; date.ChonNgayCommand.Execute(); });
         }
 
-        private async Task TapFreeSeatsAsync(ChiTietTauPageViewModel train, IEnumerable<DMLoaiChoVatLy> held, int count)
+        private async Task TapFreeSeatsAsync(ChiTietTauPageViewModel train, Func<ICollection<DMLoaiChoVatLy>> held, int count)
         {
-            await app.WaitUntil(() => !train.IsLoading && train.ToaXeHienTai?.Chos != null);
+            await app.WaitUntil(() => !train.IsLoading && train.ToaXeHienTai?.Chos != null && train.DanhSachVeXin == held());
             var free = await Get(() => train.ToaXeHienTai.Chos.Where(x => x.Status?.Status == 3 && x.GiaVe > 0).Take(count).ToList());
             foreach (var seat in free)
                 await Run(() => train.ChonChoCommand.Execute(seat));
-            await app.WaitUntil(() => held.Count() == count);
+            await app.WaitUntil(() => held().Count == count);
         }
 
         /// <summary>Continue on the train page: the passenger page, once its promotions have come in.</summary>
@@ -346,16 +520,24 @@ namespace GarsaTec.Tests
         /// <summary>Back to the main tabs, dropping the held seats (answering the train page's question).</summary>
         private async Task LeaveAsync()
         {
-            for (var i = 0; i < 10 && await Get(() => Application.Current.MainPage.Navigation.ModalStack.Count > 0 || PopupNavigation.Instance.PopupStack.Count > 0); i++)
+            int Depth() => Application.Current.MainPage.Navigation.ModalStack.Count + PopupNavigation.Instance.PopupStack.Count;
+            for (int i = 0, depth = await Get(Depth); depth > 0 && i < 12; i++, depth = await Get(Depth))
             {
                 app.Host.Answers.Enqueue(T("Yes"));
                 await app.Host.PressBackAsync();
-                await Task.Delay(300);
+                try
+                {
+                    // A round trip's train page goes back to its outbound leg first.
+                    await app.WaitUntil(() => Depth() < depth, 3);
+                }
+                catch (TimeoutException)
+                {
+                }
+                while (app.Host.Answers.TryDequeue(out _))
+                {
+                }
             }
             await HomeAsync();
-            while (app.Host.Answers.TryDequeue(out _))
-            {
-            }
         }
     }
 }
