@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Threading.Tasks;
+using System.Windows.Input;
 using GarsaTec.Authentication.ViewModels;
 using GarsaTec.CheckOut.Controls.Popups;
 using GarsaTec.CheckOut.ViewModels;
@@ -52,11 +53,12 @@ namespace GarsaTec.Tests
             Assert.Matches(T("Continue") + @" \((0\d|10):\d\d\)", countdown);
             await app.WaitUntil(() => page.XacNhanText != countdown);
 
+            var other = await Get(() => page.DanhSachHK[1].HoTen);
             await Run(() => { page.DanhSachHK[0].HoTen = "Trần Văn An"; page.DanhSachHK[0].SoGiayTo = "012345678"; page.GoBackCommand.Execute(); });
             page = await PassengersAsync(train);
             Assert.Equal("Trần Văn An", page.DanhSachHK[0].HoTen);
             Assert.Equal("012345678", page.DanhSachHK[0].SoGiayTo);
-            Assert.Null(page.DanhSachHK[1].HoTen);
+            Assert.Equal(other, page.DanhSachHK[1].HoTen);
             await LeaveAsync();
         }
 
@@ -163,9 +165,9 @@ namespace GarsaTec.Tests
             await ConfirmShowsAsync(page, "Full_name_must_contain_2_words_or_more_Check_the_information", () => buyer.HoTen = "An");
             await ConfirmShowsAsync(page, "Please_enter_buyer_information", () => { buyer.HoTen = "Ngô Văn An"; buyer.SoGiayTo = null; });
             await ConfirmShowsAsync(page, "Please_enter_the_information_of_the_buyer_phone_number", () => { buyer.SoGiayTo = "001"; buyer.Mobile = ""; });
-            await ConfirmShowsAsync(page, "Full_name_cannot_be_left_blank", () => buyer.Mobile = "0912345678");
+            await ConfirmShowsAsync(page, "Full_name_cannot_be_left_blank", () => { buyer.Mobile = "0912345678"; row.HoTen = null; });
             await ConfirmShowsAsync(page, "Full_name_must_contain_2_words_or_more_Check_the_information", () => row.HoTen = "An");
-            await ConfirmShowsAsync(page, "ID_card_cannot_be_left_blank", () => row.HoTen = "Ngô Văn An");
+            await ConfirmShowsAsync(page, "ID_card_cannot_be_left_blank", () => { row.HoTen = "Ngô Văn An"; row.SoGiayTo = " "; });
             await ConfirmShowsAsync(page, "Please_choose_your_payment_method", () => row.SoGiayTo = "001");
             await PaymentMethodAsync(page, "VNP");
             if (await Get(() => page.IsCheckedXacThuc))
@@ -183,29 +185,84 @@ namespace GarsaTec.Tests
         public async Task SavesTheBookingGoesToMyTicketsSendsTheUsersDataToTheAccountServerAndOpensThePayment()
         {
             await SignInAsync();
-            var page = await PassengersAsync(await TrainWithHeldSeatsAsync(1));
             var name = NewName();
-            var mst = "01" + Random.Shared.Next(10000000, 99999999);
-            await PassengerAsync(page, 0, name, "0" + mst);
-            await BuyerAsync(page, name, "0" + mst, "0912345678", "mua@garsatec.vn");
-            await InvoiceAsync(page, "Công ty " + name, mst, "1 Tràng Tiền, Hà Nội");
-            await PaymentMethodAsync(page, "VNP");
-            var gateway = await SaveAsync(page);
+            var mst = NewTaxCode();
+            var (page, gateway) = await BookSavingTheUsersDataAsync(name, mst);
 
+            // Twenty days ahead the early-booking promotion rides along, and the server takes its price.
+            Assert.Equal("Đặt trước 15 ngày giảm 5%", page.DanhSachHK[0].VeChieuDi.KhuyenMaiApDung.TenKhuyenMai);
             var code = await Get(() => page.NguoiDatVe.BookingCode);
             Assert.Contains("bookingCode=" + code, Url(gateway));
             Assert.Contains("congTT=VNP", Url(gateway));
-            await app.WaitUntil(() => ((MainTabPage)Application.Current.MainPage).CurrentPage == ((MainTabPage)Application.Current.MainPage).Children[1]
-                                      && Application.Current.MainPage.Navigation.ModalStack.Count == 0);
+            var tickets = await MyTicketsAsync();
+            await app.WaitUntil(() => Booking(tickets, code) != null);
             var data = await AccountDataAsync();
             Assert.Contains(data["ListThongTinNguoiDiTau"], x => (string)x["HoTen"] == name && (int)x["PThuc"] == 1);
             Assert.Contains(data["ListThongTinHoaDon"], x => (string)x["MST"] == mst && (string)x["CongTy"] == "Công ty " + name);
             Assert.Contains(data["ListThongTinNguoiDatVe"], x => (string)x["HoTen"] == name && (string)x["Mobile"] == "0912345678");
             Assert.Contains(data["ListCungChang"], x => (string)x["MaGaDi"] == "HNO" && (string)x["MaGaDen"] == "VIN");
             Assert.Contains(data["ListBooking"], x => (string)x["BookingCode"] == code);
+            await SignOutAsync();
+        }
+
+        [Fact]
+        public async Task PicksAndDeletesTheSignedInUsersSavedPassengers()
+        {
+            await SignInAsync();
+            var name = NewName();
+            await BookSavingTheUsersDataAsync(name, NewTaxCode());
+            var page = await PassengersAsync(await TrainWithHeldSeatsAsync(1));
+            var detail = await OpenAsync<ThongTinHanhKhachChiTietViewModel>(() => page.ChonHanhKhachCommand.Execute(page.DanhSachHK[0]));
+            var saved = await Get(() => detail.DanhSachHK.Single(x => x.HoTen == name));
+            await Run(() => detail.ItemSelectedCommand.Execute(saved));
+            Assert.Equal(name, await Get(() => detail.HoTen));
+            Assert.Equal(saved.SoGiayTo, await Get(() => detail.SoGiayTo));
+
+            await Run(() => detail.TapChonXoaHKCommand.Execute());
+            Assert.True(await Get(() => detail.IsChonXoa));
+            app.Host.Answers.Enqueue(T("Yes"));
+            await Run(() => detail.TapXoaHanhKhachCommand.Execute(saved));
+            await app.WaitUntil(() => !detail.DanhSachHK.Contains(saved));
+            Assert.DoesNotContain((await AccountDataAsync())["ListThongTinNguoiDiTau"], x => (string)x["HoTen"] == name);
+            await LeaveAsync();
+            await SignOutAsync();
+        }
+
+        [Fact]
+        public async Task ChildrenAloneNeedTheCodeOfAPaidAdultTicketOnTheSameTrain()
+        {
+            // A paid adult ticket on the train.
+            var page = await PassengersAsync(await TrainWithHeldSeatsAsync(1));
+            var adult = await Get(() => page.DanhSachHK[0].VeChieuDi.TicketId);
+            await ReadyAndSaveAsync(page, "VNP");
             await Run(() => PopupNavigation.Instance.PopAllAsync());
             await MyTicketsAsync();
-            await SignOutAsync();
+            await MarkPaidAsync(await Get(() => page.NguoiDatVe.BookingCode));
+
+            page = await PassengersAsync(await TrainWithHeldSeatsAsync(1));
+            var detail = await OpenAsync<ThongTinHanhKhachChiTietViewModel>(() => page.ChonHanhKhachCommand.Execute(page.DanhSachHK[0]));
+            Assert.Equal(2, await TypeAsync(detail, 2, (await Get(() => page.TauDi.NgayDi)).AddYears(-8)));
+            await Run(() => { detail.HoTen = NewName(); detail.OkCommand.Execute(); });
+            await OnTopAsync(page);
+            await BuyerAsync(page, NewName(), "079123456", "0987654321", "");
+            await PaymentMethodAsync(page, "VNP");
+            if (!await Get(() => page.IsCheckedXacThuc))
+                await Run(() => page.ChonXacThucThongTinCommand.Execute());
+
+            var code = await PopupAsync<NhapMaVeNguoiLon>(() => page.OkCommand.Execute());
+            var lines = app.Host.Lines.Count;
+            await Run(() => ((IButtonController)code.FindByName<Button>("btnOk")).SendClicked());
+            await AlertAsync(T("You_need_to_enter_an_adult_ticket_code"), lines);
+            await Run(() => { code.FindByName<Entry>("txtMaVeNguoiLon").Text = "1" + adult; ((IButtonController)code.FindByName<Button>("btnOk")).SendClicked(); });
+            await AlertAsync("Mã vé người lớn không tồn tại hoặc chưa thanh toán", lines);
+            await app.WaitUntil(() => PopupNavigation.Instance.PopupStack.Count == 0 && !page.IsLoading);
+
+            code = await PopupAsync<NhapMaVeNguoiLon>(() => page.OkCommand.Execute());
+            var from = app.Host.PagesShown.Count;
+            await Run(() => { code.FindByName<Entry>("txtMaVeNguoiLon").Text = adult.ToString(); ((IButtonController)code.FindByName<Button>("btnOk")).SendClicked(); });
+            await app.Host.WaitForPageAsync<CongThanhToanPopup>(from: from);
+            await Run(() => PopupNavigation.Instance.PopAllAsync());
+            await MyTicketsAsync();
         }
 
         [Fact]
@@ -216,14 +273,13 @@ namespace GarsaTec.Tests
             var code = await Get(() => page.NguoiDatVe.BookingCode);
             Assert.Contains("cardScheme=AtmCard", Url(gateway));
 
-            using (var http = new HttpClient())
-                (await http.PostAsync(app.ServerUrl + "test/markPaid?bookingCode=" + code, null)).EnsureSuccessStatusCode();
+            await MarkPaidAsync(code);
             var result = await GatewayGoesOnAsync(gateway);
             Assert.Equal(T("Successful_transaction"), await Get(() => result.FindByName<Label>("lblKetQuaTT").Text));
             Assert.Equal(code, await Get(() => result.FindByName<Label>("lblBookingCode").Text));
             await Run(() => ((IButtonController)result.FindByName<Button>("btnOk")).SendClicked());
             var tickets = await MyTicketsAsync();
-            await app.WaitUntil(() => tickets.DanhSachBooking.Any(x => x.BookingPerson.BookingCode == code && x.Status == (short)BookingStatus.Paid));
+            await app.WaitUntil(() => Booking(tickets, code)?.Status == (short)BookingStatus.Paid);
         }
 
         [Fact]
@@ -235,6 +291,150 @@ namespace GarsaTec.Tests
             Assert.Equal(T("Transaction_failed"), await Get(() => result.FindByName<Label>("lblKetQuaTT").Text));
             Assert.False(await Get(() => result.FindByName<Button>("btnThanhToanLai").IsVisible));
             await Run(() => ((IButtonController)result.FindByName<Button>("btnOk")).SendClicked());
+            await MyTicketsAsync();
+        }
+
+        [Fact]
+        public async Task ManagesTheSignedInUsersBuyersWithTheirChecks()
+        {
+            await SignInAsync();
+            var first = NewName();
+            await BookSavingTheUsersDataAsync(first, NewTaxCode());
+            var page = await PassengersAsync(await TrainWithHeldSeatsAsync(1));
+            var passenger = NewName();
+            await PassengerAsync(page, 0, passenger, "036123456");
+
+            // Pick a saved buyer.
+            var list = await OpenAsync<DanhSachThongTinNguoiMuaViewModel>(() => page.ChonNhapThongTinNguoiMuaCommand.Execute());
+            await Run(() => list.TapLichSuNguoiDatVeCommand.Execute(list.DSNguoiGarsaTec.First(x => x.HoTen == first)));
+            await OnTopAsync(page);
+            Assert.Equal(first, await Get(() => page.NguoiDatVe.HoTen));
+
+            // Add one, copied from a passenger, through the checks.
+            list = await OpenAsync<DanhSachThongTinNguoiMuaViewModel>(() => page.ChonNhapThongTinNguoiMuaCommand.Execute());
+            var form = await OpenAsync<ThongTinNguoiMuaChiTietViewModel>(() => list.TapThemNguoiDatVeCommand.Execute());
+            await Run(() => form.TapNguoiDiTauCommand.Execute(form.DSNguoiDiTau.Single()));
+            Assert.Equal(passenger, await Get(() => form.HoTen));
+            await FormShowsAsync(form, "Valid_length_fullname", () => form.HoTen = "Al");
+            await FormShowsAsync(form, "Please_enter_the_information_of_the_buyer_phone_number", () => form.HoTen = passenger);
+            await FormShowsAsync(form, "Phone_number_is_not_correct_format", () => form.SoDienThoai = "09a2");
+            await FormShowsAsync(form, "Email_is_not_correct_format", () => { form.SoDienThoai = "0911222333"; form.Email = "an@"; });
+            await Run(() => { form.Email = "an@garsatec.vn"; form.OkCommand.Execute(); });
+            await OnTopAsync(page);
+            Assert.Equal(passenger, await Get(() => page.NguoiDatVe.HoTen));
+            Assert.Equal("036123456", await Get(() => page.NguoiDatVe.SoGiayTo));
+            await app.WaitUntil(() => page.NguoiDatVe.Id > 0);
+            Assert.Contains((await AccountDataAsync())["ListThongTinNguoiDatVe"], x => (string)x["HoTen"] == passenger && (string)x["Mobile"] == "0911222333");
+
+            // Edit it.
+            list = await OpenAsync<DanhSachThongTinNguoiMuaViewModel>(() => page.ChonNhapThongTinNguoiMuaCommand.Execute());
+            await Run(() => list.TapChonUpdateNguoiDatVeCommand.Execute());
+            Assert.True(await Get(() => list.DSNguoiGarsaTec.All(x => x.IsShowIconUpdate)));
+            form = await OpenAsync<ThongTinNguoiMuaChiTietViewModel>(() => list.TapUpdateNguoiDatVeCommand.Execute(list.DSNguoiGarsaTec.First(x => x.HoTen == passenger)));
+            Assert.Equal("0911222333", await Get(() => form.SoDienThoai));
+            await Run(() => { form.SoDienThoai = "0911444555"; form.OkCommand.Execute(); });
+            await OnTopAsync(page);
+            Assert.Equal("0911444555", await Get(() => page.NguoiDatVe.Mobile));
+            Assert.Contains((await AccountDataAsync())["ListThongTinNguoiDatVe"], x => (string)x["HoTen"] == passenger && (string)x["Mobile"] == "0911444555");
+
+            // Delete the first one.
+            list = await OpenAsync<DanhSachThongTinNguoiMuaViewModel>(() => page.ChonNhapThongTinNguoiMuaCommand.Execute());
+            app.Host.Answers.Enqueue(T("Yes"));
+            await Run(() => list.TapDeleteNguoiDatVeCommand.Execute(list.DSNguoiGarsaTec.First(x => x.HoTen == first)));
+            await app.WaitUntil(() => list.DSNguoiGarsaTec.All(x => x.HoTen != first));
+            Assert.DoesNotContain((await AccountDataAsync())["ListThongTinNguoiDatVe"], x => (string)x["HoTen"] == first);
+            await LeaveAsync();
+            await SignOutAsync();
+        }
+
+        [Fact]
+        public async Task TakesACompanyInvoiceTypedOrSavedAndTheSwitchFollows()
+        {
+            await SignInAsync();
+            var name = NewName();
+            var mst = NewTaxCode();
+            await BookSavingTheUsersDataAsync(name, mst);
+            var page = await PassengersAsync(await TrainWithHeldSeatsAsync(1));
+
+            var invoice = await OpenAsync<ThongTinHoaDonChiTietViewModel>(() => page.IsCheckedHoaDon = true);
+            var saved = await Get(() => invoice.DanhSachHD.Single(x => x.MST == mst));
+            await Run(() => invoice.ItemSelectedCommand.Execute(saved));
+            Assert.Equal("Công ty " + name, await Get(() => invoice.CongTy));
+            Assert.Equal(mst, await Get(() => invoice.MaSoThue));
+            var lines = app.Host.Lines.Count;
+            await Run(() => { invoice.MaSoThue = "01234"; invoice.OkCommand.Execute(); });
+            await AlertAsync(T("The_tax_code_entered_is_incorrect_format"), lines);
+            await Run(() => { invoice.CongTy = ""; invoice.MaSoThue = mst + "-001"; invoice.OkCommand.Execute(); });
+            await AlertAsync(T("Company_name_and_address_cannot_be_left_blank"), lines);
+
+            // Delete the saved one, and leave without an invoice: the switch goes off.
+            await Run(() => invoice.TapChonXoaHoaDonCommand.Execute());
+            app.Host.Answers.Enqueue(T("Yes"));
+            await Run(() => invoice.TapXoaHoaDonCommand.Execute(saved));
+            await app.WaitUntil(() => !invoice.DanhSachHD.Contains(saved));
+            Assert.DoesNotContain((await AccountDataAsync())["ListThongTinHoaDon"], x => (string)x["MST"] == mst);
+            await Run(() => invoice.GoBackCommand.Execute());
+            await OnTopAsync(page);
+            Assert.False(await Get(() => page.IsCheckedHoaDon));
+
+            await InvoiceAsync(page, "Công ty Đường sắt", mst + "-001", "2 Lê Duẩn, Hà Nội");
+            Assert.Equal(mst + "-001", await Get(() => page.NguoiDatVe.MST));
+            await LeaveAsync();
+            await SignOutAsync();
+        }
+
+        [Fact]
+        public async Task PayLaterOnlyWhenDepartureIsFarEnough()
+        {
+            // A train leaving within BOOK_TS (24) hours.
+            var soon = DateTime.Now.Hour < 20;
+            var page = await PassengersAsync(await TrainWithHeldSeatsAsync(1, soon ? 0 : 1, lastTrain: soon));
+            var methods = await OpenAsync<PhuongThucThanhToanPageViewModel>(() => page.ChonPhuongThucThanhToanCommand.Execute());
+            Assert.Equal(new[] { "SML", "VNP" }, await Get(() => methods.DSPhuongThucThanhToanTrucTuyen.Select(x => x.MaPTTT).ToArray()));
+            Assert.False(await Get(() => methods.IsEnabledPayLater));
+            var lines = app.Host.Lines.Count;
+            await Run(() => methods.TapThanhToanTraSauCommand.Execute(methods.PhuongThucTTTraSau));
+            await AlertAsync(T("You_are_only_allowed_to_choose_to_pay_after_departure_time") + " 24", lines);
+            await Run(() => methods.GoBackCommand.Execute());
+            await OnTopAsync(page);
+            await LeaveAsync();
+
+            // Three days ahead: pay later, saved without the gateway.
+            page = await PassengersAsync(await TrainWithHeldSeatsAsync(1));
+            methods = await OpenAsync<PhuongThucThanhToanPageViewModel>(() => page.ChonPhuongThucThanhToanCommand.Execute());
+            Assert.True(await Get(() => methods.IsEnabledPayLater));
+            await Run(() => { methods.TapThanhToanTraSauCommand.Execute(methods.PhuongThucTTTraSau); methods.OkCommand.Execute(); });
+            await OnTopAsync(page);
+            Assert.Equal("PayLater", await Get(() => page.PhuongThucThanhToan.MaPTTT));
+            var name = NewName();
+            await PassengerAsync(page, 0, name, "079123456");
+            await BuyerAsync(page, name, "079123456", "0987654321", "");
+            if (!await Get(() => page.IsCheckedXacThuc))
+                await Run(() => page.ChonXacThucThongTinCommand.Execute());
+            var from = app.Host.PagesShown.Count;
+            await Run(() => page.OkCommand.Execute());
+            var tickets = await MyTicketsAsync();
+            var code = await Get(() => page.NguoiDatVe.BookingCode);
+            BookingInfo booking = null;
+            // Saved without payment, it shows on the tab of unpaid bookings.
+            await app.WaitUntil(() => (booking = tickets.DanhSachBookingChuaTT.FirstOrDefault(x => x.BookingPerson.BookingCode == code)) != null);
+            Assert.Empty(app.Host.PagesShown.Skip(from).OfType<CongThanhToanPopup>());
+            Assert.True(await Get(() => booking.IsShowThanhToan));
+
+            // From My Tickets the unpaid booking changes to a card gateway.
+            methods = await OpenAsync<PhuongThucThanhToanPageViewModel>(() => tickets.ChonThanhToanCommand.Execute(booking));
+            Assert.Equal("PayLater", await Get(() => methods.PhuongThucTTHienTai.MaPTTT));
+            from = app.Host.PagesShown.Count;
+            await Run(() =>
+            {
+                methods.ItemSelectedCommand.Execute(methods.DSPhuongThucThanhToanTrucTuyen.Single(x => x.MaPTTT == "SML"));
+                methods.TapTheQuocTeCommand.Execute();
+                methods.OkCommand.Execute();
+            });
+            var gateway = await app.Host.WaitForPageAsync<CongThanhToanPopup>(from: from);
+            Assert.Contains("congTT=SML&cardScheme=CreditCard", Url(gateway));
+            await Run(() => PopupNavigation.Instance.PopAllAsync());
+            await Run(() => methods.GoBackCommand.Execute());
             await MyTicketsAsync();
         }
 
@@ -261,14 +461,15 @@ namespace GarsaTec.Tests
             => popup.FindByName<StackLayout>("listDoiTuong").Children.Single(x => ((PThuc)x.BindingContext).MaPT == maPT);
 
         /// <summary>Taps a passenger type in its popup and picks the birth date; returns the type the details page then has.</summary>
-        private async Task<int> TypeAsync(ThongTinHanhKhachChiTietViewModel detail, int maPT, DateTime birth)
+        private async Task<int> TypeAsync(ThongTinHanhKhachChiTietViewModel detail, int maPT, DateTime? birth)
         {
             var popup = await PopupAsync<DoiTuongPopup>(() => detail.TapDoiTuongCommand.Execute(null));
             await Run(() =>
             {
                 var row = TypeRow(popup, maPT);
                 ((TapGestureRecognizer)row.GestureRecognizers[0]).SendTapped(row);
-                popup.FindByName<DatePicker>("dpNgaySinh").Date = birth;
+                if (birth != null)
+                    popup.FindByName<DatePicker>("dpNgaySinh").Date = birth.Value;
             });
             await app.WaitUntil(() => !PopupNavigation.Instance.PopupStack.Contains(popup));
             return await Get(() => detail.DoiTuong.MaPT);
@@ -294,6 +495,39 @@ namespace GarsaTec.Tests
             await app.WaitUntil(() => !page.IsLoading);
         }
 
+        private static string NewTaxCode() => "01" + Random.Shared.Next(10000000, 99999999);
+
+        private async Task MarkPaidAsync(string bookingCode)
+        {
+            using var http = new HttpClient();
+            (await http.PostAsync(app.ServerUrl + "test/markPaid?bookingCode=" + bookingCode, null)).EnsureSuccessStatusCode();
+        }
+
+        /// <summary>
+        /// A booking twenty days ahead by the signed-in user, with passenger and buyer <paramref name="name"/>
+        /// and a company invoice under the tax code <paramref name="mst"/>; the gateway is closed again.
+        /// </summary>
+        private async Task<(ThongTinHanhKhachViewModel, CongThanhToanPopup)> BookSavingTheUsersDataAsync(string name, string mst)
+        {
+            var page = await PassengersAsync(await TrainWithHeldSeatsAsync(1, 20));
+            await PassengerAsync(page, 0, name, "0" + mst);
+            await BuyerAsync(page, name, "0" + mst, "0912345678", "mua@garsatec.vn");
+            await InvoiceAsync(page, "Công ty " + name, mst, "1 Tràng Tiền, Hà Nội");
+            await PaymentMethodAsync(page, "VNP");
+            var gateway = await SaveAsync(page);
+            await Run(() => PopupNavigation.Instance.PopAllAsync());
+            await MyTicketsAsync();
+            return (page, gateway);
+        }
+
+        /// <summary>Changes the buyer form, taps OK and waits for the message <paramref name="key"/>.</summary>
+        private async Task FormShowsAsync(ThongTinNguoiMuaChiTietViewModel form, string key, Action change)
+        {
+            var lines = app.Host.Lines.Count;
+            await Run(() => { change(); form.OkCommand.Execute(); });
+            await AlertAsync(T(key), lines);
+        }
+
         private static string NewName() => "Khách " + new string(Guid.NewGuid().ToString("N").Where(char.IsLetter).Take(6).ToArray()).ToUpperInvariant();
 
         private static string Url(CongThanhToanPopup gateway) => ((UrlWebViewSource)gateway.FindByName<WebView>("webviewPage").Source)?.Url;
@@ -301,10 +535,15 @@ namespace GarsaTec.Tests
         /// <summary>Returns once the page on top (popup or page) has <paramref name="vm"/> as its binding context.</summary>
         private Task OnTopAsync(object vm) => app.WaitUntil(() => app.Host.CurrentPage?.BindingContext == vm);
 
-        /// <summary>Name and ID of one passenger row, through the passenger details page.</summary>
+        /// <summary>
+        /// An adult's name and ID on one passenger row, through the passenger details page (a row
+        /// may come back with the type entered when its seat was held before).
+        /// </summary>
         private async Task PassengerAsync(ThongTinHanhKhachViewModel page, int row, string name, string id)
         {
             var detail = await OpenAsync<ThongTinHanhKhachChiTietViewModel>(() => page.ChonHanhKhachCommand.Execute(page.DanhSachHK[row]));
+            if (await Get(() => detail.DoiTuong.MaPT) != 1)
+                Assert.Equal(1, await TypeAsync(detail, 1, null));
             await Run(() => { detail.HoTen = name; detail.SoGiayTo = id; detail.OkCommand.Execute(); });
             await OnTopAsync(page);
         }
@@ -377,6 +616,10 @@ namespace GarsaTec.Tests
             return app.Host.PagesShown.Skip(from).OfType<KetQuaThanhToan>().First();
         }
 
+        /// <summary>The booking <paramref name="code"/> on whichever list of My Tickets shows it.</summary>
+        private static BookingInfo Booking(MyTicketPageViewModel tickets, string code)
+            => tickets.DanhSachBooking.Concat(tickets.DanhSachBookingChuaTT).Concat(tickets.DanhSachBookingChuaDi).FirstOrDefault(x => x.BookingPerson.BookingCode == code);
+
         /// <summary>The My Tickets tab, once it has taken in the booking the checkout last asked for.</summary>
         private async Task<MyTicketPageViewModel> MyTicketsAsync()
         {
@@ -446,9 +689,9 @@ namespace GarsaTec.Tests
         /// <summary>
         /// From the Home tab: Hà Nội → Vinh on the day <paramref name="days"/> ahead (and back a day
         /// later when <paramref name="returnSeats"/> is given), search, open the first train of
-        /// each leg and tap free seats on its seat map. Returns the train page with the seats held.
+        /// each leg (or the last, <paramref name="lastTrain"/>) and tap free seats on its seat map. Returns the train page with the seats held.
         /// </summary>
-        private async Task<ChiTietTauPageViewModel> TrainWithHeldSeatsAsync(int seats, int days = 3, int? returnSeats = null)
+        private async Task<ChiTietTauPageViewModel> TrainWithHeldSeatsAsync(int seats, int days = 3, int? returnSeats = null, bool lastTrain = false)
         {
             var home = await HomeAsync();
             if (await Get(() => home.IsKhuHoi) != (returnSeats != null))
@@ -482,7 +725,8 @@ namespace GarsaTec.Tests
                 await app.WaitUntil(() => !trains.IsChieuDi);
             }
             await app.WaitUntil(() => !trains.IsLoading && trains.DanhSachTau?.Any(x => x.IsEnabled) == true);
-            var train = await OpenAsync<ChiTietTauPageViewModel>(() => trains.ItemSelectedCommand.Execute(trains.DanhSachTau.First(x => x.IsEnabled)));
+            var train = await OpenAsync<ChiTietTauPageViewModel>(() => trains.ItemSelectedCommand.Execute(
+                lastTrain ? trains.DanhSachTau.Last(x => x.IsEnabled) : trains.DanhSachTau.First(x => x.IsEnabled)));
             await TapFreeSeatsAsync(train, () => Settings.DanhSachVeXinChieuDi, seats);
             if (returnSeats != null)
             {
@@ -523,8 +767,10 @@ namespace GarsaTec.Tests
             int Depth() => Application.Current.MainPage.Navigation.ModalStack.Count + PopupNavigation.Instance.PopupStack.Count;
             for (int i = 0, depth = await Get(Depth); depth > 0 && i < 12; i++, depth = await Get(Depth))
             {
+                // The back arrow of the page (its GoBackCommand), else the device's back button.
+                var back = await Get(() => app.Host.CurrentPage?.BindingContext?.GetType().GetProperty("GoBackCommand")?.GetValue(app.Host.CurrentPage.BindingContext) as ICommand);
                 app.Host.Answers.Enqueue(T("Yes"));
-                await app.Host.PressBackAsync();
+                await (back != null ? Run(() => back.Execute(null)) : app.Host.PressBackAsync());
                 try
                 {
                     // A round trip's train page goes back to its outbound leg first.
