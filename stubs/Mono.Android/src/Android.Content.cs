@@ -1,4 +1,4 @@
-// Stand-in for Android.Content, .PM and .Res (Mono.Android): contexts, intents, the manifest enums that the
+// Stand-in for Android.Content, .PM and .Res (Mono.Android): contexts, the clipboard, intents, the manifest enums that the
 // [Activity] attribute takes, the installed package's info (read from the AndroidManifest.xml that ships
 // beside the app, as a device reads the installed one) and the device resources (screen metrics).
 using System;
@@ -13,6 +13,7 @@ namespace Android.Content
     public abstract class Context : Java.Lang.Object
     {
         public const string NotificationService = "notification";
+        public const string ClipboardService = "clipboard";
 
         private readonly Dictionary<string, Java.Lang.Object> services = new Dictionary<string, Java.Lang.Object>();
 
@@ -28,11 +29,47 @@ namespace Android.Content
             {
                 if (!services.TryGetValue(name, out var service))
                 {
-                    service = name == NotificationService ? new Android.App.NotificationManager() : null;
+                    service = name == NotificationService ? new Android.App.NotificationManager()
+                        : name == ClipboardService ? new ClipboardManager() : (Java.Lang.Object)null;
                     services[name] = service;
                 }
                 return service;
             }
+        }
+    }
+
+    /// <summary>The device clipboard: one clip at a time.</summary>
+    public class ClipboardManager : Java.Lang.Object
+    {
+        public ClipData PrimaryClip { get; set; }
+    }
+
+    public class ClipData : Java.Lang.Object
+    {
+        private readonly Item[] items;
+
+        private ClipData(string label, params Item[] items)
+        {
+            Label = label;
+            this.items = items;
+        }
+
+        public string Label { get; }
+
+        public int ItemCount => items.Length;
+
+        public static ClipData NewPlainText(string label, string text) => new ClipData(label, new Item(text));
+
+        public Item GetItemAt(int index) => items[index];
+
+        public class Item : Java.Lang.Object
+        {
+            public Item(string text)
+            {
+                Text = text;
+            }
+
+            public string Text { get; }
         }
     }
 
