@@ -131,6 +131,25 @@ namespace GarsaTec.Tests
         }
 
         [Fact]
+        public async Task TwoBookingsDownloadedAtOnceReportOnceEach()
+        {
+            var vm = await OpenMyTicketsAsync();
+            var bookings = new BookingInfo[2];
+            for (int i = 0; i < 2; i++)
+            {
+                var code = await SaveBookingAsync();
+                await MarkPaidAsync(code);
+                bookings[i] = await LookUpAsync(code);
+            }
+            int from = app.Host.Lines.Count;
+            await Ui(() => Array.ForEach(bookings, b => vm.ChonTaiVeCommand.Execute(b)));
+            await app.WaitUntil(() => bookings.All(b => b.IsDownLoadedAll));
+            await Task.Delay(2500);
+            foreach (var b in bookings)
+                Assert.Single(app.Host.Lines.Skip(from), l => l.Contains(T("The_tickets_in_the_booking_code") + " " + b.BookingPerson.BookingCode + " "));
+        }
+
+        [Fact]
         public async Task PayOpensThePaymentMethodsAndTheResultMovesToTheTravelTab()
         {
             var vm = await OpenMyTicketsAsync();
@@ -158,7 +177,7 @@ namespace GarsaTec.Tests
         }
 
         [Fact]
-        public async Task DeleteAskesFirstAndRemovesAnAccountsBookingOnTheServer()
+        public async Task DeleteAsksFirstAndGoesToTheAccountServerForAnAccountsBooking()
         {
             var vm = await OpenMyTicketsAsync();
             var guest = await LookUpAsync(await SaveBookingAsync());
@@ -168,17 +187,25 @@ namespace GarsaTec.Tests
             await app.Host.WaitForLineAsync(l => l.Contains(T("Confirm_remove_booking")) && l.EndsWith("-> " + T("No")), from: from);
             Assert.Contains(guest, await Ui(() => vm.DanhSachBooking.ToList()));
 
-            // The account's booking is found at sign-in and deleted on the account server first.
-            var code = await SaveBookingAsync(userName: DemoUser);
+            // The account's bookings are found at sign-in and deleted on the account server first; one
+            // already removed there (from another device) is refused and stays.
+            var codes = new[] { await SaveBookingAsync(userName: DemoUser), await SaveBookingAsync(userName: DemoUser) };
             vm = await SignInAsync();
             var data = await ResolveAsync<IMyTicketDataService>();
-            var own = await Ui(() => vm.DanhSachBooking.Single(b => b.BookingPerson.BookingCode == code));
-            Assert.Equal(DemoUser, own.UserName);
+            var token = await Ui(() => Settings.Current.AccessToken1);
+            var own = await Ui(() => codes.Select(c => vm.DanhSachBooking.Single(b => b.BookingPerson.BookingCode == c)).ToArray());
+            Assert.All(own, b => Assert.Equal(DemoUser, b.UserName));
+            await ApiAsync("api/TaiKhoan/DeleteBookingCodeByTaiKhoanID", new { BookingCode = codes[0] }, token);
+            from = app.Host.Lines.Count;
             app.Host.Answers.Enqueue(T("Yes"));
-            await Ui(() => vm.ChonXoaBookingCommand.Execute(own));
-            await app.WaitUntil(() => !data.getDSBookingInfo().Contains(own));
-            var synced = await ApiAsync("api/TaiKhoan/GetDataSyncByTaiKhoanID", new { }, await Ui(() => Settings.Current.AccessToken1));
-            Assert.DoesNotContain(code, synced["ListBooking"].Select(b => (string)b["BookingCode"]));
+            await Ui(() => vm.ChonXoaBookingCommand.Execute(own[0]));
+            await app.Host.WaitForLineAsync(l => l.Contains(T("Error_message_remove_booking")), from: from);
+            app.Host.Answers.Enqueue(T("Yes"));
+            await Ui(() => vm.ChonXoaBookingCommand.Execute(own[1]));
+            await app.WaitUntil(() => !data.getDSBookingInfo().Contains(own[1]));
+            Assert.Contains(own[0], await Ui(() => vm.DanhSachBooking.ToList()));
+            var synced = await ApiAsync("api/TaiKhoan/GetDataSyncByTaiKhoanID", new { }, token);
+            Assert.DoesNotContain(codes[1], synced["ListBooking"].Select(b => (string)b["BookingCode"]));
             await SignOutAsync(vm);
 
             app.Host.Answers.Enqueue(T("Yes"));

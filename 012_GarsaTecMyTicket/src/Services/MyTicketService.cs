@@ -431,8 +431,8 @@ namespace GarsaTec.MyTicket.Services
 
         /// <summary>
         /// Runs on a thread-pool thread once a second. It publishes success once no queued ticket
-        /// is still marked as not downloaded, then stops the timer; until then each tick does
-        /// nothing.
+        /// is still marked as not downloaded, then stops the timer that ticked (the batch's own: a
+        /// later batch has replaced _timer); until then each tick does nothing.
         /// </summary>
         void timer_Tick(object sender, EventArgs e, string bookingCode, ObservableCollection<BookingInfoItem> dsVe)
         {
@@ -440,7 +440,7 @@ namespace GarsaTec.MyTicket.Services
             if (item1 == null)
             {
                 _eventAggregator.GetEvent<FinishDownLoadPDFAllEvent>().Publish(new BackGrndMsg("SUCCESS", "The_tickets_in_the_booking_code".GetStringTransplated() + " " + bookingCode + " " + "downloaded_successfully_Click_on_the_ticket_to_see_details".GetStringTransplated(), bookingCode));
-                _timer.Stop();
+                ((System.Timers.Timer)sender).Stop();
             }
         }
 
