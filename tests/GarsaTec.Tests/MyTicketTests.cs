@@ -13,22 +13,20 @@ using GarsaTec.CheckOut.Views;
 using GarsaTec.Common.Dto;
 using GarsaTec.Common.Helpers;
 using GarsaTec.Common.Models;
-using GarsaTec.Models;
 using GarsaTec.MyTicket.Controls.Popups;
-using GarsaTec.MyTicket.Models;
 using GarsaTec.MyTicket.Services;
 using GarsaTec.MyTicket.ViewModels;
 using GarsaTec.MyTicket.Views;
 using GarsaTec.ViewModels;
 using GarsaTec.Views;
 using Infra.Common.Config;
+using Infra.Common.Events;
 using Infra.Common.Form.Helpers;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Prism;
 using Prism.Events;
 using Prism.Ioc;
-using Infra.Common.Events;
 using Prism.Services;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
@@ -170,8 +168,9 @@ namespace GarsaTec.Tests
             var popup = await Ui(() => new CongThanhToanPopup("vecuatoi", code, gateway.Headers.Location.ToString(), new BookingInfoInput { bookingCode = code, email = Email }, booking.PaymentId, booking.TongTienText, dialogs, checkOut));
             await Ui(() => PopupNavigation.PushAsync(popup));
             await Ui(() => popup.FindByName<WebView>("webviewPage").SendNavigating(new WebNavigatingEventArgs(WebNavigationEvent.NewPage, null, gateway.Headers.Location.ToString())));
-            await app.WaitUntil(() => vm.BookingCodeChuaDi.IsActive && !vm.BookingCodeAll.IsActive && !(app.Host.CurrentPage is PhuongThucThanhToan));
+            await app.WaitUntil(() => vm.BookingCodeChuaDi.IsActive && !vm.BookingCodeAll.IsActive);
             await app.WaitUntil(() => vm.DanhSachBookingChuaDi.FirstOrDefault() == booking && booking.Status == 1, 30);
+            await app.WaitUntil(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is KetQuaThanhToan);
             await CloseAllAsync();
             await Ui(() => vm.TapAllCommand.Execute());
         }
@@ -271,7 +270,7 @@ namespace GarsaTec.Tests
         [Fact]
         public async Task ReturnInfoListsTheReturnableTicketsWithFeeAndRefund()
         {
-            var (vm, info, booking) = await OpenReturnInfoAsync(seats: 2);
+            var (info, booking) = await OpenReturnInfoAsync(seats: 2);
             var tickets = await Ui(() => info.BookingTraVe.VeChieuDi.DanhSachVe.ToList());
             Assert.True(await Ui(() => info.IsEnabledTraVe && info.IsShow));
             Assert.Equal(booking.VeChieuDi.DanhSachVe.Select(t => t.TicketId), tickets.Select(t => t.TicketID));
@@ -295,7 +294,7 @@ namespace GarsaTec.Tests
         [Fact]
         public async Task ReturnRequestSendsACodeAndShowsItsExpiryAndResendCountdown()
         {
-            var (vm, info, booking) = await OpenReturnInfoAsync(seats: 2);
+            var (info, booking) = await OpenReturnInfoAsync(seats: 2);
             var list = await RequestReturnAsync(info, 0);
             var page = (DanhSachVeChonTraPage)await Ui(() => app.Host.CurrentPage);
             Assert.Equal(new[] { true, false }, await Ui(() => page.ItemsSource.Select(t => t.IsCheckedTraVe).ToArray()));
@@ -314,7 +313,7 @@ namespace GarsaTec.Tests
         [Fact]
         public async Task ReturnConfirmsWithTheCodeShowsTheReceiptAndMarksTheTicketReturned()
         {
-            var (vm, info, booking) = await OpenReturnInfoAsync(seats: 2);
+            var (info, booking) = await OpenReturnInfoAsync(seats: 2);
             var list = await RequestReturnAsync(info, 1);
             var otp = app.ServerLines.Last(l => l.StartsWith("OTP return " + booking.BookingPerson.BookingCode + " ")).Split(' ').Last();
 
@@ -468,7 +467,7 @@ namespace GarsaTec.Tests
         }
 
         /// <summary>A paid booking with an e-mail, and its return page opened from the booking menu.</summary>
-        private async Task<(MyTicketPageViewModel, ThongTinTraVePageViewModel, BookingInfo)> OpenReturnInfoAsync(int seats)
+        private async Task<(ThongTinTraVePageViewModel, BookingInfo)> OpenReturnInfoAsync(int seats)
         {
             var vm = await OpenMyTicketsAsync();
             var code = await SaveBookingAsync(seats);
@@ -478,7 +477,7 @@ namespace GarsaTec.Tests
             await ChooseAsync(await OpenMenuAsync(vm, booking), 4);
             var info = (ThongTinTraVePageViewModel)await Ui(async () => (await app.Host.WaitForPageAsync<ThongTinTraVePage>(from: pages)).BindingContext);
             await app.WaitUntil(() => info.IsShow && info.BookingTraVe.VeChieuDi != null);
-            return (vm, info, booking);
+            return (info, booking);
         }
 
         /// <summary>Ticks one ticket, goes on to the chosen list and confirms the request.</summary>
