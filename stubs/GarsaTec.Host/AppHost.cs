@@ -4,6 +4,7 @@
 //   PAGE: <type>            a page came on screen
 //   ALERT: / SHEET: / PROMPT: <title | message> [buttons] -> <button chosen>
 //   TOAST: <text>           an Android or plugin toast
+//   NOTIFY: <title | text>  a notification posted on the device
 //   OPEN: <uri>             a link handed to the browser or store
 //   CRASH: <exception>      an exception escaped work on the main thread (the loop goes on; see Errors)
 // Dialogs are answered from Answers (button texts, first in first out: for an alert, the accept text

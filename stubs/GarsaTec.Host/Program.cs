@@ -1,6 +1,7 @@
 // The host's start: opens the app against the server named by GARSATEC_SERVER (default
 // http://127.0.0.1:5080/) and prints what its screen shows until it quits. Typing "back" presses the back
-// button; "quit" (or Ctrl+C) closes the app.
+// button; "photo <file>" puts a picture file in the device's camera and gallery; "quit" (or Ctrl+C) closes
+// the app.
 using System;
 using System.Threading;
 
@@ -30,6 +31,11 @@ namespace GarsaTec.Host
                 string line;
                 while ((line = Console.ReadLine()) != null)
                 {
+                    if (line.StartsWith("photo ", StringComparison.Ordinal))
+                    {
+                        Android.Runtime.HeadlessMedia.CameraPicture = Android.Runtime.HeadlessMedia.GalleryPicture = line.Substring(6).Trim();
+                        continue;
+                    }
                     switch (line.Trim())
                     {
                         case "back":

@@ -2,7 +2,8 @@
 // staff/system API, payment gateway page and the TicketHub SignalR 2 hub): one in-memory ASP.NET Core
 // program on 127.0.0.1 that serves every path the app's adapters call, from the data file data.json.
 // Address: --urls, else GARSATEC_URLS, else http://127.0.0.1:5080. One-time codes are written to the
-// console as "OTP <purpose> <target> <code>". Only POST /test/markPaid?bookingCode= marks a booking paid.
+// console as "OTP <purpose> <target> <code>", a device's push token as "PUSHTOKEN <user> <device> <token>".
+// Only POST /test/markPaid?bookingCode= marks a booking paid.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -29,5 +29,8 @@ namespace Rg.Plugins.Popup.Pages
             get => (IPopupAnimation)GetValue(AnimationProperty);
             set => SetValue(AnimationProperty, value);
         }
+
+        // A popup is not on the modal stack: by default back closes it (Popup.SendBackPressed), nothing else.
+        protected override bool OnBackButtonPressed() => false;
     }
 }

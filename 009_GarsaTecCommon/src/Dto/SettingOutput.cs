@@ -15,5 +15,10 @@ namespace GarsaTec.Common.Dto
         public int LOCK_TS { get; set; }
         public decimal GiaBaoHiem { get; set; }
         public List<CongThanhToan> ListCongTT { get; set; }
+        /// <summary>
+        /// The app's version in the store, and the oldest version still served.
+        /// </summary>
+        public string AppStoreVersion { get; set; }
+        public string MinAppVersion { get; set; }
     }
 }

@@ -311,7 +311,8 @@ namespace GarsaTec.Server.Data
             if (string.IsNullOrWhiteSpace(id)) return 0;
             var rec = a.Devices.FirstOrDefault(x => (string)x["ThietBiID"] == id);
             if (rec == null) a.Devices.Add(rec = new JObject { ["Id"] = ++_nextRecord, ["ThietBiID"] = id });
-            if (kind == "firebase") rec["FireBaseToken"] = Str(input, "FireBaseToken");
+            // A push token is what the push service delivers the account's messages to: written to the console.
+            if (kind == "firebase") { rec["FireBaseToken"] = Str(input, "FireBaseToken"); Console.WriteLine($"PUSHTOKEN {a.UserName} {id} {rec["FireBaseToken"]}"); }
             else { rec["LoaiThietBi"] = Num(input, "LoaiThietBi"); rec["DangNhap"] = Now; a.Profile["ThietBiID"] = id; }
             return (int)(long)rec["Id"];
         }

@@ -10,6 +10,8 @@ namespace GarsaTec.Server.Data
     public class ServerSettings
     {
         public string DataVersion = "1";
+        /// <summary>The app's version in the store and the oldest version still served (older ones must update).</summary>
+        public string AppStoreVersion, MinAppVersion;
         public int HoldSeconds = 600, MaxHoldsPerBooking = 8, BlockMinutesBeforeDeparture = 60, SaleOpenDays = 60, PaymentMinutes = 20;
         public int BOOK_TS = 24, LOCK_TS = 12, GiaBaoHiem = 1000;
         public int AccessTokenSeconds = 3600, RefreshTokenSeconds = 2592000, OtpSeconds = 300, OtpResendSeconds = 60, ReturnRequestSeconds = 600;

@@ -65,6 +65,8 @@ namespace GarsaTec.Server.Data
             S.BOOK_TS,
             S.LOCK_TS,
             S.GiaBaoHiem,
+            S.AppStoreVersion,
+            S.MinAppVersion,
             ServerTime = Now
         };
 

@@ -14,13 +14,29 @@ namespace Android.Content
     {
         public const string NotificationService = "notification";
 
-        private readonly Dictionary<string, Java.Lang.Object> services = new Dictionary<string, Java.Lang.Object>();
+        // The system services: one of each for the whole device.
+        private static readonly Dictionary<string, Java.Lang.Object> services = new Dictionary<string, Java.Lang.Object>();
 
         public virtual Android.Content.Res.Resources Resources => Android.Content.Res.Resources.System;
 
         public virtual string PackageName => PM.PackageManager.Installed.PackageName;
 
         public virtual PM.PackageManager PackageManager => PM.PackageManager.Installed;
+
+        public virtual PM.ApplicationInfo ApplicationInfo => PM.PackageManager.Installed.ApplicationInfo;
+
+        public virtual ContentResolver ContentResolver { get; } = new ContentResolver();
+
+        /// <summary>The app's cache folder (in the machine's temporary folder, named after the package).</summary>
+        public virtual Java.IO.File CacheDir
+        {
+            get
+            {
+                var path = Path.Combine(Path.GetTempPath(), PackageName, "cache");
+                Directory.CreateDirectory(path);
+                return new Java.IO.File(path);
+            }
+        }
 
         public virtual Java.Lang.Object GetSystemService(string name)
         {
@@ -40,6 +56,8 @@ namespace Android.Content
     {
         public const string ActionMain = "android.intent.action.MAIN";
         public const string ActionView = "android.intent.action.VIEW";
+        public const string ActionPick = "android.intent.action.PICK";
+        public const string ActionGetContent = "android.intent.action.GET_CONTENT";
         public const string CategoryDefault = "android.intent.category.DEFAULT";
         public const string CategoryBrowsable = "android.intent.category.BROWSABLE";
         public const string CategoryLauncher = "android.intent.category.LAUNCHER";
@@ -57,6 +75,10 @@ namespace Android.Content
 
         public string DataString { get; set; }
 
+        public Android.Net.Uri Data { get; set; }
+
+        public string Type { get; private set; }
+
         public ICollection<string> Categories { get; } = new List<string>();
 
         public Bundle Extras { get; private set; }
@@ -70,6 +92,18 @@ namespace Android.Content
         public Intent PutExtra(string name, string value)
         {
             (Extras ??= new Bundle()).PutString(name, value);
+            return this;
+        }
+
+        public Intent PutExtra(string name, IParcelable value)
+        {
+            (Extras ??= new Bundle()).PutParcelable(name, value);
+            return this;
+        }
+
+        public Intent SetType(string type)
+        {
+            Type = type;
             return this;
         }
     }
@@ -123,6 +157,12 @@ namespace Android.Content.PM
         None = 0,
     }
 
+    public class ApplicationInfo : Java.Lang.Object
+    {
+        /// <summary>The app icon's resource id (0: the manifest names none).</summary>
+        public int Icon { get; set; }
+    }
+
     public class PackageInfo : Java.Lang.Object
     {
         public string PackageName { get; set; }
@@ -145,6 +185,14 @@ namespace Android.Content.PM
         internal static PackageManager Installed => installed ??= new PackageManager(ReadManifest(Path.Combine(AppContext.BaseDirectory, "AndroidManifest.xml")));
 
         internal string PackageName => info.PackageName;
+
+        internal ApplicationInfo ApplicationInfo { get; } = new ApplicationInfo();
+
+        /// <summary>The intent that opens the package as its launcher icon does.</summary>
+        public Intent GetLaunchIntentForPackage(string packageName)
+        {
+            return packageName == info.PackageName ? new Intent(Intent.ActionMain).AddCategory(Intent.CategoryLauncher) : null;
+        }
 
         public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags)
         {

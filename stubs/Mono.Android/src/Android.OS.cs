@@ -1,17 +1,27 @@
-// Stand-in for Android.OS (Mono.Android): Bundle (string values by key) and the platform version.
+// Stand-in for Android.OS (Mono.Android): Bundle (string and parcelable values by key), the parcelable
+// marker and the platform version.
 using System.Collections.Generic;
 
 namespace Android.OS
 {
+    /// <summary>A value that can travel in an intent (a file's address, for instance).</summary>
+    public interface IParcelable
+    {
+    }
+
     public class Bundle : Java.Lang.Object
     {
-        private readonly Dictionary<string, string> values = new Dictionary<string, string>();
+        private readonly Dictionary<string, object> values = new Dictionary<string, object>();
 
         public ICollection<string> KeySet() => values.Keys;
 
-        public string GetString(string key) => values.TryGetValue(key, out var value) ? value : null;
+        public string GetString(string key) => values.TryGetValue(key, out var value) ? value as string : null;
 
         public void PutString(string key, string value) => values[key] = value;
+
+        public IParcelable GetParcelable(string key) => values.TryGetValue(key, out var value) ? value as IParcelable : null;
+
+        public void PutParcelable(string key, IParcelable value) => values[key] = value;
     }
 
     public enum BuildVersionCodes

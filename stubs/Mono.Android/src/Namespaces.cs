@@ -1,19 +1,5 @@
 // Stand-ins for Android namespaces that the Android code imports but calls nothing from (Mono.Android and the
 // Play services binding). Each holds the one type a namespace needs to exist.
-namespace Android.Net
-{
-    public class ConnectivityManager : Java.Lang.Object
-    {
-    }
-}
-
-namespace Android.Provider
-{
-    public static class MediaStore
-    {
-    }
-}
-
 namespace Android.Media
 {
     public class RingtoneManager : Java.Lang.Object
