@@ -6,6 +6,7 @@ using Android.Media;
 using Android.Util;
 using Firebase.Messaging;
 
+using Infra.FirebaseNotification.Droid;
 using Xamarin.Forms;
 
 namespace infra.firebasenotification.droid
@@ -44,8 +45,30 @@ namespace infra.firebasenotification.droid
             SendNotification(body,message.Data);
         }
 
+        /// <summary>
+        /// Shows the message in the app's channel. Tapping it opens the app with the message's data as
+        /// extras, which Initializer reads (notify_type, notify_item_id).
+        /// </summary>
         void SendNotification(string messageBody, IDictionary<string, string> data)
         {
+            var intent = PackageManager.GetLaunchIntentForPackage(PackageName);
+            foreach (var item in data)
+            {
+                intent.PutExtra(item.Key, item.Value);
+            }
+            var pendingIntent = PendingIntent.GetActivity(this, NOTIFICATION_ID, intent, PendingIntentFlags.OneShot | PendingIntentFlags.Immutable);
+
+            var notificationBuilder = new Notification.Builder(this, Initializer.CHANNEL_ID)
+                .SetSmallIcon(ApplicationInfo.Icon)
+                .SetContentText(messageBody)
+                .SetAutoCancel(true)
+                .SetContentIntent(pendingIntent);
+
+            var notificationManager = (NotificationManager)GetSystemService(NotificationService);
+            notificationManager.Notify(NOTIFICATION_ID, notificationBuilder.Build());
         }
+
+        // One notification at a time: a newer message replaces the one shown.
+        const int NOTIFICATION_ID = 100;
     }
 }

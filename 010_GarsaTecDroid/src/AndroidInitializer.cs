@@ -1,6 +1,8 @@
 using Android.App;
 using Android.OS;
 using Infra.FirebaseNotification.Droid;
+using Infra.PhotoCamera.Droid;
+using Infra.PhotoCamera.Services;
 using Prism;
 using Prism.Ioc;
 
@@ -23,6 +25,7 @@ namespace GarsaTec.Droid
 
         public void RegisterTypes(IContainerRegistry containerRegistry)
         {
+            containerRegistry.RegisterInstance<IMediaService>(new MediaService(_activity));
         }
     }
 }

@@ -139,6 +139,11 @@ namespace GarsaTec.Droid
         }
         public override void OnBackPressed()
         {
+            // An open popup is not on the modal stack: it takes the press first.
+            if (Rg.Plugins.Popup.Popup.SendBackPressed())
+            {
+                return;
+            }
             if (Application.Current.MainPage is GarsaTec.Views.MainTabPage mainPage)
             {
                 if (mainPage.CurrentPage.Navigation.ModalStack.Count != 0)
@@ -208,6 +213,8 @@ namespace GarsaTec.Droid
         protected override void OnActivityResult(int requestCode, Android.App.Result resultCode, Android.Content.Intent data)
         {
             base.OnActivityResult(requestCode, resultCode, data);
+            // Photos taken or picked for the camera library come back as activity results.
+            OnActivityResultEvent?.Invoke(this, new ActivityResultEventArgument(requestCode, resultCode, data));
 
             // Facebook login completes only when its callback manager receives the activity
             // result.

@@ -1,7 +1,9 @@
 using System;
 using Android.Content.PM;
+using GarsaTec.Common.Dto;
 using Infra.Common.Droid.Services;
 using Infra.Common.Services;
+using Modules.Authentication.Adapter;
 using Xamarin.Forms;
 using Settings = Infra.Common.Helpers.Settings;
 
@@ -20,13 +22,34 @@ namespace Infra.Common.Droid.Services
         }
 
         /// <summary>
-        /// No app store answers on this device, so the store's version stays unknown: UpdateVersionURL stays
-        /// null and no update is required.
+        /// Compares the installed version with the versions the booking system's settings give: the
+        /// store's version and the oldest one still served. Only when the store has a newer version is
+        /// UpdateVersionURL set (the package's page in the store); the update is required when the
+        /// installed version is older than the oldest one served. Blocks while the settings are asked
+        /// for, so it runs off the main thread.
         /// </summary>
         public bool IsLatestVersion()
         {
             Settings.CurrentVersion = GetAssemblyVersion();
-            return false;
+            var response = DatabaseApiAdapter.GetSetingDataAsync(new SettingInput
+            {
+                ClientTime = DateTime.Now,
+                CurrentAppVersion = Settings.CurrentVersion,
+                CurrentDataVersion = "",
+                Platform = "Android"
+            }).GetAwaiter().GetResult();
+            if (response.StatusCode != 0 || response.Data == null
+                || !Version.TryParse(Settings.CurrentVersion, out var current) || !Version.TryParse(response.Data.AppStoreVersion, out var store))
+            {
+                return false;
+            }
+            Settings.AppStoreVersion = response.Data.AppStoreVersion;
+            if (current >= store)
+            {
+                return false;
+            }
+            Settings.UpdateVersionURL = "market://details?id=" + Android.App.Application.Context.PackageName;
+            return Version.TryParse(response.Data.MinAppVersion, out var oldest) && current < oldest;
         }
 
         public void OpenAppStore(string url)

@@ -27,8 +27,7 @@ namespace GarsaTec.TimVe.ViewModels
             ICommonDataService commonDataService) :
             base(navigationService, eventAggregator, pageDialogService)
         {
-            // Stays incomplete until something sets its result. onNotifyClick waits on it and does
-            // nothing more.
+            // Completed once the form has loaded (OnNavigatedTo); onNotifyClick waits on it.
             FinishLoadingForm = new TaskCompletionSource<bool>();
             _eventAggregator = eventAggregator;
             _pageDialogService = pageDialogService;
@@ -141,6 +140,7 @@ namespace GarsaTec.TimVe.ViewModels
                     RaisePropertyChanged("GaDen");
                 }    
             }
+            FinishLoadingForm.TrySetResult(true);
         }
 
 
@@ -154,9 +154,19 @@ namespace GarsaTec.TimVe.ViewModels
             _eventAggregator.GetEvent<NotificationClickEvent>().Unsubscribe(onNotifyClick);
         }
 
+        /// <summary>
+        /// A tapped notification names the page to open (its notify_type); its item id, when it has
+        /// one, goes along as "notify_item_id".
+        /// </summary>
         async void onNotifyClick(BackGrndMsg msg)
         {
             await FinishLoadingForm.Task;
+            if (string.IsNullOrEmpty(msg.Code))
+                return;
+            var parameters = new NavigationParameters();
+            if (msg.Data != null)
+                parameters.Add("notify_item_id", msg.Data);
+            await NavigateAsync(msg.Code, parameters);
         }
 
         #region Bindings

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Infra.Common.Events;
 using Infra.Common.Form.Helpers;
+using Infra.Common.Form.Models;
 using Infra.Common.Models;
 using Infra.Common.Services;
 using Modules.Authentication.Adapter;
@@ -61,8 +62,11 @@ namespace GarsaTec.Initialization.Services
             // a mode switch.
             _commonDataService.InitCacheData(false);
 
+            // A new push token of this device: kept, and registered for the signed-in user.
             MessagingCenter.Subscribe<object, string>(this, "RegisterFirebaseTocken", (sender, token) =>
             {
+                _dataService.SaveFirebaseToken(token);
+                InitPushNotificationForUser();
             });
             // The "DataSyncLogin" message starts the same per-user sync that ReInitApp runs for a
             // signed-in user.
@@ -71,9 +75,32 @@ namespace GarsaTec.Initialization.Services
                 await GetDataByUserIDAsync();
             });
         }
-        private void InitPushNotificationForUser()
+        /// <summary>
+        /// Registers the device's push token for the signed-in user (the staff API needs the user's
+        /// token). Nothing is sent for a guest or before a token has arrived.
+        /// </summary>
+        private async void InitPushNotificationForUser()
         {
             var profile = Settings.Current.UserProfile;
+            var token = _dataService.GetFirebaseToken();
+            if (profile == null || string.IsNullOrEmpty(token))
+                return;
+            await DatabaseApiAdapter.DangKyThietBiFireBase(new ThietBiFireBaseModel { ThietBiID = Settings.Current.DeviceID, FireBaseToken = token }, Settings.Current.AccessToken);
+        }
+
+        /// <summary>
+        /// Fetches the signed-in user's staff profile into Settings.Current.UserProfile and saves it;
+        /// then the device's push token is registered for the user.
+        /// </summary>
+        private async void InitUserProfile()
+        {
+            var response = await DatabaseApiAdapter.GetNhanVienByUserNameAsync(Settings.Current.UserName, Settings.Current.AccessToken);
+            if (response.StatusCode == 0 && response.Data != null)
+            {
+                Settings.Current.UserProfile = response.Data;
+                _dataService.SaveSettings();
+            }
+            InitPushNotificationForUser();
         }
 
         /* Handle after user login success
@@ -85,25 +112,24 @@ namespace GarsaTec.Initialization.Services
                 var userNameSetting = _dataService.GetSettings();
                var firebasetocken = _dataService.GetFirebaseToken();
 
-                // A missing stored profile gives null here, so the data is cleared unless the
-                // current UserName is also null.
-                if (Settings.Current.UserName != userNameSetting?.UserProfile?.UserName)
+                // The data is cleared when another user than the stored one signs in.
+                if (Settings.Current.UserName != userNameSetting?.UserName)
                     _dataService.ClearAll();
 
                 userNameSetting = null;
 
                 _dataService.SaveSettings();
+                InitUserProfile();
 
-                // FinishInitAppTask completes only once. A second SetResult throws, and ReInitApp
-                // also completes it.
-                GarsaTec.Common.Helpers.Settings.FinishInitAppTask.SetResult(true);
+                // ReInitApp completes the task too; whichever comes second leaves it as it is.
+                GarsaTec.Common.Helpers.Settings.FinishInitAppTask.TrySetResult(true);
             }
             catch (Exception)
             {
                 _eventAggregator.GetEvent<LoginErrorEvent>().Publish("Có lỗi khi khởi động ứng dụng");
                 // On failure the task still completes, with false, so anyone awaiting startup is
                 // released.
-                GarsaTec.Common.Helpers.Settings.FinishInitAppTask.SetResult(false);
+                GarsaTec.Common.Helpers.Settings.FinishInitAppTask.TrySetResult(false);
             }
         }
 
@@ -261,7 +287,7 @@ namespace GarsaTec.Initialization.Services
                 }
             }
 
-            GarsaTec.Common.Helpers.Settings.FinishInitAppTask.SetResult(true);
+            GarsaTec.Common.Helpers.Settings.FinishInitAppTask.TrySetResult(true);
         }
 
         public async Task<bool> GetAllDanhMucAsync()

@@ -146,8 +146,8 @@ namespace GarsaTec.Initialization.ViewModels
         {
 
 
-            // An empty or blank phone number skips the format check; a null one throws on Trim.
-            if (UserProfile.DienThoai.Trim().Length > 0)
+            // An empty, blank or missing phone number skips the format check.
+            if (UserProfile.DienThoai?.Trim().Length > 0)
             {
                 if (!StringHelper.IsPhoneNumber(UserProfile.DienThoai))
                 {
@@ -182,8 +182,9 @@ namespace GarsaTec.Initialization.ViewModels
             actions.Add("Thoát");
 
             var action = await _pageDialogService.DisplayActionSheetAsync("Bạn chọn ảnh từ?", "", "", actions.ToArray());
-            // The chosen label, including "Thoát", is passed as is; the service decides what each
-            // one means.
+            // "Thoát" or a dismissed sheet picks no photo; the service takes "Camera" or the gallery.
+            if (action != "Camera" && action != "Thư viện")
+                return;
             UpdateAvatarTask = _staffProfileService.UpdateAvata(UserProfile, action);
         }
 
