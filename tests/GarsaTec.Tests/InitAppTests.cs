@@ -19,7 +19,6 @@ using GarsaTec.Common.Events;
 using GarsaTec.Common.Services;
 using GarsaTec.Initialization.ViewModels;
 using GarsaTec.Initialization.Views;
-using GarsaTec.Models;
 using GarsaTec.MyTicket.Services;
 using GarsaTec.TimVe.ViewModels;
 using GarsaTec.TimVe.Views;
@@ -63,9 +62,9 @@ namespace GarsaTec.Tests
             // buyer, an invoice and a booking.
             var token = await ServerTokenAsync();
             await CallAsync("api/TaiKhoan/AddCungChangByTaiKhoanID", new { MaGaDi = "HNO", MaGaDen = "HUE" }, token);
-            await CallAsync("api/TaiKhoan/UpdateThongTinNguoiDiTauByTaiKhoanID", new { Id = 0, HoTen = "Trần Thị Đồng Bộ", SoGiayTo = "036190001234", PThuc = 1 }, token);
-            await CallAsync("api/TaiKhoan/UpdateThongTinNguoiDatVeByTaiKhoanID", new { Id = 0, HoTen = "Lê Văn Mua", SoGiayTo = "001088004321", Email = "mua@example.vn", Mobile = "0987654321" }, token);
-            await CallAsync("api/TaiKhoan/AddThongTinHoaDonByTaiKhoanID", new { CongTy = "Công ty Đồng Bộ", MST = "0101234567", DiaChi = "1 Tràng Tiền, Hà Nội" }, token);
+            var passenger = await CallAsync("api/TaiKhoan/UpdateThongTinNguoiDiTauByTaiKhoanID", new { Id = 0, HoTen = "Trần Thị Đồng Bộ", SoGiayTo = "036190001234", PThuc = 1 }, token);
+            var buyer = await CallAsync("api/TaiKhoan/UpdateThongTinNguoiDatVeByTaiKhoanID", new { Id = 0, HoTen = "Lê Văn Mua", SoGiayTo = "001088004321", Email = "mua@example.vn", Mobile = "0987654321" }, token);
+            var invoice = await CallAsync("api/TaiKhoan/AddThongTinHoaDonByTaiKhoanID", new { CongTy = "Công ty Đồng Bộ", MST = "0101234567", DiaChi = "1 Tràng Tiền, Hà Nội" }, token);
             var bookingCode = await BookOneSeatAsync(token);
 
             await SignInAsync();
@@ -86,6 +85,12 @@ namespace GarsaTec.Tests
                 && !checkOut.getListNguoiDatVeCache().Any(x => x.UserName == User)
                 && !checkOut.getListHoaDonCache().Any(x => x.UserName == User)
                 && !bookings.getDSBookingInfo().Any(b => b.UserName == User));
+
+            // The account as it was for the other tests (the server keeps no way to drop a route).
+            await CallAsync("api/TaiKhoan/DeleteThongTinNguoiDiTauByTaiKhoanID", new { Id = (long)passenger["Data"]["Id"] }, token);
+            await CallAsync("api/TaiKhoan/DeleteThongTinNguoiDatVeByTaiKhoanID", new { Id = (long)buyer["Data"]["Id"] }, token);
+            await CallAsync("api/TaiKhoan/DeleteThongTinHoaDonByTaiKhoanID", new { Id = (long)invoice["Data"]["Id"] }, token);
+            await CallAsync("api/TaiKhoan/DeleteBookingCodeByTaiKhoanID", new { BookingCode = bookingCode }, token);
         }
 
         [Fact]
