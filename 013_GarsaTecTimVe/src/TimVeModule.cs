@@ -1,3 +1,5 @@
+using GarsaTec.MyTicket.ViewModels;
+using GarsaTec.MyTicket.Views;
 using GarsaTec.TimVe.Services;
 using GarsaTec.TimVe.ViewModels;
 using GarsaTec.TimVe.Views;
@@ -25,7 +27,8 @@ namespace GarsaTec.TimVe
             containerRegistry.RegisterForNavigation<ThongTinNgay, ThongTinNgayPageViewModel>("ThongTinNgay");
             containerRegistry.RegisterForNavigation<DanhSachTau, DanhSachTauPageViewModel>("DanhSachTau");
             containerRegistry.RegisterForNavigation<ChiTietTau, ChiTietTauPageViewModel>("ChiTietTau");
-            containerRegistry.RegisterForNavigation<WebViewDanhMuc, WebViewDanhMucViewModel>("WebViewDanhMuc");
+            // The help page is the same web-view page that shows an invoice.
+            containerRegistry.RegisterForNavigation<WebViewHoaDon, WebViewHoaDonViewModel>("WebViewDanhMuc");
         }
     }
 }

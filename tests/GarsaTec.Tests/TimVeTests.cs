@@ -10,6 +10,8 @@ using GarsaTec.Authentication.Views;
 using GarsaTec.Common.Helpers;
 using GarsaTec.Common.Models;
 using GarsaTec.Host;
+using GarsaTec.MyTicket.ViewModels;
+using GarsaTec.MyTicket.Views;
 using GarsaTec.TimVe.Cells.SoDoToa;
 using GarsaTec.TimVe.Controls.SoDoToa;
 using GarsaTec.TimVe.ViewModels;
@@ -397,9 +399,9 @@ namespace GarsaTec.Tests
         public async Task OpensTheHelpPage()
         {
             var home = await Home();
-            var page = await Opens<WebViewDanhMuc>(() => Tap(home, Vm<HomePageViewModel>(home).ChonHuongDanHoTroCommand));
+            var page = await Opens<WebViewHoaDon>(() => Tap(home, Vm<HomePageViewModel>(home).ChonHuongDanHoTroCommand));
             Assert.Equal((Configuration.Website + "#/huongdan", T("Helper")),
-                await On(() => (((UrlWebViewSource)Find<WebView>(page).Source).Url, Vm<WebViewDanhMucViewModel>(page).TieuDe)));
+                await On(() => (((UrlWebViewSource)Find<WebView>(page).Source).Url, Vm<WebViewHoaDonViewModel>(page).TieuDe)));
             await Leave();
         }
 
