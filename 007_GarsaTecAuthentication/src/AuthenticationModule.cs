@@ -17,9 +17,8 @@ namespace GarsaTec.Authentication
 
         public void RegisterTypes(IContainerRegistry containerRegistry)
         {
-            // One session for the whole app: both hold it, and the service subscribes in its
-            // constructor.
-            containerRegistry.RegisterSingleton<IDataService, DataService>();
+            // One session for the whole app: the service subscribes in its constructor. Its
+            // IDataService is the initialization module's DataService.
             containerRegistry.RegisterSingleton<IAuthenticationService, AuthenticationService>();
             containerRegistry.RegisterSingleton<IExternalLoginProvider, ExternalLoginProvider>();
 

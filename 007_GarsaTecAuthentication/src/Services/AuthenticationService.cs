@@ -330,6 +330,15 @@ namespace GarsaTec.Authentication.Services
                     });
                 }
                 _memberInfo = null;
+                // The account and the saved password go with the session; CleanSettings clears
+                // the tokens and saves.
+                Settings.Current.UserName = null;
+                Settings.Current.PassWord = null;
+                Settings.Current.MatKhau = null;
+                Settings.Current.UserFullName = null;
+                Settings.Current.TaiKhoanID = 0;
+                Settings.Current.UserProfile = null;
+                Settings.Current.AccessToken1 = null;
                 _dataService.CleanSettings();
             }
             catch (Exception)

@@ -19,6 +19,7 @@ namespace GarsaTec.Initialization
             // One instance: the module and App resolve it, and it subscribes in its constructor.
             containerRegistry.RegisterSingleton<IInitAppService, InitAppService>();
             containerRegistry.RegisterSingleton<IDataService, DataService>();
+            containerRegistry.RegisterSingleton<GarsaTec.Authentication.Services.IDataService, DataService>();
             containerRegistry.RegisterSingleton<IStaffProfileService, StaffProfileService>();
             containerRegistry.RegisterForNavigation<AccountDetail, AccountDetailViewModel>("AccountDetail");
         }

@@ -8,7 +8,7 @@ namespace GarsaTec.Initialization.Services
     /// <summary>
     /// Local cache for settings, tokens and dev server addresses, all kept for 48 hours.
     /// </summary>
-    public class DataService : IDataService
+    public class DataService : IDataService, GarsaTec.Authentication.Services.IDataService
     {
         const string _keysettings = "Settings";
         public DataService()
@@ -104,6 +104,32 @@ namespace GarsaTec.Initialization.Services
             TrySetCache<string>("dev_file", Configuration.Dev_File_url, TimeSpan.FromHours(48));
             TrySetCache<string>("dev_sock", Configuration.Dev_Socket_url, TimeSpan.FromHours(48));
             TrySetCache<string>("dev_auth", Configuration.Dev_KeyCloak_Root, TimeSpan.FromHours(48));
+        }
+
+        /// <summary>
+        /// Stores one developer config entry, as SaveDevConfig() stores each of them.
+        /// </summary>
+        public void SaveDevConfig(string key, string val)
+        {
+            TrySetCache<string>(key, val, TimeSpan.FromHours(48));
+        }
+
+        /// <summary>
+        /// Puts the saved developer switches back into Configuration. A key that was never saved
+        /// (or has expired) leaves its value as it is.
+        /// </summary>
+        public void GetDevConfig()
+        {
+            if (bool.TryParse(TryGetCache<string>("product_env"), out bool env))
+            {
+                Configuration.product_env = env;
+            }
+            Configuration.Dev_Web_api = TryGetCache<string>("dev_webapi") ?? Configuration.Dev_Web_api;
+            Configuration.Dev_Mobile_api = TryGetCache<string>("dev_mobapi") ?? Configuration.Dev_Mobile_api;
+            Configuration.Dev_DanhMuc_api = TryGetCache<string>("dev_dmapi") ?? Configuration.Dev_DanhMuc_api;
+            Configuration.Dev_File_url = TryGetCache<string>("dev_file") ?? Configuration.Dev_File_url;
+            Configuration.Dev_Socket_url = TryGetCache<string>("dev_sock") ?? Configuration.Dev_Socket_url;
+            Configuration.Dev_KeyCloak_Root = TryGetCache<string>("dev_auth") ?? Configuration.Dev_KeyCloak_Root;
         }
 
     }
