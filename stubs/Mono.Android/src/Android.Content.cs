@@ -1,4 +1,4 @@
-// Stand-in for Android.Content, .PM and .Res (Mono.Android): contexts, intents, the manifest enums that the
+// Stand-in for Android.Content, .PM and .Res (Mono.Android): contexts, the clipboard, intents, the manifest enums that the
 // [Activity] attribute takes, the installed package's info (read from the AndroidManifest.xml that ships
 // beside the app, as a device reads the installed one) and the device resources (screen metrics).
 using System;
@@ -13,8 +13,10 @@ namespace Android.Content
     public abstract class Context : Java.Lang.Object
     {
         public const string NotificationService = "notification";
+        public const string ClipboardService = "clipboard";
 
-        private readonly Dictionary<string, Java.Lang.Object> services = new Dictionary<string, Java.Lang.Object>();
+        // The system services: one of each for the whole device.
+        private static readonly Dictionary<string, Java.Lang.Object> services = new Dictionary<string, Java.Lang.Object>();
 
         public virtual Android.Content.Res.Resources Resources => Android.Content.Res.Resources.System;
 
@@ -22,13 +24,29 @@ namespace Android.Content
 
         public virtual PM.PackageManager PackageManager => PM.PackageManager.Installed;
 
+        public virtual PM.ApplicationInfo ApplicationInfo => PM.PackageManager.Installed.ApplicationInfo;
+
+        public virtual ContentResolver ContentResolver { get; } = new ContentResolver();
+
+        /// <summary>The app's cache folder (in the machine's temporary folder, named after the package).</summary>
+        public virtual Java.IO.File CacheDir
+        {
+            get
+            {
+                var path = Path.Combine(Path.GetTempPath(), PackageName, "cache");
+                Directory.CreateDirectory(path);
+                return new Java.IO.File(path);
+            }
+        }
+
         public virtual Java.Lang.Object GetSystemService(string name)
         {
             lock (services)
             {
                 if (!services.TryGetValue(name, out var service))
                 {
-                    service = name == NotificationService ? new Android.App.NotificationManager() : null;
+                    service = name == NotificationService ? new Android.App.NotificationManager()
+                        : name == ClipboardService ? new ClipboardManager() : (Java.Lang.Object)null;
                     services[name] = service;
                 }
                 return service;
@@ -36,10 +54,47 @@ namespace Android.Content
         }
     }
 
+    /// <summary>The device clipboard: one clip at a time.</summary>
+    public class ClipboardManager : Java.Lang.Object
+    {
+        public ClipData PrimaryClip { get; set; }
+    }
+
+    public class ClipData : Java.Lang.Object
+    {
+        private readonly Item[] items;
+
+        private ClipData(string label, params Item[] items)
+        {
+            Label = label;
+            this.items = items;
+        }
+
+        public string Label { get; }
+
+        public int ItemCount => items.Length;
+
+        public static ClipData NewPlainText(string label, string text) => new ClipData(label, new Item(text));
+
+        public Item GetItemAt(int index) => items[index];
+
+        public class Item : Java.Lang.Object
+        {
+            public Item(string text)
+            {
+                Text = text;
+            }
+
+            public string Text { get; }
+        }
+    }
+
     public class Intent : Java.Lang.Object
     {
         public const string ActionMain = "android.intent.action.MAIN";
         public const string ActionView = "android.intent.action.VIEW";
+        public const string ActionPick = "android.intent.action.PICK";
+        public const string ActionGetContent = "android.intent.action.GET_CONTENT";
         public const string CategoryDefault = "android.intent.category.DEFAULT";
         public const string CategoryBrowsable = "android.intent.category.BROWSABLE";
         public const string CategoryLauncher = "android.intent.category.LAUNCHER";
@@ -57,6 +112,10 @@ namespace Android.Content
 
         public string DataString { get; set; }
 
+        public Android.Net.Uri Data { get; set; }
+
+        public string Type { get; private set; }
+
         public ICollection<string> Categories { get; } = new List<string>();
 
         public Bundle Extras { get; private set; }
@@ -70,6 +129,18 @@ namespace Android.Content
         public Intent PutExtra(string name, string value)
         {
             (Extras ??= new Bundle()).PutString(name, value);
+            return this;
+        }
+
+        public Intent PutExtra(string name, IParcelable value)
+        {
+            (Extras ??= new Bundle()).PutParcelable(name, value);
+            return this;
+        }
+
+        public Intent SetType(string type)
+        {
+            Type = type;
             return this;
         }
     }
@@ -123,6 +194,12 @@ namespace Android.Content.PM
         None = 0,
     }
 
+    public class ApplicationInfo : Java.Lang.Object
+    {
+        /// <summary>The app icon's resource id (0: the manifest names none).</summary>
+        public int Icon { get; set; }
+    }
+
     public class PackageInfo : Java.Lang.Object
     {
         public string PackageName { get; set; }
@@ -145,6 +222,14 @@ namespace Android.Content.PM
         internal static PackageManager Installed => installed ??= new PackageManager(ReadManifest(Path.Combine(AppContext.BaseDirectory, "AndroidManifest.xml")));
 
         internal string PackageName => info.PackageName;
+
+        internal ApplicationInfo ApplicationInfo { get; } = new ApplicationInfo();
+
+        /// <summary>The intent that opens the package as its launcher icon does.</summary>
+        public Intent GetLaunchIntentForPackage(string packageName)
+        {
+            return packageName == info.PackageName ? new Intent(Intent.ActionMain).AddCategory(Intent.CategoryLauncher) : null;
+        }
 
         public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags)
         {
