@@ -62,6 +62,34 @@ namespace GarsaTec.Tests
             await LeaveAsync();
         }
 
+        [Fact]
+        public async Task ARoundTripPassengerIsRestoredByTheReturnSeatWhenTheOutboundSeatChanged()
+        {
+            var train = await TrainWithHeldSeatsAsync(1, 5, 1);
+            var page = await PassengersAsync(train);
+            var row = await Get(() => page.DanhSachHK.Single());
+            await Run(() => { row.HoTen = "Phan Văn Về"; row.SoGiayTo = "031999888"; });
+            app.Host.Answers.Enqueue(T("Yes"));
+            await Run(() => page.NhaVeCommand.Execute(row.VeChieuDi));
+            await app.WaitUntil(() => row.VeChieuDi == null && Settings.DanhSachVeXinChieuDi.Count == 0);
+            await Run(() => page.GoBackCommand.Execute());
+            await OnTopAsync(train);
+
+            // Another outbound seat, then on with the same return seat.
+            var leg = await Get(() => train.TieuDeText);
+            await Run(() => train.GoBackCommand.Execute());
+            await app.WaitUntil(() => train.TieuDeText != leg);
+            await TapFreeSeatsAsync(train, () => Settings.DanhSachVeXinChieuDi, 1);
+            await Run(() => train.OkCommand.Execute());
+            await app.WaitUntil(() => train.TieuDeText == leg && !train.IsLoading && train.DanhSachVeXin == Settings.DanhSachVeXinChieuVe);
+            page = await PassengersAsync(train);
+            row = await Get(() => page.DanhSachHK.Single());
+            Assert.NotNull(row.VeChieuDi);
+            Assert.Equal(Settings.DanhSachVeXinChieuVe.Single().TicketId, row.VeChieuVe.TicketId);
+            Assert.Equal("Phan Văn Về", row.HoTen);
+            Assert.Equal("031999888", row.SoGiayTo);
+            await LeaveAsync();
+        }
 
         [Fact]
         public async Task PassengerDetailsTakeNameIdAndTypeWithItsBirthDateChecks()
@@ -326,23 +354,25 @@ namespace GarsaTec.Tests
             await app.WaitUntil(() => page.NguoiDatVe.Id > 0);
             Assert.Contains((await AccountDataAsync())["ListThongTinNguoiDatVe"], x => (string)x["HoTen"] == passenger && (string)x["Mobile"] == "0911222333");
 
-            // Edit it.
+            // Edit the first one: it becomes the buyer.
             list = await OpenAsync<DanhSachThongTinNguoiMuaViewModel>(() => page.ChonNhapThongTinNguoiMuaCommand.Execute());
             await Run(() => list.TapChonUpdateNguoiDatVeCommand.Execute());
             Assert.True(await Get(() => list.DSNguoiGarsaTec.All(x => x.IsShowIconUpdate)));
-            form = await OpenAsync<ThongTinNguoiMuaChiTietViewModel>(() => list.TapUpdateNguoiDatVeCommand.Execute(list.DSNguoiGarsaTec.First(x => x.HoTen == passenger)));
-            Assert.Equal("0911222333", await Get(() => form.SoDienThoai));
+            form = await OpenAsync<ThongTinNguoiMuaChiTietViewModel>(() => list.TapUpdateNguoiDatVeCommand.Execute(list.DSNguoiGarsaTec.First(x => x.HoTen == first)));
+            Assert.Equal("0912345678", await Get(() => form.SoDienThoai));
             await Run(() => { form.SoDienThoai = "0911444555"; form.OkCommand.Execute(); });
             await OnTopAsync(page);
+            Assert.Equal(first, await Get(() => page.NguoiDatVe.HoTen));
             Assert.Equal("0911444555", await Get(() => page.NguoiDatVe.Mobile));
-            Assert.Contains((await AccountDataAsync())["ListThongTinNguoiDatVe"], x => (string)x["HoTen"] == passenger && (string)x["Mobile"] == "0911444555");
+            Assert.Contains((await AccountDataAsync())["ListThongTinNguoiDatVe"], x => (string)x["HoTen"] == first && (string)x["Mobile"] == "0911444555");
 
-            // Delete the first one.
+            // Delete it.
+            var id = (long)(await AccountDataAsync())["ListThongTinNguoiDatVe"].First(x => (string)x["HoTen"] == first)["Id"];
             list = await OpenAsync<DanhSachThongTinNguoiMuaViewModel>(() => page.ChonNhapThongTinNguoiMuaCommand.Execute());
             app.Host.Answers.Enqueue(T("Yes"));
-            await Run(() => list.TapDeleteNguoiDatVeCommand.Execute(list.DSNguoiGarsaTec.First(x => x.HoTen == first)));
-            await app.WaitUntil(() => list.DSNguoiGarsaTec.All(x => x.HoTen != first));
-            Assert.DoesNotContain((await AccountDataAsync())["ListThongTinNguoiDatVe"], x => (string)x["HoTen"] == first);
+            await Run(() => list.TapDeleteNguoiDatVeCommand.Execute(list.DSNguoiGarsaTec.Single(x => x.Id == id)));
+            await app.WaitUntil(() => list.DSNguoiGarsaTec.All(x => x.Id != id));
+            Assert.DoesNotContain((await AccountDataAsync())["ListThongTinNguoiDatVe"], x => (long)x["Id"] == id);
             await LeaveAsync();
             await SignOutAsync();
         }

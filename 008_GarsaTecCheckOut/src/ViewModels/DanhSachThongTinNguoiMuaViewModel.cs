@@ -31,6 +31,7 @@ namespace GarsaTec.CheckOut.ViewModels
         #region Fields
 
         private BookingPerson _nguoiDatVe;
+        private BookingPerson _nguoiDatVeSua;
         private ObservableCollection<BookingPerson> _dsNguoiGarsaTec;
         private ObservableCollection<ThongTinHanhKhach> _dsNguoiDiTau;
 
@@ -129,7 +130,7 @@ namespace GarsaTec.CheckOut.ViewModels
                         // Matching is by Key, which this screen assigns as a new GUID for every
                         // entry it adds, so it identifies an entry even when its contact fields
                         // are edited.
-                        var nguoimua = _dsNguoiGarsaTec.Where(x => x.Key == _nguoiDatVe.Key).FirstOrDefault();
+                        var nguoimua = _dsNguoiGarsaTec.Where(x => x.Key == _nguoiDatVeSua.Key).FirstOrDefault();
                         if (nguoimua != null)
                         {
                             int indexed = _dsNguoiGarsaTec.IndexOf(nguoimua);
@@ -331,9 +332,10 @@ namespace GarsaTec.CheckOut.ViewModels
         private async void OnTapUpdateNguoiDatVeCommandExecuted(object obj)
         {
             BookingPerson item = obj as BookingPerson;
+            _nguoiDatVeSua = item;
 
-            // The tapped entry is passed for editing; on return the entry is found by the buyer's
-            // Key in the update branch.
+            // The tapped entry is passed for editing; on return the entry is found by its Key in
+            // the update branch.
             var nextparams = new NavigationParameters
             {
                 { "nguoidatve", item },

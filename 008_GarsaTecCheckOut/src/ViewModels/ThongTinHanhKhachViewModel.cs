@@ -167,7 +167,7 @@ namespace GarsaTec.CheckOut.ViewModels
                         if (Settings.DanhSachHK != null)
                         {
                             ThongTinHanhKhach hk = Settings.DanhSachHK
-                                                                    .Where(x => x.VeChieuDi.TicketId == item.TicketId)
+                                                                    .Where(x => x.VeChieuDi != null && x.VeChieuDi.TicketId == item.TicketId)
                                                                     .FirstOrDefault();
                             if (hk != null)
                             {
@@ -213,7 +213,7 @@ namespace GarsaTec.CheckOut.ViewModels
                             if (Settings.DanhSachHK != null && String.IsNullOrEmpty(thongTinHK.HoTen) && string.IsNullOrEmpty(thongTinHK.SoGiayTo))
                             {
                                 ThongTinHanhKhach hk = Settings.DanhSachHK
-                                                                        .Where(x => x.VeChieuVe != null && x.VeChieuVe.TicketId == item.TicketId)
+                                                                        .Where(x => x.VeChieuVe != null && x.VeChieuVe.TicketId == thongTinHK.VeChieuVe.TicketId)
                                                                         .FirstOrDefault();
                                 if (hk != null)
                                 {
