@@ -54,7 +54,8 @@ namespace GarsaTec.Tests
             await app.WaitUntil(() => page.XacNhanText != countdown);
 
             var other = await Get(() => page.DanhSachHK[1].HoTen);
-            await Run(() => { page.DanhSachHK[0].HoTen = "Trần Văn An"; page.DanhSachHK[0].SoGiayTo = "012345678"; page.GoBackCommand.Execute(); });
+            await PassengerAsync(page, 0, "Trần Văn An", "012345678");
+            await Run(() => page.GoBackCommand.Execute());
             page = await PassengersAsync(train);
             Assert.Equal("Trần Văn An", page.DanhSachHK[0].HoTen);
             Assert.Equal("012345678", page.DanhSachHK[0].SoGiayTo);
@@ -68,7 +69,7 @@ namespace GarsaTec.Tests
             var train = await TrainWithHeldSeatsAsync(1, 5, 1);
             var page = await PassengersAsync(train);
             var row = await Get(() => page.DanhSachHK.Single());
-            await Run(() => { row.HoTen = "Phan Văn Về"; row.SoGiayTo = "031999888"; });
+            await PassengerAsync(page, 0, "Phan Văn Về", "031999888");
             app.Host.Answers.Enqueue(T("Yes"));
             await Run(() => page.NhaVeCommand.Execute(row.VeChieuDi));
             await app.WaitUntil(() => row.VeChieuDi == null && Settings.DanhSachVeXinChieuDi.Count == 0);
@@ -128,8 +129,13 @@ namespace GarsaTec.Tests
             Assert.Equal("Lê Thị Bình", row.HoTen);
             Assert.Equal(2, row.DoiTuong.MaPT);
             var ve = row.VeChieuDi;
-            await app.WaitUntil(() => ve.GiamGiaPT == (int)Math.Round(ve.GiaVe * 0.25 - 0.0001));
+            await app.WaitUntil(() => ve.GiamGiaPT == Percent(ve.GiaVe, 25));
             Assert.Equal(ve.GiaVe - ve.GiamGiaPT + ve.BaoHiem, ve.TienThu);
+
+            // Dropped, so that the child does not come back when the seat is held again.
+            app.Host.Answers.Enqueue(T("Yes"));
+            await Run(() => page.NhaVeCommand.Execute(ve));
+            await app.WaitUntil(() => app.Host.CurrentPage.BindingContext is ChiTietTauPageViewModel);
             await LeaveAsync();
         }
 
