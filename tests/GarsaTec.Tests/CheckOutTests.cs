@@ -472,6 +472,15 @@ namespace GarsaTec.Tests
             await Run(() => PopupNavigation.Instance.PopAllAsync());
             await Run(() => methods.GoBackCommand.Execute());
             await MyTicketsAsync();
+
+            // Once paid, the server turns a change of method down.
+            await MarkPaidAsync(code);
+            methods = await OpenAsync<PhuongThucThanhToanPageViewModel>(() => tickets.ChonThanhToanCommand.Execute(booking));
+            lines = app.Host.Lines.Count;
+            await Run(() => { methods.ItemSelectedCommand.Execute(methods.DSPhuongThucThanhToanTrucTuyen.Single(x => x.MaPTTT == "VNP")); methods.OkCommand.Execute(); });
+            await AlertAsync(T("Error_message") + " | Đặt chỗ đã được thanh toán", lines);
+            await Run(() => methods.GoBackCommand.Execute());
+            await MyTicketsAsync();
         }
 
         // ------------------------------------------------------------------ helpers
