@@ -95,8 +95,16 @@ namespace Prism.Navigation
             {
                 var leaving = PageUtilities.DisplayedPages(PageUtilities.GetTopPage(_application)).ToList();
                 var oldModals = oldMain?.Navigation.ModalStack.ToList() ?? new List<Page>();
-                for (var i = oldModals.Count; i > 0; i--)
-                    await oldMain.Navigation.PopModalAsync(false);
+                Popping = true;
+                try
+                {
+                    for (var i = oldModals.Count; i > 0; i--)
+                        await oldMain.Navigation.PopModalAsync(false);
+                }
+                finally
+                {
+                    Popping = false;
+                }
                 _application.MainPage = page;
                 PageUtilities.Invoke<INavigationAware>(leaving, aware => aware.OnNavigatedFrom(parameters));
                 OnNavigatedToNewPage(page, parameters);
@@ -138,11 +146,28 @@ namespace Prism.Navigation
                 var modal = page.Parent as NavigationPage ?? page;
                 if (!ReferenceEquals(_application.MainPage?.Navigation.ModalStack.LastOrDefault(), modal))
                     throw new InvalidOperationException("the page is not on top of a navigation or modal stack");
-                await modal.Navigation.PopModalAsync(animated);
+                Popping = true;
+                try
+                {
+                    await modal.Navigation.PopModalAsync(animated);
+                }
+                finally
+                {
+                    Popping = false;
+                }
                 popped = modal;
                 returnedTo = PageUtilities.GetTopPage(_application);
             }
 
+            OnPopped(popped, returnedTo, parameters);
+        }
+
+        // True while this service pops a modal page itself.
+        internal static bool Popping { get; private set; }
+
+        internal static void OnPopped(Page popped, Page returnedTo, NavigationParameters parameters = null)
+        {
+            parameters = parameters ?? Prepare(null, NavigationMode.Back);
             PageUtilities.Invoke<INavigationAware>(PageUtilities.DisplayedPages(popped), aware => aware.OnNavigatedFrom(parameters));
             PageUtilities.Invoke<INavigationAware>(PageUtilities.DisplayedPages(returnedTo), aware => aware.OnNavigatedTo(parameters));
             PageUtilities.DestroyPage(popped);

@@ -26,6 +26,12 @@ namespace Prism
             ContainerExtension = container;
             Container = container;
             RegisterRequiredTypes(container);
+            // A modal page that the system's back button closes hears what GoBackAsync would say.
+            ModalPopped += (sender, e) =>
+            {
+                if (!PageNavigationService.Popping)
+                    PageNavigationService.OnPopped(e.Modal, PageUtilities.GetTopPage(this));
+            };
             platformInitializer?.RegisterTypes(container);
             RegisterTypes(container);
 
