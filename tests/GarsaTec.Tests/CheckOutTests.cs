@@ -360,7 +360,7 @@ namespace GarsaTec.Tests
             await app.WaitUntil(() => page.NguoiDatVe.Id > 0);
             Assert.Contains((await AccountDataAsync())["ListThongTinNguoiDatVe"], x => (string)x["HoTen"] == passenger && (string)x["Mobile"] == "0911222333");
 
-            // Edit the first one: it becomes the buyer.
+            // Edit the first one: it becomes the buyer, and the one added stays an entry of its own.
             list = await OpenAsync<DanhSachThongTinNguoiMuaViewModel>(() => page.ChonNhapThongTinNguoiMuaCommand.Execute());
             await Run(() => list.TapChonUpdateNguoiDatVeCommand.Execute());
             Assert.True(await Get(() => list.DSNguoiGarsaTec.All(x => x.IsShowIconUpdate)));
@@ -372,13 +372,16 @@ namespace GarsaTec.Tests
             Assert.Equal("0911444555", await Get(() => page.NguoiDatVe.Mobile));
             Assert.Contains((await AccountDataAsync())["ListThongTinNguoiDatVe"], x => (string)x["HoTen"] == first && (string)x["Mobile"] == "0911444555");
 
-            // Delete it.
-            var id = (long)(await AccountDataAsync())["ListThongTinNguoiDatVe"].First(x => (string)x["HoTen"] == first)["Id"];
+            // Delete the one added: only it goes, here and on the server.
+            var id = (long)(await AccountDataAsync())["ListThongTinNguoiDatVe"].First(x => (string)x["HoTen"] == passenger)["Id"];
             list = await OpenAsync<DanhSachThongTinNguoiMuaViewModel>(() => page.ChonNhapThongTinNguoiMuaCommand.Execute());
+            Assert.Single(await Get(() => list.DSNguoiGarsaTec.Where(x => x.HoTen == first).ToList()));
             app.Host.Answers.Enqueue(T("Yes"));
             await Run(() => list.TapDeleteNguoiDatVeCommand.Execute(list.DSNguoiGarsaTec.Single(x => x.Id == id)));
             await app.WaitUntil(() => list.DSNguoiGarsaTec.All(x => x.Id != id));
+            Assert.Single(await Get(() => list.DSNguoiGarsaTec.Where(x => x.HoTen == first).ToList()));
             Assert.DoesNotContain((await AccountDataAsync())["ListThongTinNguoiDatVe"], x => (long)x["Id"] == id);
+            Assert.Contains((await AccountDataAsync())["ListThongTinNguoiDatVe"], x => (string)x["HoTen"] == first);
             await LeaveAsync();
             await SignOutAsync();
         }

@@ -8,6 +8,7 @@ namespace GarsaTec.CheckOut.ViewModels
     using Infra.Common.Form.Helpers;
     using Infra.Common.Form.Models;
     using Infra.Common.ViewModels;
+    using Newtonsoft.Json;
     using GarsaTec.Common.Dto;
     using GarsaTec.Common.Helpers;
     using GarsaTec.Common.Models;
@@ -176,8 +177,8 @@ namespace GarsaTec.CheckOut.ViewModels
                         var checkExits = _dsNguoiGarsaTec.Where(x => (x.SoGiayTo == _nguoiDatVe.SoGiayTo && x.HoTen == _nguoiDatVe.HoTen && x.Email == _nguoiDatVe.Email && x.Mobile == _nguoiDatVe.Mobile)).FirstOrDefault();
                         if (checkExits == null)
                         {
-                            // The buyer object itself is added to the cache, so the cached entry
-                            // and the booking's buyer are the same instance from here on.
+                            // A copy of the buyer is added to the cache, so a later change of the
+                            // buyer (picking or editing another entry) leaves this entry as saved.
                             _nguoiDatVe.Key = Guid.NewGuid().ToString();
                             _nguoiDatVe.UserName = Settings.Current.UserName;
                             _nguoiDatVe.TaiKhoanID = Settings.Current.TaiKhoanID;
@@ -200,7 +201,7 @@ namespace GarsaTec.CheckOut.ViewModels
 
                             // The cache entry is added whether or not the user is signed in;
                             // guests keep their entries only locally.
-                            _dataService.getListNguoiDatVeCache().Add(_nguoiDatVe);
+                            _dataService.getListNguoiDatVeCache().Add(JsonConvert.DeserializeObject<BookingPerson>(JsonConvert.SerializeObject(_nguoiDatVe)));
                         }
                     }
 

@@ -16,6 +16,7 @@ using Plugin.InputKit.Shared.Validations;
 using GarsaTec.Common.Helpers;
 using GarsaTec.CheckOut.Services;
 using GarsaTec.Common.Dto;
+using Newtonsoft.Json;
 
 namespace GarsaTec.CheckOut.ViewModels
 {
@@ -334,9 +335,9 @@ namespace GarsaTec.CheckOut.ViewModels
                     _nguoiDatVe.TaiKhoanID = Settings.Current.TaiKhoanID;
                 }
 
-                // Added for guests too, and no duplicate check is made, so repeated saves add the
-                // same object again.
-                _dataService.getListNguoiDatVeCache().Add(_nguoiDatVe);
+                // Added for guests too, and no duplicate check is made, so repeated saves add it
+                // again. The cache gets a copy, so a later change of the buyer leaves it as saved.
+                _dataService.getListNguoiDatVeCache().Add(JsonConvert.DeserializeObject<BookingPerson>(JsonConvert.SerializeObject(_nguoiDatVe)));
             }
 
             var p = new NavigationParameters();
