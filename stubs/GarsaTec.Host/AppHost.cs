@@ -148,25 +148,27 @@ namespace GarsaTec.Host
             return url.EndsWith("/", StringComparison.Ordinal) ? url : url + "/";
         }
 
-        /// <summary>Points every server address of the app at one server, with the development settings.</summary>
+        /// <summary>
+        /// Points every server address of the app at one server, the production ones the shipped app
+        /// uses and the development ones its developer switch picks; product_env stays as the app sets it.
+        /// </summary>
         public static void PointAppAt(string url)
         {
-            Configuration.product_env = false;
-            Configuration.Dev_GarsaTec_api = url;
-            Configuration.Dev_KhuyenMai_api = url;
-            Configuration.Dev_web = url;
-            Configuration.Dev_msg = url;
-            Configuration.Dev_Auth = url;
-            Configuration.Dev_Auth_FogotPassword = url;
-            Configuration.Dev_MGarsaTec_api = url;
-            Configuration.Dev_KeyCloak_Root = url;
-            Configuration.Dev_Web_api = url;
-            Configuration.Dev_Mobile_api = url;
-            Configuration.Dev_DanhMuc_api = url;
-            Configuration.Dev_File_url = url;
-            Configuration.Dev_Admin_url = url;
-            Configuration.Dev_HoaDonHN_web = url;
-            Configuration.Dev_HoaDonSG_web = url;
+            Configuration.Pro_GarsaTec_api = Configuration.Dev_GarsaTec_api = url;
+            Configuration.Pro_KhuyenMai_api = Configuration.Dev_KhuyenMai_api = url;
+            Configuration.Pro_web = Configuration.Dev_web = url;
+            Configuration.Pro_msg = Configuration.Dev_msg = url;
+            Configuration.Pro_Auth = Configuration.Dev_Auth = url;
+            Configuration.Pro_Auth_FogotPassword = Configuration.Dev_Auth_FogotPassword = url;
+            Configuration.Pro_MGarsaTec_api = Configuration.Dev_MGarsaTec_api = url;
+            Configuration.Pro_KeyCloak_Root = Configuration.Dev_KeyCloak_Root = url;
+            Configuration.Pro_Web_api = Configuration.Dev_Web_api = url;
+            Configuration.Pro_Mobile_api = Configuration.Dev_Mobile_api = url;
+            Configuration.Pro_DanhMuc_api = Configuration.Dev_DanhMuc_api = url;
+            Configuration.Pro_File_url = Configuration.Dev_File_url = url;
+            Configuration.Pro_Admin_url = Configuration.Dev_Admin_url = url;
+            Configuration.Pro_HoaDonHN_web = Configuration.Dev_HoaDonHN_web = url;
+            Configuration.Pro_HoaDonSG_web = Configuration.Dev_HoaDonSG_web = url;
         }
 
         private void Open(string dataDirectory, TimeSpan timeout)

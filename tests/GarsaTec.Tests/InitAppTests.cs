@@ -106,10 +106,7 @@ namespace GarsaTec.Tests
                 vm.UserProfile.SoGiayPhepLX = "790123456789";
                 vm.UserProfile.NgayHetHanGPLX = new DateTime(2031, 5, 1);
             });
-            var from = app.Host.Lines.Count;
-            app.Host.Answers.Enqueue(T("Agree"));
-            await app.Host.InvokeAsync(() => vm.SaveCommand.Execute());
-            await app.Host.WaitForLineAsync(l => l.Contains("Cập nhật thông tin tài khoản thành công."), from: from);
+            await SaveProfileAsync(vm);
             var profile = await ServerProfileAsync();
             Assert.Equal("0901234567", (string)profile["DienThoai"]);
             Assert.Equal("12 Lê Lợi, Huế", (string)profile["DiaChi"]);
@@ -126,10 +123,7 @@ namespace GarsaTec.Tests
 
             // The account's own phone number back, with the photo.
             await app.Host.InvokeAsync(() => vm.UserProfile.DienThoai = phone);
-            from = app.Host.Lines.Count;
-            app.Host.Answers.Enqueue(T("Agree"));
-            await app.Host.InvokeAsync(() => vm.SaveCommand.Execute());
-            await app.Host.WaitForLineAsync(l => l.Contains("Cập nhật thông tin tài khoản thành công."), from: from);
+            await SaveProfileAsync(vm);
             Assert.Equal(await app.Host.InvokeAsync(() => vm.Avartar), (string)(await ServerProfileAsync())["Avarta"]);
 
             await CloseAccountDetailAsync(vm);
@@ -175,27 +169,45 @@ namespace GarsaTec.Tests
         }
 
         [Fact]
-        public async Task VersionCheckOffersTheStoreVersionTheSettingsGive()
+        public async Task TheStartOffersANewerStoreVersionAndLaterGoesOnIntoTheApp()
         {
-            // The check App.OnInitialized runs in production: the installed version (1.0) is older
-            // than the store's (1.1) but still served, so the update is offered, not required.
-            var events = await app.Host.InvokeAsync(Resolve<IEventAggregator>);
-            var from = app.Host.Lines.Count;
-            var required = await Task.Run(() =>
+            // The installed version (1.0) is older than the store's (1.1) but still served, so the
+            // update is offered, not required; nobody answers, so "Later" is chosen.
+            var server = AppFixture.StartServer("--AppStoreVersion=1.1", _ => { }, out var url);
+            try
             {
-                var isRequired = Xamarin.Forms.DependencyService.Get<IAssemblyInfoService>().IsLatestVersion();
-                if (Infra.Common.Helpers.Settings.UpdateVersionURL != null)
-                {
-                    events.GetEvent<UpdateAppVersion>().Publish(isRequired);
-                }
-                return isRequired;
-            });
-            Assert.False(required);
-            Assert.Equal("market://details?id=com.garsatec.droid", Infra.Common.Helpers.Settings.UpdateVersionURL);
-            // Nobody answers, so "Later" is chosen and the app keeps running.
-            var alert = await app.Host.WaitForLineAsync(l => l.StartsWith("ALERT: " + T("Message_new_version1")), from: from);
-            Assert.Contains(T("Message_new_version5") + " 1.1 (" + T("Message_new_version4") + ": 1.0)", alert);
-            Assert.EndsWith("-> " + T("Message_new_version3"), alert);
+                using var process = StartHost(url, out var lines);
+                var alert = await WaitForAsync(process, lines, l => l.StartsWith("ALERT: " + T("Message_new_version1")));
+                Assert.Contains(T("Message_new_version5") + " 1.1 (" + T("Message_new_version4") + ": 1.0)", alert);
+                Assert.EndsWith("-> " + T("Message_new_version3"), alert);
+                process.StandardInput.WriteLine("quit");
+                await WaitForAsync(process, lines, l => l == "The app has quit.");
+                Assert.Contains("PAGE: HomePage", lines);
+            }
+            finally
+            {
+                server.Kill();
+                server.Dispose();
+            }
+        }
+
+        [Fact]
+        public async Task ASavedProfileIsShownAgainAfterARestartAndALaterSaveKeepsIt()
+        {
+            await SignInAsync();
+            var vm = await OpenAccountDetailAsync();
+            await app.Host.InvokeAsync(() => { vm.UserProfile.SoGiayPhepLX = "790555666777"; vm.UserProfile.DiaChi = "3 Hùng Vương, Huế"; });
+            await SaveProfileAsync(vm);
+            await CloseAccountDetailAsync(vm);
+
+            app.Restart();
+            vm = await OpenAccountDetailAsync();
+            Assert.Equal("790555666777", await app.Host.InvokeAsync(() => vm.UserProfile.SoGiayPhepLX));
+            await app.Host.InvokeAsync(() => vm.UserProfile.DiaChi = "5 Lê Lợi, Huế");
+            await SaveProfileAsync(vm);
+            Assert.Equal("790555666777", (string)(await ServerProfileAsync())["SoGiayPhepLX"]);
+            await CloseAccountDetailAsync(vm);
+            await SignOutAsync();
         }
 
         [Fact]
@@ -239,34 +251,15 @@ namespace GarsaTec.Tests
         [Fact]
         public async Task BackOnTheTabsWarnsFirstAndQuitsOnTheSecondPress()
         {
-            // A second app of its own, since quitting ends it: the host, as a user starts it.
-            var host = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/GarsaTec.Host/bin",
-                new DirectoryInfo(AppContext.BaseDirectory).Parent.Name, "net10.0/GarsaTec.Host.dll"));
-            var start = new ProcessStartInfo("dotnet", "\"" + host + "\"") { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
-            start.Environment["GARSATEC_SERVER"] = app.ServerUrl;
-            start.Environment["MONKEYCACHE_DIR"] = Path.Combine(Path.GetTempPath(), "garsatec-back-" + Guid.NewGuid().ToString("N"));
-            using (var process = Process.Start(start))
-            {
-                var lines = new List<string>();
-                async Task<string> WaitForAsync(Func<string, bool> match)
-                {
-                    string line;
-                    while ((line = await process.StandardOutput.ReadLineAsync().WaitAsync(TimeSpan.FromSeconds(60))) != null)
-                    {
-                        lines.Add(line);
-                        if (match(line))
-                            return line;
-                    }
-                    throw new Exception("The host ended. Lines:\n" + string.Join("\n", lines));
-                }
-                await WaitForAsync(l => l == "PAGE: HomePage");
-                process.StandardInput.WriteLine("back");
-                await WaitForAsync(l => l.StartsWith("TOAST: "));
-                process.StandardInput.WriteLine("back");
-                await WaitForAsync(l => l == "The app has quit.");
-                Assert.True(process.WaitForExit(30000));
-                Assert.Equal(0, process.ExitCode);
-            }
+            // A second app of its own, since quitting ends it.
+            using var process = StartHost(app.ServerUrl, out var lines);
+            await WaitForAsync(process, lines, l => l == "PAGE: HomePage");
+            process.StandardInput.WriteLine("back");
+            await WaitForAsync(process, lines, l => l.StartsWith("TOAST: "));
+            process.StandardInput.WriteLine("back");
+            await WaitForAsync(process, lines, l => l == "The app has quit.");
+            Assert.True(process.WaitForExit(30000));
+            Assert.Equal(0, process.ExitCode);
         }
 
         [Fact]
@@ -328,6 +321,39 @@ namespace GarsaTec.Tests
         {
             await OpenFromMenuAsync("Logout");
             await app.WaitUntil(() => string.IsNullOrEmpty(Settings.Current.UserName));
+        }
+
+        /// <summary>The host in a process of its own against <paramref name="serverUrl"/>, as a user starts it, on fresh device data.</summary>
+        private static Process StartHost(string serverUrl, out List<string> lines)
+        {
+            var host = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/GarsaTec.Host/bin",
+                new DirectoryInfo(AppContext.BaseDirectory).Parent.Name, "net10.0/GarsaTec.Host.dll"));
+            var start = new ProcessStartInfo("dotnet", "\"" + host + "\"") { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
+            start.Environment["GARSATEC_SERVER"] = serverUrl;
+            start.Environment["MONKEYCACHE_DIR"] = Path.Combine(Path.GetTempPath(), "garsatec-host-" + Guid.NewGuid().ToString("N"));
+            lines = new List<string>();
+            return Process.Start(start);
+        }
+
+        /// <summary>Reads the host's screen lines into <paramref name="lines"/> up to the first that matches.</summary>
+        private static async Task<string> WaitForAsync(Process process, List<string> lines, Func<string, bool> match)
+        {
+            string line;
+            while ((line = await process.StandardOutput.ReadLineAsync().WaitAsync(TimeSpan.FromSeconds(60))) != null)
+            {
+                lines.Add(line);
+                if (match(line))
+                    return line;
+            }
+            throw new Exception("The host ended. Lines:\n" + string.Join("\n", lines));
+        }
+
+        private async Task SaveProfileAsync(AccountDetailViewModel vm)
+        {
+            var from = app.Host.Lines.Count;
+            app.Host.Answers.Enqueue(T("Agree"));
+            await app.Host.InvokeAsync(() => vm.SaveCommand.Execute());
+            await app.Host.WaitForLineAsync(l => l.Contains("Cập nhật thông tin tài khoản thành công."), from: from);
         }
 
         private async Task<AccountDetailViewModel> OpenAccountDetailAsync()

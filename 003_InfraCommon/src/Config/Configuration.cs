@@ -25,14 +25,14 @@ namespace Infra.Common.Config
 
         public static string Pro_MGarsaTec_api = "";
 
-        private const string Pro_KeyCloak_Root = "https://account.ticketing.example/auth/realms/Logistic/";
-        private const string Pro_Web_api = "http://api.transport.example/";
-        private const string Pro_Mobile_api = "http://mapi.transport.example/";
+        public static string Pro_KeyCloak_Root = "https://account.ticketing.example/auth/realms/Logistic/";
+        public static string Pro_Web_api = "http://api.transport.example/";
+        public static string Pro_Mobile_api = "http://mapi.transport.example/";
 
-        private const string Pro_DanhMuc_api = "http://danhmuc.transport.example/";
+        public static string Pro_DanhMuc_api = "http://danhmuc.transport.example/";
         private const string Pro_Socket_url = "ws://socket.transport.example/mqtt";
-        private const string Pro_File_url = "http://files.transport.example/";
-        private const string Pro_Admin_url = "http://admin.transport.example/";
+        public static string Pro_File_url = "http://files.transport.example/";
+        public static string Pro_Admin_url = "http://admin.transport.example/";
         private const string Pro_GPS_url = "http://admin.transport.example/#/vantai/timkiemgpsdaukeo/chitiet/";
 
         #endregion

@@ -35,11 +35,12 @@ namespace GarsaTec.Server.Data
         public Store(string dataPath, IConfiguration cfg)
         {
             Data = JsonConvert.DeserializeObject<DataFile>(File.ReadAllText(dataPath));
-            // Numbers of the Settings section can be overridden by the command line or GARSATEC_<Name>.
-            foreach (var f in typeof(ServerSettings).GetFields().Where(f => f.FieldType == typeof(int)))
+            // Numbers and texts of the Settings section can be overridden by the command line or GARSATEC_<Name>.
+            foreach (var f in typeof(ServerSettings).GetFields().Where(f => f.FieldType == typeof(int) || f.FieldType == typeof(string)))
             {
                 var v = cfg[f.Name] ?? Environment.GetEnvironmentVariable("GARSATEC_" + f.Name);
-                if (int.TryParse(v, out var n)) f.SetValue(Data.Settings, n);
+                if (f.FieldType == typeof(string) && v != null) f.SetValue(Data.Settings, v);
+                else if (int.TryParse(v, out var n)) f.SetValue(Data.Settings, n);
             }
             foreach (var a in Data.Accounts) SeedAccount(a);
             _sweeper = new Timer(_ => Sweep(), null, 1000, 1000);

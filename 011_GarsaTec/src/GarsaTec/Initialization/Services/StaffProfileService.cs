@@ -20,10 +20,13 @@ namespace GarsaTec.Initialization.Services
     {
         IEventAggregator _eventAggregator;
         IMediaService _mediaService;
+        IDataService _dataService;
 
         public StaffProfileService(IEventAggregator eventAggregator,
-                                   IMediaService mediaService)
+                                   IMediaService mediaService,
+                                   IDataService dataService)
         {
+            _dataService = dataService;
             _eventAggregator = eventAggregator;
             _mediaService = mediaService;
         }
@@ -40,6 +43,7 @@ namespace GarsaTec.Initialization.Services
                     Settings.Current.UserProfile = input;
                     Settings.Current.UserName = Settings.Current.UserProfile.UserName;
                     Settings.Current.UserFullName = Settings.Current.UserProfile.TenNV;
+                    _dataService.SaveSettings();
 
                     _eventAggregator.GetEvent<UpdateUserInfo>().Publish(new BackGrndMsg("UpdateUserInfo",
                                                         "Finish update user infor",
