@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 using GarsaTec.Authentication.ViewModels;
 using GarsaTec.Authentication.Views;
 using GarsaTec.Common.Helpers;
+using GarsaTec.Common.Services;
 using GarsaTec.TimVe.ViewModels;
 using GarsaTec.TimVe.Views;
 using GarsaTec.ViewModels;
@@ -141,7 +142,10 @@ namespace GarsaTec.Tests
         public async Task ChangesThePasswordAndSignsInWithTheNewOne()
         {
             var email = await RegisterAsync("Abc12345");
-            await SignInAsync(email, "Abc12345");
+            var login = await OpenAsync<Login, LoginViewModel>("Login");
+            await app.Host.InvokeAsync(() => login.LuuTK = true);
+            await SignInAsync(email, "Abc12345", login);
+            var tokens = new List<string> { Settings.Current.AccessToken };
             var change = await OpenAsync<ChangePassword, ChangePasswordViewModel>("ChangePassword");
             var lines = app.Host.Lines.Count;
             await app.Host.InvokeAsync(() => { change.Password = "Abc12345"; change.NewPassword = "abcdefgh"; change.ConfirmPassword = "Xyz98764"; change.OkCommand.Execute(); });
@@ -158,8 +162,13 @@ namespace GarsaTec.Tests
             await AlertAsync(T("Password_changed_successfully"), lines);
             await MenuAsync();
             Assert.Equal(email, Settings.Current.UserName);
-            await SignOutAsync();
-            await SignInAsync(email, "Xyz98765");
+            tokens.Add(Settings.Current.AccessToken);
+
+            // The next start signs in again with the password kept: the new one.
+            app.Restart();
+            await MenuAsync();
+            Assert.Equal(email, Settings.Current.UserName);
+            Assert.DoesNotContain(Settings.Current.AccessToken, tokens);
             await SignOutAsync();
         }
 
@@ -178,12 +187,18 @@ namespace GarsaTec.Tests
         [Fact]
         public async Task SignsInWithGoogleRegisteringTheAccountTheFirstTime()
         {
+            // The station list that a first opening reads from the device, saved there by the start.
+            Func<List<string>> stations = () => new CommonDataService().getListGaBacNam().Select(x => x.TenGa).ToList();
+            await app.WaitUntil(() => stations().Contains("Huế"));
             var email = NewEmail();
             var oauth = await OpenAsync<OAuthLoginPage, OAuthLoginPageViewModel>("OAuthLoginPage");
             await app.Host.InvokeAsync(() => { oauth.Email = ""; oauth.GoogleLoginCommand.Execute(); });
             Assert.Equal(T("Email_is_not_correct_format"), oauth.Message);
             await SignInExternallyAsync(oauth, email, x => x.GoogleLoginCommand);
             Assert.Equal(email, Settings.Current.UserName);
+            // Once the session has started (the staff profile is in), the app's data is still there.
+            await app.WaitUntil(() => Settings.Current.UserProfile?.FileAPIKey != null);
+            Assert.Contains("Huế", await app.Host.InvokeAsync(stations));
             await SignOutAsync();
 
             // Known now: the same account signs in again; Facebook may not take its e-mail.

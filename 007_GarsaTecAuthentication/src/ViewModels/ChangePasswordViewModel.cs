@@ -35,14 +35,17 @@ namespace GarsaTec.Authentication.ViewModels
         private IAuthenticationService _authenticationService { get; }
         private IPageDialogService _pageDialogService { get; }
         private IEventAggregator _eventAggregator { get; }
+        private IDataService _dataService { get; }
         private Task ChangePassTask;
         [Obsolete]
         public ChangePasswordViewModel(INavigationService navigationService
             , IAuthenticationService authenticationService
             , IEventAggregator eventAggregator
             , IPageDialogService pageDialogService
+            , IDataService dataService
              ) : base(navigationService)
         {
+            _dataService = dataService;
             _eventAggregator  = eventAggregator;
             _authenticationService = authenticationService;
             _pageDialogService = pageDialogService;
@@ -387,6 +390,7 @@ namespace GarsaTec.Authentication.ViewModels
                         Settings.Current.UserProfile.TenNV = info.displayName;
                         Settings.Current.UserProfile.Email = info.email;
                         Settings.Current.UserProfile.DienThoai = info.phone;
+                        _dataService.SaveSettings();
                         MessagingCenter.Send<ChangePasswordViewModel, string>(this, "Login", null);
 
                         

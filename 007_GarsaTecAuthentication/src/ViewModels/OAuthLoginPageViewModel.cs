@@ -22,6 +22,7 @@ namespace GarsaTec.Authentication.ViewModels
         private IAuthenticationService _authenticationService { get; }
         private IExternalLoginProvider _externalLoginProvider { get; }
         private IEventAggregator _eventAggregator { get; }
+        private IDataService _dataService { get; }
         private string _Email;
         private string _Message;
         private bool _IsLoading;
@@ -30,8 +31,10 @@ namespace GarsaTec.Authentication.ViewModels
             , IAuthenticationService authenticationService
             , IExternalLoginProvider externalLoginProvider
             , IEventAggregator eventAggregator
+            , IDataService dataService
             ) : base(navigationService)
         {
+            _dataService = dataService;
             _authenticationService = authenticationService;
             _externalLoginProvider = externalLoginProvider;
             _eventAggregator = eventAggregator;
@@ -133,6 +136,8 @@ namespace GarsaTec.Authentication.ViewModels
                 Email = string.IsNullOrEmpty(info.email) ? account.Email : info.email,
                 DienThoai = info.phone
             };
+            // Saved before Start_InitApp, which keeps the cached data only for the saved user.
+            _dataService.SaveSettings();
 
             if (Settings.FinishInitAppTask == null || Settings.FinishInitAppTask.Task.IsCompleted)
             {

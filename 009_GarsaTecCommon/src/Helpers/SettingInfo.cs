@@ -17,7 +17,10 @@ namespace GarsaTec.Common.Helpers
         public string UserName { get; set; }
         public string UserFullName { get; set; }
         public long TaiKhoanID { get; set; }
-        public string PassWord { get; set; }
+        /// <summary>
+        /// The same value as MatKhau, under the name the change of password writes.
+        /// </summary>
+        public string PassWord { get => MatKhau; set => MatKhau = value; }
         /// <summary>
         /// The password kept when the user chose to remember the sign-in (LuuTK).
         /// </summary>
