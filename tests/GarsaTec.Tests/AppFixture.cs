@@ -64,14 +64,14 @@ namespace GarsaTec.Tests
         }
 
         /// <summary>
-        /// Closes the app and opens it again on the same device data, as the user would, against
-        /// <paramref name="serverUrl"/> (null: the tests' server). A new process knows no store address yet.
+        /// Closes the app and opens it again on the same device data, as the user would. A new process
+        /// knows no store address yet.
         /// </summary>
-        public void Restart(string serverUrl = null)
+        public void Restart()
         {
             Host.Stop();
             Infra.Common.Helpers.Settings.UpdateVersionURL = null;
-            Host = AppHost.Start(serverUrl ?? ServerUrl, data);
+            Host = AppHost.Start(ServerUrl, data);
         }
 
         /// <summary>What the server wrote to its console, such as the one-time codes it "sends".</summary>
