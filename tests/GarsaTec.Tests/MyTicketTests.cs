@@ -11,6 +11,7 @@ using GarsaTec.CheckOut.Services;
 using GarsaTec.CheckOut.ViewModels;
 using GarsaTec.CheckOut.Views;
 using GarsaTec.Common.Dto;
+using GarsaTec.Common.Events;
 using GarsaTec.Common.Helpers;
 using GarsaTec.Common.Models;
 using GarsaTec.MyTicket.Controls.Popups;
@@ -173,6 +174,28 @@ namespace GarsaTec.Tests
             await app.WaitUntil(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is KetQuaThanhToan);
             await CloseAllAsync();
             await Ui(() => vm.TapAllCommand.Execute());
+        }
+
+        [Fact]
+        public async Task APaymentMethodUpdateThatCannotReachTheServerReportsItsError()
+        {
+            var code = await SaveBookingAsync();
+            var service = await ResolveAsync<IMyTicketService>();
+            var update = (await ResolveAsync<IEventAggregator>()).GetEvent<FinishUpdatePaymentMethodEvent>();
+            BackGrndMsg reported = null;
+            var token = update.Subscribe(m => reported = m);
+            var (pro, dev) = (Configuration.Pro_GarsaTec_api, Configuration.Dev_GarsaTec_api);
+            try
+            {
+                Configuration.Pro_GarsaTec_api = Configuration.Dev_GarsaTec_api = "http://127.0.0.1:9/";
+                await service.UpdatePaymentMethodAsync(new UpdateBookingInput { BookingCode = code, CongTT = "VNP" });
+                Assert.Equal(("ERROR", T("Update_error_payment_method")), (reported?.Code, reported?.Message));
+            }
+            finally
+            {
+                (Configuration.Pro_GarsaTec_api, Configuration.Dev_GarsaTec_api) = (pro, dev);
+                update.Unsubscribe(token);
+            }
         }
 
         [Fact]

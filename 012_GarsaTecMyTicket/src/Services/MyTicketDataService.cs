@@ -115,7 +115,7 @@ namespace GarsaTec.MyTicket.Services
 
         public void ClearCache()
         {
-            Barrel.Current.Empty();
+            Barrel.Current.EmptyAll();
         }
 
         public void ClearData()

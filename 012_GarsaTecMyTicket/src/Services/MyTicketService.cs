@@ -134,9 +134,7 @@ namespace GarsaTec.MyTicket.Services
                 }
                 else
                 {
-                    // When the call itself fails, this outcome is published on
-                    // FinishGetBookingsEvent, not on FinishUpdatePaymentMethodEvent.
-                    _eventAggregator.GetEvent<FinishGetBookingsEvent>().Publish(new BackGrndMsg("ERROR", "Update_error_payment_method".GetStringTransplated()));
+                    _eventAggregator.GetEvent<FinishUpdatePaymentMethodEvent>().Publish(new BackGrndMsg("ERROR", "Update_error_payment_method".GetStringTransplated()));
                 }
                 result = null;
                 return;
@@ -169,7 +167,7 @@ namespace GarsaTec.MyTicket.Services
                 if (!isDownLoadAll)
                 {
                     ResponseDetail<BookingInfoOutput> result = await DatabaseApiAdapter.GetBookingInfosAsync(new BookingInfoInput {  bookingCode = booking.BookingPerson.BookingCode, mobile = booking.BookingPerson.Mobile, email = booking.BookingPerson.Email});
-                    if ((result.StatusCode == 0) && (result.Data != null))
+                    if ((result.StatusCode == 0) && (result.Data != null) && (result.Data.BookingInfos != null))
                     {
                         BookingInfoItem b = result.Data.BookingInfos.Where(x => x.TicketId == ve.TicketId).FirstOrDefault();
                         if (b != null && !string.IsNullOrEmpty(b.PDFUrl))
