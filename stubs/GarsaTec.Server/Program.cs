@@ -208,7 +208,7 @@ Api("api/GarsaTec/NhaVeList", (i, c) => Ok1(new
 Api("giave/KhuyenMai/GetKhuyenMaiOnly", (i, c) => Ok1(store.Promotions(i)));
 Api("api/GarsaTec/SaveBookings", (i, c) => Ok1(store.SaveBooking(i, Caller(c), BaseUrl(c))));
 Api("api/GarsaTec/UpdatePaymentMethod", (i, c) => Ok1(store.UpdatePaymentMethod(i, BaseUrl(c))));
-Api("api/GarsaTec/GetBookingStatus", (i, c) => store.BookingByCode(Store.Str(i, "BookingCode")) is Booking b ? Ok1(store.Status(b)) : Fail1("Không tìm thấy mã đặt chỗ"));
+Api("api/GarsaTec/GetBookingStatus", (i, c) => store.BookingByCode(Store.Str(i, "BookingCode")) is Booking b ? Ok1(store.Status(b, Store.Num(i, "PaymentId"))) : Fail1("Không tìm thấy mã đặt chỗ"));
 Api("api/GarsaTec/CheckAdultTicket", (i, c) => Ok1(store.CheckAdult(i)));
 Api("api/GarsaTec/GetBookingInfos", (i, c) =>
     store.FindBooking(Store.Str(i, "bookingCode"), Store.Str(i, "email"), Store.Str(i, "mobile")) is Booking b ? Ok1(store.BookingInfos(b, BaseUrl(c))) : Fail1("Không tìm thấy đặt chỗ"));

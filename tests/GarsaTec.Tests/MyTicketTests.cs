@@ -296,6 +296,7 @@ namespace GarsaTec.Tests
             var (info, booking) = await OpenReturnInfoAsync(seats: 2);
             var tickets = await Ui(() => info.BookingTraVe.VeChieuDi.DanhSachVe.ToList());
             Assert.True(await Ui(() => info.IsEnabledTraVe && info.IsShow));
+            Assert.Equal((short)BookingStatus.Paid, await Ui(() => info.BookingTraVe.Status));
             Assert.Equal(booking.VeChieuDi.DanhSachVe.Select(t => t.TicketId), tickets.Select(t => t.TicketID));
             foreach (var t in tickets)
             {
@@ -331,6 +332,11 @@ namespace GarsaTec.Tests
             await Ui(() => list.GoBackCommand.Execute());
             Assert.True(await Ui(() => list.IsNoneRequestTraVe && app.Host.CurrentPage == page));
             await CloseAllAsync();
+
+            // The countdown ends with its page.
+            var left = await Ui(() => list.CountDownResend);
+            await Task.Delay(2500);
+            Assert.Equal(left, await Ui(() => list.CountDownResend));
         }
 
         [Fact]

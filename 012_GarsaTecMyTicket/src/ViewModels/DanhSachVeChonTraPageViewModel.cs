@@ -16,6 +16,7 @@ using Prism.Common;
 using Prism.Events;
 using Prism.Navigation;
 using Prism.Services;
+using Xamarin.Forms;
 
 namespace GarsaTec.MyTicket.ViewModels
 {
@@ -283,8 +284,10 @@ namespace GarsaTec.MyTicket.ViewModels
         /// </summary>
         async void onFinishTaoYeuCauTraVeEvent(BackGrndMsg msg)
         {
-            // The button is unlocked before anything else, so a failed request can be retried.
+            // The buttons are unlocked before anything else, so a failed request or resend can be
+            // retried.
             _isClickedXacNhan = false;
+            _isSendMaXacNhan = false;
             if(msg.Code != "ERROR")
             {
                 // Data is expected to be a YeuCauTraVeOutput whenever Code is not "ERROR".
@@ -299,15 +302,14 @@ namespace GarsaTec.MyTicket.ViewModels
                         _requestGuid     = req.RequestGuid;
                         _countDownResend = req.CountDownResend;
                         _isSendedRequestTraVe = true;
-                        // The new code may be resent again once its countdown has run out.
-                        _isSendMaXacNhan = false;
                         // A new one-second timer is created for each successful request. It drives
                         // the resend countdown from req.CountDownResend; the previous one is
-                        // stopped, so only one timer counts down.
+                        // stopped and disposed, so only one timer counts down.
                         _timer?.Stop();
+                        _timer?.Dispose();
                         _timer = new Timer();
                         _timer.Elapsed +=
-                            new ElapsedEventHandler(timer_Tick);
+                            (s, e) => Device.BeginInvokeOnMainThread(() => timer_Tick(s, e));
                         _timer.Interval = 1000d;
                         _timer.Enabled = true;
                         _timer.Start();
@@ -366,8 +368,9 @@ namespace GarsaTec.MyTicket.ViewModels
 
 #endregion
         /// <summary>
-        /// System.Timers.Timer raises Elapsed on a pool thread, not the UI thread. The field is
-        /// decremented directly, so only GuiLaiMaText and IsDisabledGuiMa are raised.
+        /// System.Timers.Timer raises Elapsed on a pool thread, so each tick is posted to the UI
+        /// thread. The field is decremented directly, so only GuiLaiMaText and IsDisabledGuiMa are
+        /// raised.
         /// </summary>
         void timer_Tick(object sender, EventArgs e)
         {
@@ -392,9 +395,11 @@ namespace GarsaTec.MyTicket.ViewModels
         public override void Destroy()
         {
             // Both subscriptions from the constructor are removed here, so the handlers stop
-            // receiving events once the page is destroyed.
+            // receiving events once the page is destroyed, and the countdown timer ends with it.
             _eventAggregator.GetEvent<FinishTaoYeuCauTraVeEvent>().Unsubscribe(onFinishTaoYeuCauTraVeEvent);
             _eventAggregator.GetEvent<FinishConfirmRequestTraVeEvent>().Unsubscribe(onFinishConfirmRequestTraVeEvent);
+            _timer?.Stop();
+            _timer?.Dispose();
         }
         [Obsolete]
         public DanhSachVeChonTraPageViewModel(INavigationService navigationService, IMyTicketService myTicketServices, IEventAggregator eventAggregator, IPageDialogService pageDialogService) : base(navigationService, eventAggregator, pageDialogService)

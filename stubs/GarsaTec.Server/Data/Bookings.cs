@@ -199,9 +199,10 @@ namespace GarsaTec.Server.Data
             return new { Status = 1, ErrorMsg = "", b.PaymentId, RedirectUrl = PaymentUrl(b, baseUrl) };
         }
 
-        public object Status(Booking b) => new
+        /// <summary>The state of the booking's payment; given a payment id, paid only when that payment is the booking's.</summary>
+        public object Status(Booking b, long? paymentId = null) => new
         {
-            BookingCode = b.Code, b.PaymentId, PaymentStatus = b.Paid ? 1 : 0, b.CongTT,
+            BookingCode = b.Code, b.PaymentId, PaymentStatus = b.Paid && (paymentId ?? b.PaymentId) == b.PaymentId ? 1 : 0, b.CongTT,
             ThoiHanThanhToan = b.Deadline, NgayThanhToan = b.PaidAt, HetHan = b.Expired
         };
 
