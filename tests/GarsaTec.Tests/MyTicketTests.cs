@@ -212,7 +212,9 @@ namespace GarsaTec.Tests
             // The account's bookings are found at sign-in and deleted on the account server first; one
             // already removed there (from another device) is refused and stays.
             var codes = new[] { await SaveBookingAsync(userName: DemoUser), await SaveBookingAsync(userName: DemoUser) };
+            var timer = await Ui(() => Settings.TimerUpdateGUIBooking);
             vm = await SignInAsync();
+            Assert.False(timer.Enabled);
             var data = await ResolveAsync<IMyTicketDataService>();
             var token = await Ui(() => Settings.Current.AccessToken1);
             var own = await Ui(() => codes.Select(c => vm.DanhSachBooking.Single(b => b.BookingPerson.BookingCode == c)).ToArray());

@@ -46,6 +46,7 @@ namespace GarsaTec.MyTicket.ViewModels
         private ObservableCollection<BookingInfo> _danhSachBooking;
         private ObservableCollection<BookingInfo> _danhSachBookingChuaTT;
         private ObservableCollection<BookingInfo> _danhSachBookingChuaDi;
+        private System.Timers.Timer _timer;
         #endregion
 
         #region variable public
@@ -91,11 +92,11 @@ namespace GarsaTec.MyTicket.ViewModels
                 Text = TranslateExtension.GetStringTransplated("Tickets_have_not_gone_yet")
             };
 
-            // Timer is kept in a static Settings slot and a new one replaces the reference on
-            // every construction; Destroy never stops it, so each instance's tick handler stays
-            // attached to its own timer.
-            Settings.TimerUpdateGUIBooking = new System.Timers.Timer();
-            Settings.TimerUpdateGUIBooking.Elapsed += new ElapsedEventHandler(timer_Tick);
+            // Timer is kept in a static Settings slot (the app pauses and resumes it there) and a
+            // new one replaces the reference on every construction; each instance keeps its own
+            // and stops it in Destroy. Ticks are posted to the UI thread.
+            Settings.TimerUpdateGUIBooking = _timer = new System.Timers.Timer();
+            Settings.TimerUpdateGUIBooking.Elapsed += (s, e) => Device.BeginInvokeOnMainThread(() => timer_Tick(s, e));
             // 10000 ms means expired unpaid bookings are re-rendered at most about ten seconds
             // after their hold deadline passes.
             Settings.TimerUpdateGUIBooking.Interval = 10000;
@@ -120,8 +121,6 @@ namespace GarsaTec.MyTicket.ViewModels
             _eventAggregator.GetEvent<FinishDownLoadPDFEvent>().Subscribe(onFinishDownLoadPDFEvent, ThreadOption.UIThread);
             _eventAggregator.GetEvent<FinishDownLoadPDFAllEvent>().Subscribe(onFinishDownLoadPDFAllEvent, ThreadOption.UIThread);
             _eventAggregator.GetEvent<FinishOpenPDFEvent>().Subscribe(onFinishOpenPDFEvent, ThreadOption.UIThread);
-            // RefreshDataEvent is subscribed here but not unsubscribed in Destroy, unlike the five
-            // events above it.
             _eventAggregator.GetEvent<RefreshDataEvent>().Subscribe(RefreshDanhSach, ThreadOption.UIThread);
             //lua chon hanh dong tren view menu booking
             MessagingCenter.Subscribe<MenuBookingPopup, BookingInfo>(this, "thongtintrave", async (sender, booking) =>
@@ -290,8 +289,8 @@ namespace GarsaTec.MyTicket.ViewModels
 
         /// <summary>
         /// The Prism event and MessagingCenter subscriptions are released here, so a main page
-        /// built again (after a sign-in) does not act twice on one message; the timer stays
-        /// attached to this instance.
+        /// built again (after a sign-in) does not act twice on one message; this instance's timer
+        /// is stopped, and taken from the Settings slot unless a newer page holds it there.
         /// </summary>
         public override void Destroy()
         {
@@ -300,6 +299,7 @@ namespace GarsaTec.MyTicket.ViewModels
             _eventAggregator.GetEvent<FinishDownLoadPDFEvent>().Unsubscribe(onFinishDownLoadPDFEvent);
             _eventAggregator.GetEvent<FinishDownLoadPDFAllEvent>().Unsubscribe(onFinishDownLoadPDFAllEvent);
             _eventAggregator.GetEvent<FinishOpenPDFEvent>().Unsubscribe(onFinishOpenPDFEvent);
+            _eventAggregator.GetEvent<RefreshDataEvent>().Unsubscribe(RefreshDanhSach);
             MessagingCenter.Unsubscribe<MenuBookingPopup, BookingInfo>(this, "thongtintrave");
             MessagingCenter.Unsubscribe<CongThanhToanPopup, string>(this, "vecuatoi_thanhtoanthanhcong");
             MessagingCenter.Unsubscribe<CongThanhToanPopup, string>(this, "vecuatoi_thanhtoanloi");
@@ -309,6 +309,12 @@ namespace GarsaTec.MyTicket.ViewModels
             MessagingCenter.Unsubscribe<MenuBookingPopup, BookingInfo>(this, "booking_download");
             MessagingCenter.Unsubscribe<MenuBookingPopup, BookingInfo>(this, "layhoadon");
             MessagingCenter.Unsubscribe<CommonDataService, string>(this, "language");
+            if (Settings.TimerUpdateGUIBooking == _timer)
+            {
+                Settings.TimerUpdateGUIBooking = null;
+            }
+            _timer.Stop();
+            _timer.Dispose();
         }
 
         public override void OnNavigatedTo(INavigationParameters parameters)
