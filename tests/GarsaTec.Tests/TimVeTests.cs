@@ -237,6 +237,10 @@ namespace GarsaTec.Tests
             await Do(() => Click(page, vm.ChonNamKhoang4Command));
             await Showing(vm, 4);
             Assert.Equal(new[] { 4, 5 }, await On(() => vm.DanhSachToaXe.Select(x => x.ToaNo).ToArray()));
+            // The coach a seat group shows hears other buyers' holds.
+            var free = await FreeSeat(vm);
+            await XinVe(await OtherBuyer(vm.Tau), vm.Tau, free);
+            await app.WaitUntil(() => free.Status.Status == 2);
             await Do(() => Tap(page, vm.ItemSelectedToaXeCommand, vm.DanhSachToaXe[1]));
             await Showing(vm, 5);
             Assert.Equal((5, typeof(sodotoa_namkhoang4_An20), 20), await Map(page));
@@ -285,6 +289,12 @@ namespace GarsaTec.Tests
             await Alert("Your_tickets_will_be_dropped_on_return_Do_you_want_to_go_back", lines);
             Assert.Same(page, await On(() => Host.CurrentPage));
             Assert.Equal(2, await ServerStatus(vm.Tau, seats[1]));
+            // The map still hears other buyers.
+            await app.WaitUntil(() => vm.IsConnected);
+            await Task.Delay(500);
+            var free = await FreeSeat(vm);
+            await XinVe(await OtherBuyer(vm.Tau), vm.Tau, free);
+            await app.WaitUntil(() => free.Status.Status == 2);
 
             Host.Answers.Enqueue(T("Yes"));
             await Host.PressBackAsync();
