@@ -70,16 +70,21 @@ namespace GarsaTec.TimVe.ViewModels
             _isChieuDi = true;
             _isLoading = true;
             _datasource = new ObservableCollection<object>();
-            // A new Timer is put in Settings on every construction and is never stopped here, so
-            // each instance keeps its own tick handler on it.
+            // A new Timer is put in Settings on every construction; the one of an earlier visit is
+            // stopped first, so only this instance's tick counts the hold down.
+            if (Settings.TimerDuration != null)
+            {
+                Settings.TimerDuration.Stop();
+                Settings.TimerDuration.Dispose();
+            }
             Settings.TimerDuration = new Timer();
             Settings.TimerDuration.Elapsed += new ElapsedEventHandler(timer_Tick);
             Settings.TimerDuration.Interval = 1000;
             Settings.TimerDuration.Enabled = true;
             Settings.TimerDuration.Start();
             // Results from the background service are delivered on the UI thread, so the handlers
-            // can touch bound collections directly. Destroy unsubscribes these five, but not the
-            // MessagingCenter subscriptions or the hub handlers.
+            // can touch bound collections directly. Destroy unsubscribes these five, the
+            // MessagingCenter subscriptions and the hub connection.
             _eventAggregator.GetEvent<FinishTimKiemChoByToaXeEvent>().Subscribe(onFinishTimKiemChoByToaXeListEvent, ThreadOption.UIThread);
             _eventAggregator.GetEvent<FinishNhaVeEvent>().Subscribe(onFinishNhaVeEvent, ThreadOption.UIThread);
             _eventAggregator.GetEvent<FinishXinVeEvent>().Subscribe(onFinishXinVeEvent, ThreadOption.UIThread);
@@ -149,9 +154,12 @@ namespace GarsaTec.TimVe.ViewModels
             {
                 Settings.TimerDuration.Stop();
                 Settings.TimerDuration.Elapsed -= timer_Tick;
+                Settings.TimerDuration.Dispose();
+                Settings.TimerDuration = null;
             }
             MessagingCenter.Unsubscribe<CommonDataService, string>(this, "language");
             MessagingCenter.Unsubscribe<object, DMLoaiChoVatLy>(this, "nhave");
+            TicketHubConnection.Dispose();
         }
         [Obsolete]
         public override async void OnNavigatedTo(INavigationParameters parameters)
@@ -167,8 +175,8 @@ namespace GarsaTec.TimVe.ViewModels
                 Settings.DanhSachVeXinChieuDi = new ObservableCollection<DMLoaiChoVatLy>();
                 Settings.DanhSachVeXinChieuVe = new ObservableCollection<DMLoaiChoVatLy>();
                 RaisePropertyChanged("XacNhanText");
-                // When the outbound train has no coach list, nothing is loaded and IsLoading stays
-                // true from the constructor.
+                // When the outbound train has no coach list, nothing is loaded and the page shows
+                // that the train has no coach.
                 if (_tau.ToaXes != null)
                 {
                     await _timVeServices.GetBangGiaVeByTauIdAsync(new GetBangGiaVeByTauInput { BookingCode = Settings.BookingCode, DMTauId = _tau.Id });
@@ -209,6 +217,11 @@ namespace GarsaTec.TimVe.ViewModels
                     }
                     _danhSachVeXin = Settings.DanhSachVeXinChieuDi;
                     _danhSachToaXe = new ObservableCollection<DMToaXeVatLy>(_tau.ToaXes.OrderBy(x => x.ToaNo));
+                    RaiseChanged();
+                }
+                else
+                {
+                    _isLoading = false;
                     RaiseChanged();
                 }
             }
@@ -1395,9 +1408,9 @@ namespace GarsaTec.TimVe.ViewModels
         /// </summary>
         private void timer_Tick(object sender, EventArgs e)
         {
-            // The Timer's Elapsed event fires on a thread-pool thread, and the work is pushed onto
-            // another pool thread, so this body does not run on the UI thread.
-            Task.Run(() =>
+            // The Timer's Elapsed event fires on a thread-pool thread; the work is pushed onto the
+            // UI thread, which also changes the held lists and the bound texts.
+            Device.BeginInvokeOnMainThread(() =>
             {
                 if (Settings.Duration > 0)
                 {
@@ -1419,16 +1432,15 @@ namespace GarsaTec.TimVe.ViewModels
         /// </summary>
         public Task UpdateDuration()
         {
+            // The expired holds are copied here, on the UI thread that changes the lists; the
+            // subscriber removes seats from the same lists later on the UI thread.
+            var minutils = Settings.DanhSachVeXinChieuDi.Concat(Settings.DanhSachVeXinChieuVe).Where(x => (x.ThoiHanGiuVe - DateTime.Now).TotalSeconds <= 0).ToList();
             return Task.Run(() =>
             {
-                var minutils = Settings.DanhSachVeXinChieuDi.Concat(Settings.DanhSachVeXinChieuVe).Where(x => (x.ThoiHanGiuVe - DateTime.Now).TotalSeconds <= 0);
                 if (minutils != null && minutils.Count() > 0)
                 {
                     foreach (var item in minutils)
                     {
-                        // Because the query is lazy, it is re-run by Count and again by foreach;
-                        // the subscriber removes seats from the same lists later on the UI thread,
-                        // not during this enumeration.
                         _eventAggregator.GetEvent<FinishNhaVeEvent>().Publish(new BackGrndMsg("Finish_NhaVe", "Nhả vé thành công", item));
                     }
                     minutils = null;
