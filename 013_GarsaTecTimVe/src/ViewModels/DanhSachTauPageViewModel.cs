@@ -738,8 +738,8 @@ namespace GarsaTec.TimVe.ViewModels
         /// <summary>
         /// On success the list for the current leg is replaced and the sort resets to departure
         /// time. An empty or null result sets _danhSachTau to null and shows the empty-state view.
-        /// On "ERROR" the existing lists stay as they are, and a dialog appears only when a message
-        /// is present.
+        /// On "ERROR" the loading ends on the empty-state view, the lists of each leg stay as they
+        /// are, and a dialog appears only when a message is present.
         /// </summary>
         async void onFinishTimKiemTauEvent(BackGrndMsg msg)
         {
@@ -769,7 +769,7 @@ namespace GarsaTec.TimVe.ViewModels
                     // A return train that leaves before the chosen outbound train arrives is
                     // marked as not selectable. The tap handler then shows the alert for it
                     // instead of navigating.
-                    foreach (var tau in DanhSachTauVe)
+                    foreach (var tau in DanhSachTauVe ?? new ObservableCollection<DMTau>())
                     {
                         if (TauDi != null && TauDi.NgayDen > tau.NgayDi)
                         {
@@ -795,6 +795,11 @@ namespace GarsaTec.TimVe.ViewModels
             }
             else
             {
+                // The search is over; the day shown has no list, so the empty-state view shows.
+                _isLoading = false;
+                this._danhSachTau = null;
+                _isNotShowDanhSach = true;
+                RaiseChanged();
                 if (!string.IsNullOrEmpty(msg.Message))
                 {
                     await _pageDialogService.DisplayAlertAsync("Error_message".GetStringTransplated(), msg.Message, "Close".GetStringTransplated());

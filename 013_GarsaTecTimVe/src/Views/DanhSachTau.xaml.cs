@@ -151,6 +151,7 @@ namespace GarsaTec.TimVe.Views
                 VerticalOptions = LayoutOptions.Center
             };
             nextDate.SetBinding(VisualElement.IsEnabledProperty, "IsEnabledTang");
+            nextDate.SetBinding(VisualElement.OpacityProperty, "OpacityTang");
             var nextDateText = new Label
             {
                 HorizontalTextAlignment = TextAlignment.Center,
