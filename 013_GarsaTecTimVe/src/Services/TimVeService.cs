@@ -334,6 +334,10 @@ namespace GarsaTec.TimVe.Services
                 }
                 catch(Exception)
                 {
+                    // A coach without group text or seat types gives no range, rather than the
+                    // range of an earlier train.
+                    nhomCho.KhoangGiaText = "";
+                    nhomCho.RaisePropertyChange("KhoangGiaText");
                 }
             });
         }

@@ -494,7 +494,7 @@ namespace GarsaTec.TimVe.ViewModels
                     task = NavigateAsync("DanhSachGa", _params);
                     return;
                 }
-                
+                return;
             }
             else if(_gaDi.Id == _gaDen.Id)
             {
