@@ -19,7 +19,7 @@ namespace Infra.Common.Config
         public static string Pro_PARTNER_UID = "YOUR_PRO_PARTNER_UID";
         public static string Pro_MaCV = "APP01";
         public static string Pro_msg = "http://msg2.ticketing.example:8324/";
-        public static string Pro_Auth = "http://dev2.cauthentication.ticketing.example:9998/";
+        public static string Pro_Auth = "https://dev2.cauthentication.ticketing.example:9998/";
 
         public static string Pro_Auth_FogotPassword = "http://dev2.authadmin.ticketing.example:10006/";
 

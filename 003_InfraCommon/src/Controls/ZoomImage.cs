@@ -47,7 +47,7 @@ namespace Infra.Common.Controls
                 ImageSource.Uri = new Uri(url);
                 ImageSource.CachingEnabled = false;
 
-                GetStreamFromUrl(url);
+                Source = ImageSource;
             }
         }
 

@@ -30,8 +30,8 @@ namespace Infra.Common.Form.Models
         public string DetailDescription
         {
             get {
-                // hh is a 12-hour clock with no AM/PM marker, so 09:00 and 21:00 print alike.
-                return $"Ngày: {SearchTime.ToString("dd/MM hh:mm")}" + "=> SL: " + NumberResult + " kết quả";
+                // HH is the 24-hour clock, so 09:00 and 21:00 print apart.
+                return $"Ngày: {SearchTime.ToString("dd/MM HH:mm")}" + "=> SL: " + NumberResult + " kết quả";
             }
         }
 

@@ -17,13 +17,13 @@ namespace Infra.Common.Form.Models
         public int RefID { get; set; }
 
         /// <summary>
-        /// 12-hour hh with no AM/PM, so morning and evening times look the same.
+        /// 24-hour HH, so morning and evening times print apart.
         /// </summary>
         public string DateString
         {
             get
             {
-                return CreateDate.ToString("dd/MM hh:mm");
+                return CreateDate.ToString("dd/MM HH:mm");
             }
         }
         public string DetailDescription
