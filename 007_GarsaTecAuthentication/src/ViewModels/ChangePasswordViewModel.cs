@@ -396,7 +396,11 @@ namespace GarsaTec.Authentication.ViewModels
                         
                         OnBackCommandExecuted();
                     }
-             
+                    else
+                    {
+                        await _pageDialogService.DisplayAlertAsync(TranslateExtension.GetStringTransplated("Notification"),
+                            TranslateExtension.GetStringTransplated(info.error_description), TranslateExtension.GetStringTransplated("Close"));
+                    }
                 }
             }
             else

@@ -216,7 +216,8 @@ namespace GarsaTec.Authentication.ViewModels
             RaisePropertyChanged(nameof(TimeOutText));
             RaisePropertyChanged(nameof(GuiLaiMaText));
             RaisePropertyChanged(nameof(IsDisabledGuiMa));
-            _timer.Start();
+            // A resend answered after the page has closed finds no timer to restart.
+            _timer?.Start();
         }
 
         public DelegateCommand BackCommand { get; }
@@ -231,6 +232,9 @@ namespace GarsaTec.Authentication.ViewModels
         {
             _otpCode = null;
             _eventAggregator.GetEvent<ConfirmRegisterMemberEvent>().Unsubscribe(onConfirmRegisterMemberPassEvent);
+            _timer?.Stop();
+            _timer?.Dispose();
+            _timer = null;
         }
         async void onConfirmRegisterMemberPassEvent(BackGrndMsg msg)
         {
@@ -264,18 +268,21 @@ namespace GarsaTec.Authentication.ViewModels
 
         private void timer_Tick(object sender, EventArgs e)
         {
-            if (_countDownResend > 0)
+            Device.BeginInvokeOnMainThread(() =>
             {
-                this._countDownResend--;
-                RaisePropertyChanged(nameof(this.GuiLaiMaText));
-                RaisePropertyChanged(nameof(this.IsDisabledGuiMa));
-            }
-            else
-            {
-                RaisePropertyChanged(nameof(this.GuiLaiMaText));
-                RaisePropertyChanged(nameof(this.IsDisabledGuiMa));
-                _timer.Stop();
-            }
+                if (_countDownResend > 0)
+                {
+                    this._countDownResend--;
+                    RaisePropertyChanged(nameof(this.GuiLaiMaText));
+                    RaisePropertyChanged(nameof(this.IsDisabledGuiMa));
+                }
+                else
+                {
+                    RaisePropertyChanged(nameof(this.GuiLaiMaText));
+                    RaisePropertyChanged(nameof(this.IsDisabledGuiMa));
+                    _timer?.Stop();
+                }
+            });
         }
         #endregion
     }

@@ -112,6 +112,10 @@ namespace GarsaTec.Authentication.ViewModels
         {
             _eventAggregator.GetEvent<FogotPasswordEvent>().Unsubscribe(onFogotPasswordEvent);
             _eventAggregator.GetEvent<ResetPasswordEvent>().Unsubscribe(onResetPasswordEvent);
+            // The countdown ends with the page; the app's resume restarts only a timer still set.
+            Settings.TimerFogotPassword?.Stop();
+            Settings.TimerFogotPassword?.Dispose();
+            Settings.TimerFogotPassword = null;
         }
         #endregion
 
@@ -738,6 +742,7 @@ namespace GarsaTec.Authentication.ViewModels
                         // one tick per second of countdown.
                         // A resend replaces the running countdown rather than adding a second one.
                         Settings.TimerFogotPassword?.Stop();
+                        Settings.TimerFogotPassword?.Dispose();
                         Settings.TimerFogotPassword = new System.Timers.Timer();
                         Settings.TimerFogotPassword.Elapsed += new ElapsedEventHandler(timer_Tick);
                         Settings.TimerFogotPassword.Interval = 1000;
@@ -830,23 +835,26 @@ namespace GarsaTec.Authentication.ViewModels
         #endregion
 
         /// <summary>
-        /// System.Timers.Timer raises this on a thread-pool thread, not the UI thread. Each tick
-        /// removes one second. The tick after the count reaches zero stops the timer, so from 120
-        /// it stops on the 121st tick.
+        /// System.Timers.Timer raises this on a thread-pool thread, so the count and its bound
+        /// texts change on the UI thread. Each tick removes one second. The tick after the count
+        /// reaches zero stops the timer that raised it, so from 120 it stops on the 121st tick.
         /// </summary>
         private void timer_Tick(object sender, EventArgs e)
         {
-            if (_countDownResend > 0)
+            Device.BeginInvokeOnMainThread(() =>
             {
-                _countDownResend -= 1;
-                RaisePropertyChanged("GuiLaiMaText");
-                RaisePropertyChanged("IsDisabledGuiMa");
-            }
-            else
-            {
-                RaisePropertyChanged("IsDisabledGuiMa");
-                Settings.TimerFogotPassword.Stop();
-            }
+                if (_countDownResend > 0)
+                {
+                    _countDownResend -= 1;
+                    RaisePropertyChanged("GuiLaiMaText");
+                    RaisePropertyChanged("IsDisabledGuiMa");
+                }
+                else
+                {
+                    RaisePropertyChanged("IsDisabledGuiMa");
+                    ((Timer)sender).Stop();
+                }
+            });
         }
     }
 }

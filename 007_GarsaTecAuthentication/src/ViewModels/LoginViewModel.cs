@@ -172,42 +172,42 @@ namespace GarsaTec.Authentication.ViewModels
                 Configuration.product_env = false;
                 _dataService.SaveDevConfig("product_env", Configuration.product_env.ToString());
             }
-            else if (!Configuration.product_env && UserName.StartsWith("webapi", StringComparison.Ordinal))
+            else if (!Configuration.product_env && UserName.Length > 7 && UserName.StartsWith("webapi", StringComparison.Ordinal))
             {
                 Configuration.Dev_Web_api = UserName.Substring(7); 
                 _dataService.SaveDevConfig("dev_webapi", Configuration.Dev_Web_api);
                 RaisePropertyChanged(nameof(CurrentDevConfig));
                 return;
             }
-            else if (!Configuration.product_env && UserName.StartsWith("mobapi", StringComparison.Ordinal))
+            else if (!Configuration.product_env && UserName.Length > 7 && UserName.StartsWith("mobapi", StringComparison.Ordinal))
             {
                 Configuration.Dev_Mobile_api = UserName.Substring(7);
                 _dataService.SaveDevConfig("dev_mobapi", Configuration.Dev_Mobile_api);
                 RaisePropertyChanged(nameof(CurrentDevConfig));
                 return;
             }
-            else if (!Configuration.product_env && UserName.StartsWith("dmapi", StringComparison.Ordinal))
+            else if (!Configuration.product_env && UserName.Length > 6 && UserName.StartsWith("dmapi", StringComparison.Ordinal))
             {
                 Configuration.Dev_DanhMuc_api = UserName.Substring(6);
                 _dataService.SaveDevConfig("dev_dmapi", Configuration.Dev_DanhMuc_api);
                 RaisePropertyChanged(nameof(CurrentDevConfig));
                 return;
             }
-            else if (!Configuration.product_env && UserName.StartsWith("file", StringComparison.Ordinal))
+            else if (!Configuration.product_env && UserName.Length > 5 && UserName.StartsWith("file", StringComparison.Ordinal))
             {
                 Configuration.Dev_File_url = UserName.Substring(5);
                 _dataService.SaveDevConfig("dev_file", Configuration.Dev_File_url);
                 RaisePropertyChanged(nameof(CurrentDevConfig));
                 return;
             }
-            else if (!Configuration.product_env && UserName.StartsWith("sock", StringComparison.Ordinal))
+            else if (!Configuration.product_env && UserName.Length > 5 && UserName.StartsWith("sock", StringComparison.Ordinal))
             {
                 Configuration.Dev_Socket_url = UserName.Substring(5);
                 _dataService.SaveDevConfig("dev_sock", Configuration.Dev_Socket_url);
                 RaisePropertyChanged(nameof(CurrentDevConfig));
                 return;
             }
-            else if (!Configuration.product_env && UserName.StartsWith("auth", StringComparison.Ordinal))
+            else if (!Configuration.product_env && UserName.Length > 5 && UserName.StartsWith("auth", StringComparison.Ordinal))
             {
                 Configuration.Dev_KeyCloak_Root = UserName.Substring(5);
                 _dataService.SaveDevConfig("dev_auth", Configuration.Dev_KeyCloak_Root);
