@@ -195,6 +195,10 @@ namespace GarsaTec.Droid
                     base.OnBackPressed();
                 }
             }
+            else
+            {
+                base.OnBackPressed();
+            }
         }
 
         protected override void OnNewIntent(Intent intent)
