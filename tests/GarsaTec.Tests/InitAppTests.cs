@@ -15,6 +15,7 @@ using Firebase.Messaging;
 using GarsaTec.Authentication.ViewModels;
 using GarsaTec.Authentication.Views;
 using GarsaTec.CheckOut.Services;
+using GarsaTec.Common.Models;
 using GarsaTec.Common.Services;
 using GarsaTec.Initialization.ViewModels;
 using GarsaTec.Initialization.Views;
@@ -24,6 +25,7 @@ using GarsaTec.TimVe.Views;
 using GarsaTec.ViewModels;
 using GarsaTec.Views;
 using infra.firebasenotification.droid;
+using Infra.Common.Controls;
 using Infra.Common.Form.Helpers;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -63,6 +65,8 @@ namespace GarsaTec.Tests
             var buyer = await CallAsync("api/TaiKhoan/UpdateThongTinNguoiDatVeByTaiKhoanID", new { Id = 0, HoTen = "Lê Văn Mua", SoGiayTo = "001088004321", Email = "mua@example.vn", Mobile = "0987654321" }, token);
             var invoice = await CallAsync("api/TaiKhoan/AddThongTinHoaDonByTaiKhoanID", new { CongTy = "Công ty Đồng Bộ", MST = "0101234567", DiaChi = "1 Tràng Tiền, Hà Nội" }, token);
             var bookingCode = await BookOneSeatAsync(token);
+            // Cached for the account by an earlier sync: a route whose stations the station list lacked.
+            await app.Host.InvokeAsync(() => Resolve<ICommonDataService>().getListCungChangCache().Add(new CungChangCache { UserName = User }));
 
             await SignInAsync();
             var home = await app.Host.InvokeAsync(() => (HomePageViewModel)Tabs().Children[0].BindingContext);
@@ -162,6 +166,33 @@ namespace GarsaTec.Tests
             HeadlessMedia.GalleryPicture = null;
 
             await CloseAccountDetailAsync(vm);
+            await SignOutAsync();
+        }
+
+        [Fact]
+        public async Task AZoomImageShowsThePictureAtTheAddressItIsGiven()
+        {
+            var address = app.ServerUrl + "files/photo.jpg";
+            var image = await app.Host.InvokeAsync(() => new ZoomImage { ImgURL = address });
+            Assert.Equal(new Uri(address), Assert.IsType<Xamarin.Forms.UriImageSource>(image.Source).Uri);
+        }
+
+        [Fact]
+        public async Task AccountDetailLeftWithoutSavingLeavesTheSavedProfile()
+        {
+            await SignInAsync();
+            var vm = await OpenAccountDetailAsync();
+            var address = await app.Host.InvokeAsync(() => vm.UserProfile.DiaChi);
+            await app.Host.InvokeAsync(() => vm.UserProfile.DiaChi = "9 Trần Phú, Nha Trang");
+            await CloseAccountDetailAsync(vm);
+            Assert.Equal(address, Settings.Current.UserProfile.DiaChi);
+
+            // Saved, then edited again and left: the saved profile stays.
+            vm = await OpenAccountDetailAsync();
+            await SaveProfileAsync(vm);
+            await app.Host.InvokeAsync(() => vm.UserProfile.DiaChi = "9 Trần Phú, Nha Trang");
+            await CloseAccountDetailAsync(vm);
+            Assert.Equal(address, Settings.Current.UserProfile.DiaChi);
             await SignOutAsync();
         }
 

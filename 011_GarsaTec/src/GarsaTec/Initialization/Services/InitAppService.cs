@@ -279,8 +279,9 @@ namespace GarsaTec.Initialization.Services
                 foreach (var booking in _myTicketDataService.getDSBookingInfo())
                 {
                     // && binds tighter than ||, so this reads as (BookingPerson set, BookingCode
-                    // non-empty and Status != 1) OR (Status == 1 and not all downloaded).
-                    if (booking.BookingPerson != null && !string.IsNullOrEmpty(booking.BookingPerson.BookingCode) && booking.Status != 1 || (booking.Status == 1 && !booking.IsDownLoadedAll))
+                    // non-empty and Status != 1) OR (BookingPerson set, Status == 1 and not all
+                    // downloaded); the call below reads BookingPerson either way.
+                    if (booking.BookingPerson != null && !string.IsNullOrEmpty(booking.BookingPerson.BookingCode) && booking.Status != 1 || (booking.BookingPerson != null && booking.Status == 1 && !booking.IsDownLoadedAll))
                     {
                         await _myTicketService.GetBookingInfosAsync(new BookingInfoInput { bookingCode = booking.BookingPerson.BookingCode, mobile = booking.BookingPerson.Mobile, email = booking.BookingPerson.Email });
                     }
@@ -465,7 +466,7 @@ namespace GarsaTec.Initialization.Services
                         // is skipped, so a repeat sync does not fetch it again.
                         foreach (var item in response.Data.ListBooking.OrderByDescending(x => x.DateCreated))
                         {
-                            if (_myTicketDataService.getDSBookingInfo().Where(x => x.BookingPerson.BookingCode == item.BookingCode).FirstOrDefault() == null)
+                            if (_myTicketDataService.getDSBookingInfo().Where(x => x.BookingPerson?.BookingCode == item.BookingCode).FirstOrDefault() == null)
                             {
                                 await _myTicketService.GetBookingInfosAsync(new BookingInfoInput { bookingCode = item.BookingCode, email = item.Email, mobile = item.Mobile });
                             }
@@ -480,7 +481,7 @@ namespace GarsaTec.Initialization.Services
                             // A route is treated as a duplicate when departure station, arrival
                             // station and user all match. GaDi and GaDen come from the station
                             // cache and stay null when the code is not found there.
-                            if (_commonDataService.getListCungChangCache().Where(x => x.GaDi.MaGa == item.MaGaDi && x.GaDen.MaGa == item.MaGaDen && x.UserName == GarsaTec.Common.Helpers.Settings.Current.UserName).FirstOrDefault() == null)
+                            if (_commonDataService.getListCungChangCache().Where(x => x.GaDi?.MaGa == item.MaGaDi && x.GaDen?.MaGa == item.MaGaDen && x.UserName == GarsaTec.Common.Helpers.Settings.Current.UserName).FirstOrDefault() == null)
                             {
                                 item_add = new CungChangCache
                                 {

@@ -9,6 +9,7 @@ using Infra.PhotoCamera.Models;
 using Modules.Initialize.Events;
 using Infra.Common.Form.Models;
 using Infra.Common.Events;
+using Newtonsoft.Json;
 
 namespace GarsaTec.Initialization.Services
 {
@@ -36,11 +37,12 @@ namespace GarsaTec.Initialization.Services
             return Task.Run(async () =>
             {
                 var rs = await Modules.Authentication.Adapter.DatabaseApiAdapter.CapNhatThongTinNhanVienAsync(input, Settings.Current.AccessToken);
-                // StatusCode 0 counts as success. Only then is the stored profile replaced and the
-                // cached name fields refreshed from it.
+                // StatusCode 0 counts as success. Only then is the stored profile replaced by a copy
+                // of the input, so later unsaved edits of the input stay out of it, and the cached
+                // name fields refreshed from it.
                 if (rs.StatusCode == 0)
                 {
-                    Settings.Current.UserProfile = input;
+                    Settings.Current.UserProfile = JsonConvert.DeserializeObject<NhanVienModel>(JsonConvert.SerializeObject(input));
                     Settings.Current.UserName = Settings.Current.UserProfile.UserName;
                     Settings.Current.UserFullName = Settings.Current.UserProfile.TenNV;
                     _dataService.SaveSettings();

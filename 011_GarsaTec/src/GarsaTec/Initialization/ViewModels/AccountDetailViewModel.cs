@@ -4,6 +4,7 @@ using Infra.Common.Form.Helpers;
 using Infra.Common.Form.Models;
 using Infra.Common.Helpers;
 using Infra.Common.ViewModels;
+using Newtonsoft.Json;
 using GarsaTec.Common.Events;
 using GarsaTec.Common.Helpers;
 using GarsaTec.Initialization.Services;
@@ -122,9 +123,9 @@ namespace GarsaTec.Initialization.ViewModels
         public DelegateCommand LogoutCommand { get; }
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
-            // Binds to the same object held by Settings.Current, so edits change the cached
-            // settings before any save.
-            UserProfile = GarsaTec.Common.Helpers.Settings.Current.UserProfile;
+            // Binds to a copy of the profile held by Settings.Current, so edits reach the cached
+            // settings only when a save succeeds.
+            UserProfile = JsonConvert.DeserializeObject<NhanVienModel>(JsonConvert.SerializeObject(GarsaTec.Common.Helpers.Settings.Current.UserProfile));
             RaisePropertyChanged("Avartar");
         }
         #region Cancel method
