@@ -16,6 +16,7 @@ using GarsaTec.TimVe.ViewModels;
 using GarsaTec.ViewModels;
 using GarsaTec.Views;
 using Infra.Common.Form.Helpers;
+using MonkeyCache.FileStore;
 using Newtonsoft.Json.Linq;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
@@ -274,16 +275,7 @@ namespace GarsaTec.Tests
             await MarkPaidAsync(await Get(() => page.NguoiDatVe.BookingCode));
 
             page = await PassengersAsync(await TrainWithHeldSeatsAsync(1));
-            var detail = await OpenAsync<ThongTinHanhKhachChiTietViewModel>(() => page.ChonHanhKhachCommand.Execute(page.DanhSachHK[0]));
-            Assert.Equal(2, await TypeAsync(detail, 2, (await Get(() => page.TauDi.NgayDi)).AddYears(-8)));
-            await Run(() => { detail.HoTen = NewName(); detail.OkCommand.Execute(); });
-            await OnTopAsync(page);
-            await BuyerAsync(page, NewName(), "079123456", "0987654321", "");
-            await PaymentMethodAsync(page, "VNP");
-            if (!await Get(() => page.IsCheckedXacThuc))
-                await Run(() => page.ChonXacThucThongTinCommand.Execute());
-
-            var code = await PopupAsync<NhapMaVeNguoiLon>(() => page.OkCommand.Execute());
+            var code = await ChildAloneAsync(page, await Get(() => page.DanhSachHK[0]));
             var lines = app.Host.Lines.Count;
             await Run(() => ((IButtonController)code.FindByName<Button>("btnOk")).SendClicked());
             await AlertAsync(T("You_need_to_enter_an_adult_ticket_code"), lines);
@@ -297,6 +289,28 @@ namespace GarsaTec.Tests
             await app.Host.WaitForPageAsync<CongThanhToanPopup>(from: from);
             await Run(() => PopupNavigation.Instance.PopAllAsync());
             await MyTicketsAsync();
+        }
+
+        [Fact]
+        public async Task AChildAloneWithoutAReturnSeatNeedsOnlyTheOutboundAdultCode()
+        {
+            var page = await PassengersAsync(await TrainWithHeldSeatsAsync(1, 5, 1));
+            var row = await Get(() => page.DanhSachHK.Single());
+            app.Host.Answers.Enqueue(T("Yes"));
+            await Run(() => page.NhaVeCommand.Execute(row.VeChieuVe));
+            await app.WaitUntil(() => row.VeChieuVe == null && Settings.DanhSachVeXinChieuVe.Count == 0);
+            var code = await ChildAloneAsync(page, row);
+            Assert.False(await Get(() => code.FindByName<StackLayout>("StackChieuVe").IsVisible));
+            var lines = app.Host.Lines.Count;
+            await Run(() => { code.FindByName<Entry>("txtMaVeNguoiLon").Text = "1"; ((IButtonController)code.FindByName<Button>("btnOk")).SendClicked(); });
+            await AlertAsync("Mã vé người lớn không tồn tại hoặc chưa thanh toán", lines);
+            await app.WaitUntil(() => PopupNavigation.Instance.PopupStack.Count == 0 && !page.IsLoading);
+
+            // Dropped, so that the child does not come back when the seat is held again.
+            app.Host.Answers.Enqueue(T("Yes"));
+            await Run(() => page.NhaVeCommand.Execute(row.VeChieuDi));
+            await app.WaitUntil(() => app.Host.CurrentPage.BindingContext is ChiTietTauPageViewModel);
+            await LeaveAsync();
         }
 
         [Fact]
@@ -376,13 +390,69 @@ namespace GarsaTec.Tests
             var id = (long)(await AccountDataAsync())["ListThongTinNguoiDatVe"].First(x => (string)x["HoTen"] == passenger)["Id"];
             list = await OpenAsync<DanhSachThongTinNguoiMuaViewModel>(() => page.ChonNhapThongTinNguoiMuaCommand.Execute());
             Assert.Single(await Get(() => list.DSNguoiGarsaTec.Where(x => x.HoTen == first).ToList()));
+            // Dismissing the question keeps it.
+            var lines = app.Host.Lines.Count;
+            await Run(() => list.TapDeleteNguoiDatVeCommand.Execute(list.DSNguoiGarsaTec.Single(x => x.Id == id)));
+            await app.Host.WaitForLineAsync(x => x.StartsWith("SHEET:"), from: lines);
+            await Task.Delay(1000);
+            Assert.Contains(await Get(() => list.DSNguoiGarsaTec.ToList()), x => x.Id == id);
             app.Host.Answers.Enqueue(T("Yes"));
             await Run(() => list.TapDeleteNguoiDatVeCommand.Execute(list.DSNguoiGarsaTec.Single(x => x.Id == id)));
             await app.WaitUntil(() => list.DSNguoiGarsaTec.All(x => x.Id != id));
             Assert.Single(await Get(() => list.DSNguoiGarsaTec.Where(x => x.HoTen == first).ToList()));
+            Assert.NotEqual(id, await Get(() => page.NguoiDatVe.Id));
             Assert.DoesNotContain((await AccountDataAsync())["ListThongTinNguoiDatVe"], x => (long)x["Id"] == id);
             Assert.Contains((await AccountDataAsync())["ListThongTinNguoiDatVe"], x => (string)x["HoTen"] == first);
+
+            // One added after the delete joins the others, and is saved on the device.
+            var third = NewName();
+            form = await OpenAsync<ThongTinNguoiMuaChiTietViewModel>(() => list.TapThemNguoiDatVeCommand.Execute());
+            await Run(() => { form.HoTen = third; form.SoGiayTo = "036777888"; form.SoDienThoai = "0911777888"; form.OkCommand.Execute(); });
+            await OnTopAsync(page);
+            list = await OpenAsync<DanhSachThongTinNguoiMuaViewModel>(() => page.ChonNhapThongTinNguoiMuaCommand.Execute());
+            Assert.Contains(await Get(() => list.DSNguoiGarsaTec.ToList()), x => x.HoTen == first);
+            await app.WaitUntil(() => Barrel.Current.Get<List<BookingPerson>>("DsNguoiDatVeCache")?.Any(x => x.HoTen == third) == true);
             await LeaveAsync();
+            await SignOutAsync();
+        }
+
+        [Fact]
+        public async Task ASecondBookingUpdatesTheSavedPassengerInvoiceAndPickedBuyer()
+        {
+            await SignInAsync();
+            var name = NewName();
+            var mst = NewTaxCode();
+            await BookSavingTheUsersDataAsync(name, mst);
+            var passengerId = (long)(await AccountDataAsync())["ListThongTinNguoiDiTau"].First(x => (string)x["HoTen"] == name)["Id"];
+
+            // The same passenger ID under a new name, a buyer added and then the first one picked,
+            // and the same tax code for another company with the buyer's name on the invoice.
+            var page = await PassengersAsync(await TrainWithHeldSeatsAsync(1, 20));
+            var renamed = NewName();
+            await PassengerAsync(page, 0, renamed, "0" + mst);
+            var other = NewName();
+            await BuyerAsync(page, other, "037123456", "0911666777", "");
+            var list = await OpenAsync<DanhSachThongTinNguoiMuaViewModel>(() => page.ChonNhapThongTinNguoiMuaCommand.Execute());
+            await Run(() => list.TapLichSuNguoiDatVeCommand.Execute(list.DSNguoiGarsaTec.First(x => x.HoTen == name)));
+            await OnTopAsync(page);
+            var invoice = await OpenAsync<ThongTinHoaDonChiTietViewModel>(() => page.IsCheckedHoaDon = true);
+            await Run(() => { invoice.NguoiMua = renamed; invoice.CongTy = "Công ty " + renamed; invoice.MaSoThue = mst; invoice.DiaChi = "3 Hàng Bài, Hà Nội"; invoice.OkCommand.Execute(); });
+            await OnTopAsync(page);
+            invoice = await OpenAsync<ThongTinHoaDonChiTietViewModel>(() => page.ChonNhapThongTinHoaDonCommand.Execute());
+            Assert.Equal(renamed, await Get(() => app.Host.CurrentPage.Descendants().OfType<Entry>().Single(x => x.Placeholder == T("Enter_buyer")).Text));
+            await Run(() => invoice.OkCommand.Execute());
+            await OnTopAsync(page);
+            await PaymentMethodAsync(page, "VNP");
+            await SaveAsync(page);
+            await Run(() => PopupNavigation.Instance.PopAllAsync());
+            await MyTicketsAsync();
+
+            var data = await AccountDataAsync();
+            Assert.Contains(data["ListThongTinNguoiDiTau"], x => (long)x["Id"] == passengerId && (string)x["HoTen"] == renamed);
+            Assert.Contains(data["ListThongTinHoaDon"], x => (string)x["MST"] == mst && (string)x["CongTy"] == "Công ty " + renamed);
+            // The list shows the saved buyers themselves: the picked one was updated, not the one added.
+            Assert.Single(await Get(() => list.DSNguoiGarsaTec.Where(x => x.HoTen == name).ToList()));
+            Assert.Contains(await Get(() => list.DSNguoiGarsaTec.ToList()), x => x.HoTen == other);
             await SignOutAsync();
         }
 
@@ -625,6 +695,23 @@ namespace GarsaTec.Tests
             await OnTopAsync(page);
             Assert.Equal(code, await Get(() => page.PhuongThucThanhToan.MaPTTT));
             return methods;
+        }
+
+        /// <summary>
+        /// A child of eight alone on <paramref name="row"/>, a buyer and the method VNP; returns the
+        /// adult ticket code popup that Confirm then opens.
+        /// </summary>
+        private async Task<NhapMaVeNguoiLon> ChildAloneAsync(ThongTinHanhKhachViewModel page, ThongTinHanhKhach row)
+        {
+            var detail = await OpenAsync<ThongTinHanhKhachChiTietViewModel>(() => page.ChonHanhKhachCommand.Execute(row));
+            Assert.Equal(2, await TypeAsync(detail, 2, (await Get(() => page.TauDi.NgayDi)).AddYears(-8)));
+            await Run(() => { detail.HoTen = NewName(); detail.OkCommand.Execute(); });
+            await OnTopAsync(page);
+            await BuyerAsync(page, NewName(), "079123456", "0987654321", "");
+            await PaymentMethodAsync(page, "VNP");
+            if (!await Get(() => page.IsCheckedXacThuc))
+                await Run(() => page.ChonXacThucThongTinCommand.Execute());
+            return await PopupAsync<NhapMaVeNguoiLon>(() => page.OkCommand.Execute());
         }
 
         /// <summary>Agrees to the rules and confirms; returns the gateway popup the saved booking opens.</summary>

@@ -257,8 +257,9 @@ namespace GarsaTec.CheckOut.ViewModels
 
         public DelegateCommand<object> TapLichSuNguoiDatVeCommand { get; }
         /// <summary>
-        /// Picking an entry clears any other highlight, copies its name, document, email and mobile
-        /// into the buyer, then pops back. Key, Id and TaiKhoanID of the buyer are left unchanged.
+        /// Picking an entry clears any other highlight, copies its Key, name, document, email and
+        /// mobile into the buyer, then pops back, so a later save refreshes the picked entry. Id
+        /// and TaiKhoanID of the buyer are left unchanged.
         /// </summary>
         private async void OnTapLichSuNguoiDatVeCommandExecuted(object obj)
         {
@@ -271,6 +272,7 @@ namespace GarsaTec.CheckOut.ViewModels
                     return c;
                 }).ToList();
 
+                _nguoiDatVe.Key = item.Key;
                 _nguoiDatVe.HoTen = item.HoTen;
                 _nguoiDatVe.SoGiayTo = item.SoGiayTo;
                 _nguoiDatVe.Email = item.Email;
@@ -355,7 +357,7 @@ namespace GarsaTec.CheckOut.ViewModels
 
             if (item != null)
             {
-                var answer = await _pageDialogService.DisplayActionSheetAsync(TranslateExtension.GetStringTransplated("Are_you_sure_you_want_to_delete_this_passenger_information"), TranslateExtension.GetStringTransplated("Yes"), TranslateExtension.GetStringTransplated("No"));
+                var answer = await _pageDialogService.DisplayActionSheetAsync(TranslateExtension.GetStringTransplated("Are_you_sure_you_want_to_delete_this_passenger_information"), TranslateExtension.GetStringTransplated("No"), TranslateExtension.GetStringTransplated("Yes"));
                 if (answer == TranslateExtension.GetStringTransplated("Yes"))
                 {
                     // The server delete runs only for signed-in users and entries with a server
@@ -385,6 +387,7 @@ namespace GarsaTec.CheckOut.ViewModels
                     if (listItems !=null && listItems.Count() > 0)
                     {
                         var fItem = listItems.FirstOrDefault();
+                        _nguoiDatVe.Id = fItem.Id;
                         _nguoiDatVe.Key = fItem.Key;
                         _nguoiDatVe.UserName = fItem.UserName;
                         _nguoiDatVe.HoTen = fItem.HoTen;
@@ -397,8 +400,9 @@ namespace GarsaTec.CheckOut.ViewModels
                     else
                     {
                         // With no entries left, the buyer is reset to blank fields under a new
-                        // Key, keeping the signed-in user and account so a later add is tied to
-                        // them.
+                        // Key and no server Id, keeping the signed-in user and account so a later
+                        // add is tied to them.
+                        _nguoiDatVe.Id = 0;
                         _nguoiDatVe.Key = Guid.NewGuid().ToString();
                         _nguoiDatVe.UserName = Settings.Current.UserName;
                         _nguoiDatVe.TaiKhoanID = Settings.Current.TaiKhoanID;

@@ -103,6 +103,7 @@ namespace GarsaTec.CheckOut.ViewModels
             RaisePropertyChanged("MaSoThue");
             RaisePropertyChanged("DiaChi");
             RaisePropertyChanged("CongTy");
+            RaisePropertyChanged("NguoiMua");
             RaisePropertyChanged("NguoiDatVe");
         }
 
