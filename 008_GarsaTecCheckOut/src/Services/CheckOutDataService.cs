@@ -37,8 +37,8 @@ namespace GarsaTec.CheckOut.Services
         private Task SaveCacheTask;
 
         /// <summary>
-        /// Set by each list's CollectionChanged handler and cleared after the list is written; an
-        /// edit made inside an item does not raise it.
+        /// Set by each list's CollectionChanged handler and cleared just before the list is
+        /// written; an edit made inside an item does not raise it.
         /// </summary>
         private bool HanhKhachUpdate;
         private bool NguoiDatVeUpdate;
@@ -123,8 +123,8 @@ namespace GarsaTec.CheckOut.Services
         }
 
         /// <summary>
-        /// Each flag is cleared only after its list has been written; a change made between the
-        /// write and the reset is not saved until the next change.
+        /// Each flag is cleared before its list is written, so a change made while the write runs
+        /// (or one that makes it fail) sets it again and is saved on the next tick.
         /// </summary>
         public Task SaveCache()
         {
@@ -134,20 +134,20 @@ namespace GarsaTec.CheckOut.Services
                 {
                     if (HanhKhachUpdate)
                     {
-                        TrySetCache(_keyHanhKhachCache, _listHanhKhachCache, new TimeSpan(10, 0, 0, 0));
                         HanhKhachUpdate = false;
+                        TrySetCache(_keyHanhKhachCache, _listHanhKhachCache, new TimeSpan(10, 0, 0, 0));
                     }
 
                     if (NguoiDatVeUpdate)
                     {
-                        TrySetCache(_keyNguoiDatVeCache, _listNguoiDatVeCache, new TimeSpan(10, 0, 0, 0));
                         NguoiDatVeUpdate = false;
+                        TrySetCache(_keyNguoiDatVeCache, _listNguoiDatVeCache, new TimeSpan(10, 0, 0, 0));
                     }
 
                     if (HoaDonUpdate)
                     {
-                        TrySetCache(_keyHoaDonCache, _listHoaDonCache, new TimeSpan(10, 0, 0, 0));
                         HoaDonUpdate = false;
+                        TrySetCache(_keyHoaDonCache, _listHoaDonCache, new TimeSpan(10, 0, 0, 0));
                     }
                 }
                 catch (Exception)
@@ -172,7 +172,7 @@ namespace GarsaTec.CheckOut.Services
         /// </summary>
         public void ClearCache()
         {
-            Barrel.Current.Empty();
+            Barrel.Current.EmptyAll();
         }
         /// <summary>
         /// Throws if any list has not been loaded yet; the getters reload the lists from the barrel

@@ -5,6 +5,7 @@ using GarsaTec.Common.Dto;
 using GarsaTec.Common.Events;
 using Prism.Events;
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 
 namespace GarsaTec.CheckOut.Services
@@ -27,8 +28,8 @@ namespace GarsaTec.CheckOut.Services
             _eventAggregator = eventAggregator;
             _dataService = dataService;
             _dataService.InitCacheData(false);
-            // Retries shared by every GetBookingInfosAsync call on this instance; it is never
-            // reset, so after three retries no later call waits for a PDF.
+            // Retries of one GetBookingInfosAsync lookup; set back to three once the lookup
+            // publishes its result, so each later lookup waits for its PDF again.
             _countRetry = 3;
         }
         #endregion
@@ -99,8 +100,9 @@ namespace GarsaTec.CheckOut.Services
                 {
                     if (result.Data.BookingInfos != null)
                     {
-                        // Only the first booking is checked; an empty list throws here.
-                        var bookingInfo = result.Data.BookingInfos[0];
+                        // Only the first booking is checked; an empty list gives null, and the
+                        // result is published without a retry.
+                        var bookingInfo = result.Data.BookingInfos.FirstOrDefault();
                         if (bookingInfo != null)
                         {
                             // For status 5, 6 or 7 with no PDF URL yet, the call is repeated while
@@ -121,10 +123,12 @@ namespace GarsaTec.CheckOut.Services
                         }
 
                     }
+                    _countRetry = 3;
                     _eventAggregator.GetEvent<FinishGetBookingsEvent>().Publish(new BackGrndMsg("Finish_GetBookingInfos", "Lấy thông tin booking thành công", result.Data));
                 }
                 else
                 {
+                    _countRetry = 3;
                     _eventAggregator.GetEvent<FinishGetBookingsEvent>().Publish(new BackGrndMsg("ERROR", "Lấy thông tin booking lỗi!", null));
                 }
 

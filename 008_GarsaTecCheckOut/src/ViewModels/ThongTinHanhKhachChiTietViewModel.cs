@@ -167,6 +167,14 @@ namespace GarsaTec.CheckOut.ViewModels
             }
         }
 
+        [Obsolete]
+        public override void Destroy()
+        {
+            // A page that has gone must not take in a later type popup's messages.
+            MessagingCenter.Unsubscribe<DoiTuongPopup, PThuc>(this, "UpdateDoiTuong");
+            MessagingCenter.Unsubscribe<DoiTuongPopup, string>(this, "UpdateSoGiayTo");
+        }
+
         private Task _task { get; set; }
 
         public BookingPerson NguoiDatVe
@@ -354,6 +362,9 @@ namespace GarsaTec.CheckOut.ViewModels
                 // Copies the saved passenger's values into the edit fields only. The passenger
                 // being booked is not changed until OK.
                 _doiTuong = _commonDataServices.getListDoiTuongKH().Where(x => x.MaPT == hk.DoiTuong.MaPT).FirstOrDefault() ?? new PThuc();
+                // The shared-list type now current is the one the type popup shows as selected.
+                if (_doiTuong.MaPT > 0)
+                    _doiTuong.IsSelected = true;
                 _Id = hk.Id;
 
                 RaisePropertyChanged("HanhKhach");

@@ -110,6 +110,8 @@ namespace GarsaTec.CheckOut.ViewModels
             _eventAggregator.GetEvent<FinishGetKhuyenMaiOnlyEvent>().Unsubscribe(onFinishGetKhuyenMaiOnlyEvent);
             _eventAggregator.GetEvent<FinishSaveBookingEvent>().Unsubscribe(onFinishSaveBookingsEvent);
             _eventAggregator.GetEvent<FinishCheckAdultTicketEvent>().Unsubscribe(onFinishCheckAdultTicketEvent);
+            MessagingCenter.Unsubscribe<KhuyenMaiPopup, HanhKhach>(this, "UpdateKhuyenMai");
+            MessagingCenter.Unsubscribe<object>(this, "UpdateDuration");
         }
         /// <summary>
         /// New mode builds the passenger list and the discount request from Settings. Back mode

@@ -228,6 +228,7 @@ namespace GarsaTec.CheckOut.Views
             };
             Grid.SetRow(lblHoTen, 3);
             Grid.SetColumn(lblHoTen, 0);
+            Grid.SetColumnSpan(lblHoTen, 3);
             var hoTenText = new FormattedString();
             hoTenText.Spans.Add(new Span { Text = Translate("Full_name") });
             hoTenText.Spans.Add(new Span { Text = " *", TextColor = Color.Red, Style = (Style)GetResource("MicroLight") });

@@ -91,7 +91,7 @@ namespace GarsaTec.CheckOut.Controls.Popups {
                     Settings.IsAddBookingToForm = true;
                     await _checkOutServices.GetBookingInfosAsync(_bookingInfoInput);
                     await Task.Delay(1000);
-                    Rg.Plugins.Popup.Services.PopupNavigation.PushAsync(new KetQuaThanhToan(false,false, _bookingCode,_paymentid,_tongTienText,_pageDialogService));
+                    await Rg.Plugins.Popup.Services.PopupNavigation.PushAsync(new KetQuaThanhToan(false,false, _bookingCode,_paymentid,_tongTienText,_pageDialogService));
                 }
                 else{
                     Xamarin.Forms.MessagingCenter.Send<CongThanhToanPopup, string>(this, "vecuatoi_thanhtoanloi", _bookingCode);
