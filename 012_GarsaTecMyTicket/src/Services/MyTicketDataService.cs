@@ -95,10 +95,10 @@ namespace GarsaTec.MyTicket.Services
                 // cache for 5 days.
                 if (BookingInforUpdate)
                 {
-                    TrySetCache(_keyBookingInfo, _listBookingInfo, new TimeSpan(5, 0, 0, 0));
-                    // The flag is cleared after the write, so a change made during the write may
-                    // stay unsaved until the list changes again.
+                    // The flag is cleared before the write, so a change made during the write sets
+                    // it again and is saved next time.
                     BookingInforUpdate = false;
+                    TrySetCache(_keyBookingInfo, _listBookingInfo, new TimeSpan(5, 0, 0, 0));
                 }
             });
         }
