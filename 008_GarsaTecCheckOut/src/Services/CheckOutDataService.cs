@@ -176,7 +176,8 @@ namespace GarsaTec.CheckOut.Services
         }
         /// <summary>
         /// Throws if any list has not been loaded yet; the getters reload the lists from the barrel
-        /// after this.
+        /// after this. The change marks that clearing sets are dropped, so the timer does not write the
+        /// emptied lists over the stored ones.
         /// </summary>
         public void ClearData()
         {
@@ -187,6 +188,7 @@ namespace GarsaTec.CheckOut.Services
             _listHanhKhachCache = null;
             _listNguoiDatVeCache = null;
             _listHoaDonCache = null;
+            HanhKhachUpdate = NguoiDatVeUpdate = HoaDonUpdate = false;
         }
 
         /// <summary>

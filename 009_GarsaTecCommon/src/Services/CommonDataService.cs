@@ -98,10 +98,10 @@ namespace GarsaTec.Common.Services
             {
                 if (CungChangUpdate)
                 {
-                    TrySetCache(_keyCungChangCache, _listCungChangCache, new TimeSpan(10, 0, 0, 0));
-                    // The flag is cleared after the write, so a change made while the write runs
-                    // may be cleared unsaved.
+                    // The flag is cleared before the write, so a change made while the write runs
+                    // (or one that makes it fail) sets it again and is saved on the next tick.
                     CungChangUpdate = false;
+                    TrySetCache(_keyCungChangCache, _listCungChangCache, new TimeSpan(10, 0, 0, 0));
                 }
             });
         }
@@ -117,7 +117,8 @@ namespace GarsaTec.Common.Services
 
         /// <summary>
         /// Clears the in-memory lists only. Nulling them makes the next getter reload from the
-        /// cache, and the route list gets a fresh change handler.
+        /// cache, and the route list gets a fresh change handler. The change mark that clearing sets
+        /// is dropped, so the timer does not write the emptied list over the stored routes.
         /// </summary>
         public void ClearData()
         {
@@ -134,6 +135,7 @@ namespace GarsaTec.Common.Services
             _listPhuongThucTT = null;
             _listGaBacNam = null;
             _listCungChangCache = null;
+            CungChangUpdate = false;
         }
 
         private const string _keyDSGa = "DsGaBacNam";
