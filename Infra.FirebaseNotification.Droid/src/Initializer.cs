@@ -44,7 +44,7 @@ namespace Infra.FirebaseNotification.Droid
         {
             // Channels exist only from API 26 on; older versions need none, and the
             // NotificationChannel type is not available there.
-            if ((int)Build.VERSION.SdkInt < 26)
+            if (Build.VERSION.SdkInt < BuildVersionCodes.O)
             {
                 return;
             }
@@ -64,7 +64,7 @@ namespace Infra.FirebaseNotification.Droid
         static void OnNewIntent(object sender, Intent intent)
         {
             // The cast throws unless the event is raised with the activity itself as sender.
-            Activity a = (Activity)sender;
+            Activity activity = (Activity)sender;
 
             FirebaseNotificationData data = new FirebaseNotificationData();
             data.Has_Notify_Item_ID = false;
