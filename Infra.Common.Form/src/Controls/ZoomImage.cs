@@ -43,11 +43,11 @@ namespace Infra.Common.Controls
             {
                 string url = value;
                 SetValue(ImgUrlProperty, url);
-                var ImageSource = new UriImageSource();
-                ImageSource.Uri = new Uri(url);
-                ImageSource.CachingEnabled = false;
+                var imageSource = new UriImageSource();
+                imageSource.Uri = new Uri(url);
+                imageSource.CachingEnabled = false;
 
-                Source = ImageSource;
+                Source = imageSource;
             }
         }
 
@@ -100,9 +100,9 @@ namespace Infra.Common.Controls
 
         void OnTapped(object sender, EventArgs e)
         {
-            if (Scale > 1)
+            if (Scale > MIN_SCALE)
             {
-                this.ScaleTo(1, 250, Easing.CubicInOut);
+                this.ScaleTo(MIN_SCALE, 250, Easing.CubicInOut);
                 this.TranslateTo(0, 0, 250, Easing.CubicInOut);
                 ZoomOutCommand?.Execute();
             }
@@ -115,7 +115,7 @@ namespace Infra.Common.Controls
 
         void OnPanUpdated(object sender, PanUpdatedEventArgs e)
         {
-            if (Scale > 1)
+            if (Scale > MIN_SCALE)
                 switch (e.StatusType)
                 {
                     case GestureStatus.Started:
@@ -141,14 +141,14 @@ namespace Infra.Common.Controls
                     break;
                 case GestureStatus.Running:
                     var current = Scale + (e.Scale > 1 ? 0.1 : -0.1) * StartScale;
-                    Scale = Clamp(current, MIN_SCALE - 0.15, MAX_SCALE + OVERSHOOT);
+                    Scale = Clamp(current, MIN_SCALE - OVERSHOOT, MAX_SCALE + OVERSHOOT);
                     break;
                 case GestureStatus.Completed:
                     if (Scale > MAX_SCALE)
                         this.ScaleTo(MAX_SCALE, 250, Easing.SpringOut);
-                    else if (Scale <= 1)
+                    else if (Scale <= MIN_SCALE)
                     {
-                        this.ScaleTo(1, 250, Easing.CubicInOut);
+                        this.ScaleTo(MIN_SCALE, 250, Easing.CubicInOut);
                         this.TranslateTo(0, 0, 250, Easing.CubicOut);
                         ZoomOutCommand?.Execute();
                     }
