@@ -51,12 +51,12 @@ namespace Infra.Common.Form.Models
                 SearchText3 = "";
                 return true;
             }
-            int b = SearchTextNonUnicode.IndexOf(keyword.RemoveUnicode(), 0);
-            if (b >= 0)
+            int index = SearchTextNonUnicode.IndexOf(keyword.RemoveUnicode(), 0);
+            if (index >= 0)
             {
-                SearchText1 = SearchText.Substring(0, b);
-                SearchText2 = SearchText.Substring(b, keyword.Length);
-                SearchText3 = SearchText.Substring(b + keyword.Length, SearchText.Length - b - keyword.Length);
+                SearchText1 = SearchText.Substring(0, index);
+                SearchText2 = SearchText.Substring(index, keyword.Length);
+                SearchText3 = SearchText.Substring(index + keyword.Length, SearchText.Length - index - keyword.Length);
                 return true;
             }
             else
