@@ -79,8 +79,7 @@ namespace Infra.Common.Controls
         private View CreateChildView(object item)
         {
             ItemTemplate.SetValue(BindingContextProperty, item);
-            var result = (View) ItemTemplate.CreateContent();
-            return result;
+            return (View) ItemTemplate.CreateContent();
         }
     }
 }
