@@ -13,12 +13,12 @@ namespace Infra.Common.Form.Services
         public long BytesReceived;
         public long TotalBytesToReceive;
 
-        public FileDownloadProgressEventArgs(string filename, int _ProgressPercentage, long _BytesReceived, long _TotalBytesToReceive)
+        public FileDownloadProgressEventArgs(string filename, int progressPercentage, long bytesReceived, long totalBytesToReceive)
         {
             FileName = filename;
-            ProgressPercentage = _ProgressPercentage;
-            BytesReceived = _BytesReceived;
-            TotalBytesToReceive = _TotalBytesToReceive;
+            ProgressPercentage = progressPercentage;
+            BytesReceived = bytesReceived;
+            TotalBytesToReceive = totalBytesToReceive;
         }
     }
 }
