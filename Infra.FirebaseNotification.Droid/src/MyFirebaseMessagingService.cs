@@ -14,13 +14,13 @@ namespace infra.firebasenotification.droid
     [Service(Exported = false), IntentFilter(new[] { "com.google.firebase.MESSAGING_EVENT" })]
     public class MyFirebaseMessagingService : FirebaseMessagingService
     {
-        public override void OnNewToken(string p0)
+        public override void OnNewToken(string token)
         {
-            base.OnNewToken(p0);
+            base.OnNewToken(token);
 
             // The shared app subscribes with the "RegisterFirebaseTocken" key spelled exactly so;
             // the sender type must stay object and the payload string.
-            MessagingCenter.Send<object, string>(this, "RegisterFirebaseTocken", p0);
+            MessagingCenter.Send<object, string>(this, "RegisterFirebaseTocken", token);
         }
 
         public override void OnMessageReceived(RemoteMessage message)
