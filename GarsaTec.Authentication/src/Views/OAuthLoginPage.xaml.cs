@@ -8,7 +8,7 @@ namespace GarsaTec.Authentication.Views
     {
         public OAuthLoginPage()
         {
-            // Builds the compiled XAML layout; named elements stay null until then.
+            // Builds the layout written in code in OAuthLoginPage.Layout.xaml.cs.
             InitializeComponent();
         }
     }
