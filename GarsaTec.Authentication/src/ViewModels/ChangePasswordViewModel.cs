@@ -291,16 +291,16 @@ namespace GarsaTec.Authentication.ViewModels
                 return;
             }
             this.IsLoading = true;
-            var flag = true;
+            var isValid = true;
             if (string.IsNullOrWhiteSpace(_newPassword) || (!string.IsNullOrEmpty(NewPassword) && (NewPassword.Length < 6 || NewPassword.Length > 50)))
             {
                 _NewPasswordMsg = TranslateExtension.GetStringTransplated("Not_enter_login_password");
-                flag = false;
+                isValid = false;
             }
             else if (!Utils.ValidatePassword(NewPassword))
             {
                 _NewPasswordMsg = TranslateExtension.GetStringTransplated("Valid_password");
-                flag = false;
+                isValid = false;
             }
             else
             {
@@ -309,12 +309,12 @@ namespace GarsaTec.Authentication.ViewModels
             if (string.IsNullOrEmpty(_confirmPassword) || (!string.IsNullOrEmpty(ConfirmPassword) && (ConfirmPassword.Length < 6 || ConfirmPassword.Length > 50)))
             {
                 _ConfirmPasswordMsg = TranslateExtension.GetStringTransplated("Not_enter_login_password");
-                flag = false;
+                isValid = false;
             }
             else if (!Utils.ValidatePassword(ConfirmPassword))
             {
                 _ConfirmPasswordMsg = TranslateExtension.GetStringTransplated("Valid_password");
-                flag = false;
+                isValid = false;
             }
             else
             {
@@ -323,18 +323,18 @@ namespace GarsaTec.Authentication.ViewModels
             if (_newPassword != _confirmPassword)
             {
                 _ConfirmPasswordMsg = TranslateExtension.GetStringTransplated("Register_password_message");
-                flag = false;
+                isValid = false;
             }
 
             //confirm pass
             if (ConfirmPassword.Trim() != NewPassword.Trim())
             {
                 await _pageDialogService.DisplayAlertAsync(TranslateExtension.GetStringTransplated("Notification"), TranslateExtension.GetStringTransplated("Password_confirmation_is_not_correct_Review"), TranslateExtension.GetStringTransplated("Agree"));
-                flag = false;
+                isValid = false;
             }
             RaisePropertyChanged("NewPasswordMsg");
             RaisePropertyChanged("ConfirmPasswordMsg");
-            if (!flag)
+            if (!isValid)
             {
                 IsLoading = false;
                 return;
