@@ -28,7 +28,7 @@ namespace GarsaTec.ViewModels
         /// no alert.
         /// </summary>
         int LastAction;
-        private string LassMessage = "";
+        private string LastMessage = "";
 
         public MainTabPageViewModel(INavigationService navigationService, 
             IEventAggregator eventAggregator, 
@@ -90,11 +90,11 @@ namespace GarsaTec.ViewModels
         {
             // An alert is skipped only when both the action and the message match the last one
             // shown. A null message never matches, because the stored text is never null.
-            if (LastAction == data.Action && LassMessage.Equals(data.Message))
+            if (LastAction == data.Action && LastMessage.Equals(data.Message))
                 return;
             LastAction = data.Action;
             // A null message is stored as "", so the Equals call above never runs on null.
-            LassMessage = data.Message==null?"":data.Message;
+            LastMessage = data.Message==null?"":data.Message;
             // The alert task is discarded, so the handler returns before the alert closes.
             _ = _pageDialogService.DisplayAlertAsync(TranslateExtension.GetStringTransplated("Error_message"), data.Message, TranslateExtension.GetStringTransplated("Close"));
         }
