@@ -78,10 +78,10 @@ namespace GarsaTec
                 // result is only published when an update URL is set.
                 Task.Run(() =>
                 {
-                    var IsLatestVersion = DependencyService.Get<Infra.Common.Services.IAssemblyInfoService>().IsLatestVersion();
+                    var isLatestVersion = DependencyService.Get<Infra.Common.Services.IAssemblyInfoService>().IsLatestVersion();
                     if (Infra.Common.Helpers.Settings.UpdateVersionURL != null)
                     {
-                        eventAggregator.GetEvent<Common.Events.UpdateAppVersion>().Publish(IsLatestVersion);
+                        eventAggregator.GetEvent<Common.Events.UpdateAppVersion>().Publish(isLatestVersion);
                     }
                 });
             }
@@ -93,8 +93,7 @@ namespace GarsaTec
             // Not awaited; ReInitApp runs while navigation is still in progress.
             NavigationService.NavigateAsync("MainTabPage");
 
-            var service = Container.Resolve<GarsaTec.Initialization.Services.IInitAppService>();
-            service.ReInitApp();
+            Container.Resolve<GarsaTec.Initialization.Services.IInitAppService>().ReInitApp();
         }
 
         protected override void RegisterTypes(IContainerRegistry containerRegistry)
