@@ -42,7 +42,7 @@ namespace GarsaTec.Authentication.ViewModels
             BackCommand = new DelegateCommand(OnBackCommandExecuted);
             XacNhanCommand = new DelegateCommand(OnXacNhanCommandExecuted);
             GuiMaXacNhanCommand = new DelegateCommand(OnGuiMaXacNhanCommandExecuted);
-            _eventAggregator.GetEvent<ConfirmRegisterMemberEvent>().Subscribe(onConfirmRegisterMemberPassEvent, ThreadOption.UIThread);
+            _eventAggregator.GetEvent<ConfirmRegisterMemberEvent>().Subscribe(onConfirmRegisterMemberEvent, ThreadOption.UIThread);
         }
 
         public override void OnNavigatedTo(INavigationParameters parameters)
@@ -231,12 +231,12 @@ namespace GarsaTec.Authentication.ViewModels
         public override void Destroy()
         {
             _otpCode = null;
-            _eventAggregator.GetEvent<ConfirmRegisterMemberEvent>().Unsubscribe(onConfirmRegisterMemberPassEvent);
+            _eventAggregator.GetEvent<ConfirmRegisterMemberEvent>().Unsubscribe(onConfirmRegisterMemberEvent);
             _timer?.Stop();
             _timer?.Dispose();
             _timer = null;
         }
-        async void onConfirmRegisterMemberPassEvent(BackGrndMsg msg)
+        async void onConfirmRegisterMemberEvent(BackGrndMsg msg)
         {
             if (msg != null && msg.Code != "ERROR")
             {

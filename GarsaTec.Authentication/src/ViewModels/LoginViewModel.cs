@@ -107,13 +107,13 @@ namespace GarsaTec.Authentication.ViewModels
         public DelegateCommand LoginCommand { get; }
         async void LoginCommandExecuted()
         {
-            bool _IsValid = true;
+            bool isValid = true;
 
             if (string.IsNullOrEmpty(_UserName))
             {
                 _TaiKhoanMsg = TranslateExtension.GetStringTransplated("Not_enter_login_account");
                 RaisePropertyChanged(nameof(TaiKhoanMsg));
-                _IsValid = false;
+                isValid = false;
             }
             else
             {
@@ -124,7 +124,7 @@ namespace GarsaTec.Authentication.ViewModels
             {
                 _MatKhauMsg = TranslateExtension.GetStringTransplated("Not_enter_login_password");
                 RaisePropertyChanged(nameof(MatKhauMsg));
-                _IsValid = false;
+                isValid = false;
             }
             else
             {
@@ -136,7 +136,7 @@ namespace GarsaTec.Authentication.ViewModels
             RaisePropertyChanged(nameof(IsShowMessage));
             RaisePropertyChanged(nameof(Message));
 
-            if (!_IsValid)
+            if (!isValid)
             {
                 return;
             }
@@ -246,9 +246,9 @@ namespace GarsaTec.Authentication.ViewModels
                         LoginTask = _authenticationService.LoginKeyCloakAsync(_UserName, _Password);
                     }
                 }
-                var IsLoginSucess = await LoginTask;
+                var isLoginSuccess = await LoginTask;
                 
-                if (!IsLoginSucess)
+                if (!isLoginSuccess)
                 {
                     IsLoading = false;
                 }
