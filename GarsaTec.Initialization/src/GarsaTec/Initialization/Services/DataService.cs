@@ -24,14 +24,14 @@ namespace GarsaTec.Initialization.Services
         /// </summary>
         private T TryGetCache<T>(string name)
         {
-            T obj;
+            T value;
             try
             {
-                obj = Barrel.Current.Get<T>(name);
+                value = Barrel.Current.Get<T>(name);
             }
             catch (Exception)
             {
-                obj = default(T);
+                value = default(T);
                 try
                 {
                     Barrel.Current.Empty(name);
@@ -41,7 +41,7 @@ namespace GarsaTec.Initialization.Services
                 }
             }
 
-            return obj;
+            return value;
         }
 
         /// <summary>
