@@ -83,7 +83,7 @@ namespace GarsaTec.Droid
             TabLayoutResource = Resource.Layout.Tabbar;
             ToolbarResource = Resource.Layout.Toolbar;
 
-            if ((int)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 // Sets the base class's private status bar height to zero. Both field names are
                 // tried, and if neither is found nothing is set.
