@@ -1,4 +1,4 @@
-// Signs in without the Google and Facebook sign-in screens (they need the phone's browser or the Facebook app):
+// Stand-in for the Google and Facebook sign-in screens (they need the phone's browser or the Facebook app):
 // the account the user names is handed back as signed in with that provider.
 using GarsaTec.Authentication.Models;
 using System.Threading.Tasks;
