@@ -4,7 +4,7 @@ namespace GarsaTec.MyTicket.Views {
     
     
     public partial class ThongTinTraVePage : global::Infra.Common.Views.ChildContentPage {
-        private sealed partial class q {
+        private sealed partial class TicketItemTemplate {
             /// <summary>
             /// The elements around the row, nearest first, searched for names and styles.
             /// </summary>
