@@ -169,9 +169,9 @@ namespace GarsaTec.MyTicket.Services
                     ResponseDetail<BookingInfoOutput> result = await DatabaseApiAdapter.GetBookingInfosAsync(new BookingInfoInput {  bookingCode = booking.BookingPerson.BookingCode, mobile = booking.BookingPerson.Mobile, email = booking.BookingPerson.Email});
                     if ((result.StatusCode == 0) && (result.Data != null) && (result.Data.BookingInfos != null))
                     {
-                        BookingInfoItem b = result.Data.BookingInfos.Where(x => x.TicketId == ve.TicketId).FirstOrDefault();
-                        if (b != null && !string.IsNullOrEmpty(b.PDFUrl))
-                            ve.PDFUrl = b.PDFUrl;
+                        BookingInfoItem serverTicket = result.Data.BookingInfos.Where(x => x.TicketId == ve.TicketId).FirstOrDefault();
+                        if (serverTicket != null && !string.IsNullOrEmpty(serverTicket.PDFUrl))
+                            ve.PDFUrl = serverTicket.PDFUrl;
                         else
                         {
                             HideProgressBar(ve);
@@ -240,18 +240,18 @@ namespace GarsaTec.MyTicket.Services
                 {
                     foreach (var ve in booking.VeChieuDi.DanhSachVe)
                     {
-                        if (ve.Status != 14)
+                        if (ve.Status != (int)BookingInfoStatusEnum.Cancel)
                         {
-                            BookingInfoItem b = result.Data.BookingInfos.Where(x => x.TicketId == ve.TicketId).FirstOrDefault();
+                            BookingInfoItem serverTicket = result.Data.BookingInfos.Where(x => x.TicketId == ve.TicketId).FirstOrDefault();
                             // The server URL replaces the local one only when the server has a
                             // non-empty value; otherwise the ticket keeps its local URL.
-                            if (b != null && !string.IsNullOrEmpty(b.PDFUrl))
-                                ve.PDFUrl = b.PDFUrl;
+                            if (serverTicket != null && !string.IsNullOrEmpty(serverTicket.PDFUrl))
+                                ve.PDFUrl = serverTicket.PDFUrl;
                         }
                         // Tickets with status 14 or with no PDFUrl, after the server's URL was
                         // taken, are left out of the batch, so they never hold back the
                         // completion check in timer_Tick.
-                        if (ve.Status != 14 && !string.IsNullOrEmpty(ve.PDFUrl))
+                        if (ve.Status != (int)BookingInfoStatusEnum.Cancel && !string.IsNullOrEmpty(ve.PDFUrl))
                         {
                             dsVe.Add(ve);
                         }
@@ -262,13 +262,13 @@ namespace GarsaTec.MyTicket.Services
                 {
                     foreach (var ve in booking.VeChieuVe.DanhSachVe)
                     {
-                        if (ve.Status != 14)
+                        if (ve.Status != (int)BookingInfoStatusEnum.Cancel)
                         {
-                            BookingInfoItem b = result.Data.BookingInfos.Where(x => x.TicketId == ve.TicketId).FirstOrDefault();
-                            if (b != null && !string.IsNullOrEmpty(b.PDFUrl))
-                                ve.PDFUrl = b.PDFUrl;
+                            BookingInfoItem serverTicket = result.Data.BookingInfos.Where(x => x.TicketId == ve.TicketId).FirstOrDefault();
+                            if (serverTicket != null && !string.IsNullOrEmpty(serverTicket.PDFUrl))
+                                ve.PDFUrl = serverTicket.PDFUrl;
                         }
-                        if (ve.Status != 14 && !string.IsNullOrEmpty(ve.PDFUrl))
+                        if (ve.Status != (int)BookingInfoStatusEnum.Cancel && !string.IsNullOrEmpty(ve.PDFUrl))
                         {
                             dsVe.Add(ve);
                         }
@@ -434,8 +434,8 @@ namespace GarsaTec.MyTicket.Services
         /// </summary>
         void timer_Tick(object sender, EventArgs e, string bookingCode, ObservableCollection<BookingInfoItem> dsVe)
         {
-            var item1 = dsVe.Where(x => x.IsDownloadedPDF == false).FirstOrDefault();
-            if (item1 == null)
+            var notDownloaded = dsVe.Where(x => x.IsDownloadedPDF == false).FirstOrDefault();
+            if (notDownloaded == null)
             {
                 _eventAggregator.GetEvent<FinishDownLoadPDFAllEvent>().Publish(new BackGrndMsg("SUCCESS", "The_tickets_in_the_booking_code".GetStringTransplated() + " " + bookingCode + " " + "downloaded_successfully_Click_on_the_ticket_to_see_details".GetStringTransplated(), bookingCode));
                 ((System.Timers.Timer)sender).Stop();
