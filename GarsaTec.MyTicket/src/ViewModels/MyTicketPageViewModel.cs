@@ -708,8 +708,8 @@ namespace GarsaTec.MyTicket.ViewModels
 
                     // Ordering by NgayBan descending shows the newest sale first. The same order
                     // must be used everywhere so page offsets line up.
-                    var tenBookings = _danhSachBookingBak.OrderByDescending(x => x.NgayBan).Skip(page * 2).Take(2).ToList();
-                    foreach (var booking in tenBookings)
+                    var pageBookings = _danhSachBookingBak.OrderByDescending(x => x.NgayBan).Skip(page * 2).Take(2).ToList();
+                    foreach (var booking in pageBookings)
                     {
                         if (_danhSachBooking.Where(x => x.BookingPerson.BookingCode == booking.BookingPerson.BookingCode).FirstOrDefault() == null)
                         {
@@ -744,8 +744,8 @@ namespace GarsaTec.MyTicket.ViewModels
 
                     // Status 0 is this tab's filter for unpaid bookings; the same filter is used
                     // in RefreshDanhSach and load-more.
-                    var tenBookings = _danhSachBookingBak.OrderByDescending(x => x.NgayBan).Where(x => x.Status == 0).Skip(page * 2).Take(2).ToList();
-                    foreach (var booking in tenBookings)
+                    var pageBookings = _danhSachBookingBak.OrderByDescending(x => x.NgayBan).Where(x => x.Status == (short)BookingStatus.Unpaid).Skip(page * 2).Take(2).ToList();
+                    foreach (var booking in pageBookings)
                     {
                         if (_danhSachBookingChuaTT.Where(x => x.BookingPerson.BookingCode == booking.BookingPerson.BookingCode).FirstOrDefault() == null)
                         {
@@ -780,8 +780,8 @@ namespace GarsaTec.MyTicket.ViewModels
 
                     // Status 1 is this tab's filter; the same value decides tab moves in the
                     // booking handler and is skipped by the deadline timer.
-                    var tenBookings = _danhSachBookingBak.OrderByDescending(x => x.NgayBan).Where(x => x.Status == 1).Skip(page * 2).Take(2).ToList();
-                    foreach (var booking in tenBookings)
+                    var pageBookings = _danhSachBookingBak.OrderByDescending(x => x.NgayBan).Where(x => x.Status == (short)BookingStatus.Paid).Skip(page * 2).Take(2).ToList();
+                    foreach (var booking in pageBookings)
                     {
                         if (_danhSachBookingChuaDi.Where(x => x.BookingPerson.BookingCode == booking.BookingPerson.BookingCode).FirstOrDefault() == null)
                         {
@@ -806,7 +806,7 @@ namespace GarsaTec.MyTicket.ViewModels
             if ((task == null) || (task != null && task.IsCompleted))
             {
                 // Status 14 tickets and tickets with no PDF URL cannot be opened or downloaded.
-                if (ve != null && ve.Status != 14 && !string.IsNullOrEmpty(ve.PDFUrl))
+                if (ve != null && ve.Status != (int)BookingInfoStatusEnum.Cancel && !string.IsNullOrEmpty(ve.PDFUrl))
                 {
                     if (ve.IsDownloadedPDF)
                     {
@@ -847,18 +847,18 @@ namespace GarsaTec.MyTicket.ViewModels
                     // duplicate check removes. For example, 5 backing items give Skip(2) = items 3
                     // and 4; item 3 is dropped and only item 4 is added.
                     page = _danhSachBookingChuaTT.Count / 2;
-                    bookings = _danhSachBookingBak.OrderByDescending(x => x.NgayBan).Where(x => x.Status == 0).Skip(page * 2).Take(2).ToList();
+                    bookings = _danhSachBookingBak.OrderByDescending(x => x.NgayBan).Where(x => x.Status == (short)BookingStatus.Unpaid).Skip(page * 2).Take(2).ToList();
                     if (bookings != null && bookings.Count > 0)
                     {
                         IsBusy = true;
                         // The one-second pause keeps the busy indicator visible before items
                         // arrive.
                         await Task.Delay(1000);
-                        foreach (var item1 in bookings)
+                        foreach (var nextBooking in bookings)
                         {
-                            if (_danhSachBookingChuaTT.Where(x => x.BookingPerson.BookingCode == item1.BookingPerson.BookingCode).FirstOrDefault() == null)
+                            if (_danhSachBookingChuaTT.Where(x => x.BookingPerson.BookingCode == nextBooking.BookingPerson.BookingCode).FirstOrDefault() == null)
                             {
-                                DanhSachBookingChuaTT.Add(item1);
+                                DanhSachBookingChuaTT.Add(nextBooking);
                             }
                         }
                         IsBusy = false;
@@ -867,16 +867,16 @@ namespace GarsaTec.MyTicket.ViewModels
                 else if (_bookingCodeChuaDi.IsActive && _danhSachBookingChuaDi.Count - 1 == _danhSachBookingChuaDi.IndexOf(booking))
                 {
                     page = _danhSachBookingChuaDi.Count / 2;
-                    bookings = _danhSachBookingBak.OrderByDescending(x => x.NgayBan).Where(x => x.Status == 1).Skip(page * 2).Take(2).ToList();
+                    bookings = _danhSachBookingBak.OrderByDescending(x => x.NgayBan).Where(x => x.Status == (short)BookingStatus.Paid).Skip(page * 2).Take(2).ToList();
                     if (bookings != null && bookings.Count > 0)
                     {
                         IsBusy = true;
                         await Task.Delay(1000);
-                        foreach (var item1 in bookings)
+                        foreach (var nextBooking in bookings)
                         {
-                            if (_danhSachBookingChuaDi.Where(x => x.BookingPerson.BookingCode == item1.BookingPerson.BookingCode).FirstOrDefault() == null)
+                            if (_danhSachBookingChuaDi.Where(x => x.BookingPerson.BookingCode == nextBooking.BookingPerson.BookingCode).FirstOrDefault() == null)
                             {
-                                DanhSachBookingChuaDi.Add(item1);
+                                DanhSachBookingChuaDi.Add(nextBooking);
                             }
                         }
                         IsBusy = false;
@@ -890,11 +890,11 @@ namespace GarsaTec.MyTicket.ViewModels
                     {
                         IsBusy = true;
                         await Task.Delay(1000);
-                        foreach (var item1 in bookings)
+                        foreach (var nextBooking in bookings)
                         {
-                            if (_danhSachBooking.Where(x => x.BookingPerson.BookingCode == item1.BookingPerson.BookingCode).FirstOrDefault() == null)
+                            if (_danhSachBooking.Where(x => x.BookingPerson.BookingCode == nextBooking.BookingPerson.BookingCode).FirstOrDefault() == null)
                             {
-                                DanhSachBooking.Add(item1);
+                                DanhSachBooking.Add(nextBooking);
                             }
                         }
                         IsBusy = false;
@@ -935,7 +935,7 @@ namespace GarsaTec.MyTicket.ViewModels
                             // Tickets are grouped by departure date and train number. The first
                             // group becomes the outbound leg and the second the return leg; any
                             // third group is dropped.
-                            var bk = data.BookingInfos.GroupBy(c => new
+                            var legs = data.BookingInfos.GroupBy(c => new
                             {
                                 c.NgayDi, //ngay di
                                 c.MacTau //so tau
@@ -953,34 +953,34 @@ namespace GarsaTec.MyTicket.ViewModels
                                 IsDownLoadedAll = false,
                                 BookingPerson = data.BookingPerson,
                             };
-                            foreach (var item1 in bk)
+                            foreach (var leg in legs)
                             {
-                                if (item1.DanhSachVe != null)
+                                if (leg.DanhSachVe != null)
                                 {
-                                    var item2 = item1.DanhSachVe.First();
-                                    item1.TenGaDi = item2.TenGaDi;
-                                    item1.TenGaDen = item2.TenGaDen;
-                                    item1.GioDi = item2.GioDi;
-                                    item1.GioDen = item2.GioDen;
-                                    item1.NgayDen = item2.NgayDen;
+                                    var firstTicket = leg.DanhSachVe.First();
+                                    leg.TenGaDi = firstTicket.TenGaDi;
+                                    leg.TenGaDen = firstTicket.TenGaDen;
+                                    leg.GioDi = firstTicket.GioDi;
+                                    leg.GioDen = firstTicket.GioDen;
+                                    leg.NgayDen = firstTicket.NgayDen;
 
                                     // Booking-level fields are overwritten from each group's first
                                     // ticket, so the last group's values win.
-                                    booking.PaymentId = item2.PaymentId;
-                                    booking.BookingPerson.BookingCode = item2.BookingCode;
-                                    booking.NgayBan = item2.NgayBan;
-                                    booking.ThoiHanGiuVe = item2.NgayThanhToan;
+                                    booking.PaymentId = firstTicket.PaymentId;
+                                    booking.BookingPerson.BookingCode = firstTicket.BookingCode;
+                                    booking.NgayBan = firstTicket.NgayBan;
+                                    booking.ThoiHanGiuVe = firstTicket.NgayThanhToan;
                                 }
 
                                 if (booking.VeChieuDi == null)
                                 {
-                                    item1.IsChieuDi = true;
-                                    booking.VeChieuDi = item1;
+                                    leg.IsChieuDi = true;
+                                    booking.VeChieuDi = leg;
                                 }
                                 else if (booking.VeChieuVe == null)
                                 {
-                                    item1.IsChieuDi = false;
-                                    booking.VeChieuVe = item1;
+                                    leg.IsChieuDi = false;
+                                    booking.VeChieuVe = leg;
                                 }
                             }
 
@@ -1022,33 +1022,33 @@ namespace GarsaTec.MyTicket.ViewModels
                             // paying moved it across.
                             if (Settings.IsAddBookingToForm)
                             {
-                                var bk1 = _danhSachBookingBak.Where(x => x.BookingPerson.BookingCode == booking.BookingPerson.BookingCode).FirstOrDefault();
-                                if (bk1 != null)
+                                var storedBooking = _danhSachBookingBak.Where(x => x.BookingPerson.BookingCode == booking.BookingPerson.BookingCode).FirstOrDefault();
+                                if (storedBooking != null)
                                 {
-                                    if (_bookingCodeChuaTT.IsActive && bk1.Status == 0)
+                                    if (_bookingCodeChuaTT.IsActive && storedBooking.Status == (short)BookingStatus.Unpaid)
                                     {
-                                        if (DanhSachBookingChuaTT.Where(x => x.BookingPerson.BookingCode == bk1.BookingPerson.BookingCode).FirstOrDefault() == null)
+                                        if (DanhSachBookingChuaTT.Where(x => x.BookingPerson.BookingCode == storedBooking.BookingPerson.BookingCode).FirstOrDefault() == null)
                                         {
-                                            DanhSachBookingChuaTT.Insert(0, bk1);
+                                            DanhSachBookingChuaTT.Insert(0, storedBooking);
                                         }
                                     }
-                                    else if (_bookingCodeChuaDi.IsActive && bk1.Status == 1)
+                                    else if (_bookingCodeChuaDi.IsActive && storedBooking.Status == (short)BookingStatus.Paid)
                                     {
-                                        if (DanhSachBookingChuaDi.Where(x => x.BookingPerson.BookingCode == bk1.BookingPerson.BookingCode).FirstOrDefault() == null)
+                                        if (DanhSachBookingChuaDi.Where(x => x.BookingPerson.BookingCode == storedBooking.BookingPerson.BookingCode).FirstOrDefault() == null)
                                         {
-                                            DanhSachBookingChuaDi.Insert(0, bk1);
+                                            DanhSachBookingChuaDi.Insert(0, storedBooking);
                                         }
 
-                                        var bkChuaTT = DanhSachBookingChuaTT.Where(x => x.BookingPerson.BookingCode == bk1.BookingPerson.BookingCode).FirstOrDefault();
-                                        if (bkChuaTT != null)
+                                        var unpaidBooking = DanhSachBookingChuaTT.Where(x => x.BookingPerson.BookingCode == storedBooking.BookingPerson.BookingCode).FirstOrDefault();
+                                        if (unpaidBooking != null)
                                         {
-                                            DanhSachBookingChuaTT.Remove(bkChuaTT);
+                                            DanhSachBookingChuaTT.Remove(unpaidBooking);
                                         }
                                     }
 
-                                    if (DanhSachBooking.Where(x => x.BookingPerson.BookingCode == bk1.BookingPerson.BookingCode).FirstOrDefault() == null)
+                                    if (DanhSachBooking.Where(x => x.BookingPerson.BookingCode == storedBooking.BookingPerson.BookingCode).FirstOrDefault() == null)
                                     {
-                                        DanhSachBooking.Insert(0, bk1);
+                                        DanhSachBooking.Insert(0, storedBooking);
                                     }
                                 }
                             }
@@ -1103,8 +1103,8 @@ namespace GarsaTec.MyTicket.ViewModels
             if (msg.Code != "ERROR")
             {
                 // Data carries the booking code as a string; the cast fails on any other type.
-                var _bookingCode = (string)msg.Data;
-                var booking = _danhSachBookingBak.Where(x => x.BookingPerson.BookingCode == _bookingCode).FirstOrDefault();
+                var bookingCode = (string)msg.Data;
+                var booking = _danhSachBookingBak.Where(x => x.BookingPerson.BookingCode == bookingCode).FirstOrDefault();
                 if (booking != null)
                 {
                     // Downloaded-all becomes true only when no ticket on either leg still has
@@ -1150,8 +1150,8 @@ namespace GarsaTec.MyTicket.ViewModels
         {
             if (msg.Code != "ERROR")
             {
-                var _bookingCode = (string)msg.Data;
-                var booking = _danhSachBookingBak.Where(x => x.BookingPerson.BookingCode == _bookingCode).FirstOrDefault();
+                var bookingCode = (string)msg.Data;
+                var booking = _danhSachBookingBak.Where(x => x.BookingPerson.BookingCode == bookingCode).FirstOrDefault();
                 if (booking != null)
                 {
                     if (booking.VeChieuDi != null && booking.VeChieuDi.DanhSachVe != null)
@@ -1215,8 +1215,8 @@ namespace GarsaTec.MyTicket.ViewModels
             await Task.Delay(1000);
             // Three items are taken while paging works in steps of two, so the first load-more
             // recomputes page 1 and skips item 3 as a duplicate.
-            _danhSachBookingChuaTT = new ObservableCollection<BookingInfo>(_danhSachBookingBak.OrderByDescending(x => x.NgayBan).Where(x => x.Status == 0).Take(3));
-            _danhSachBookingChuaDi = new ObservableCollection<BookingInfo>(_danhSachBookingBak.OrderByDescending(x => x.NgayBan).Where(x => x.Status == 1).Take(3));
+            _danhSachBookingChuaTT = new ObservableCollection<BookingInfo>(_danhSachBookingBak.OrderByDescending(x => x.NgayBan).Where(x => x.Status == (short)BookingStatus.Unpaid).Take(3));
+            _danhSachBookingChuaDi = new ObservableCollection<BookingInfo>(_danhSachBookingBak.OrderByDescending(x => x.NgayBan).Where(x => x.Status == (short)BookingStatus.Paid).Take(3));
             _danhSachBooking = new ObservableCollection<BookingInfo>(_danhSachBookingBak.OrderByDescending(x => x.NgayBan).Take(3));
 
             RaisePropertyChanged(nameof(IsNotShowDanhSach));
@@ -1265,7 +1265,7 @@ namespace GarsaTec.MyTicket.ViewModels
         {
             // Only non-Status-1 bookings past their hold deadline are selected. Where never
             // returns null, so the check below always passes.
-            var bookings = _danhSachBookingBak.Where(x => x.Status != 1 && DateTime.Now > x.ThoiHanGiuVe);
+            var bookings = _danhSachBookingBak.Where(x => x.Status != (short)BookingStatus.Paid && DateTime.Now > x.ThoiHanGiuVe);
             if (bookings != null)
             {
                 foreach (var booking in bookings)
