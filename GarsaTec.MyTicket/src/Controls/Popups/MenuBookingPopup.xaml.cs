@@ -64,18 +64,18 @@ namespace GarsaTec.MyTicket.Controls.Popups
 
         private async void ListView_ItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
-            var temp = (sender as ListView);
-            var selected = temp.SelectedItem;
+            var listView = (sender as ListView);
+            var selected = listView.SelectedItem;
             // Clearing the selection re-raises ItemSelected with a null item; the null check below
             // ignores that second call, and clearing lets the same row be picked again.
-            temp.SelectedItem = null;
-            temp.SelectionMode = ListViewSelectionMode.None;
+            listView.SelectedItem = null;
+            listView.SelectionMode = ListViewSelectionMode.None;
             if (selected != null)
             {
-                MenuPopup obj = (MenuPopup)selected;
-                if (obj != null)
+                MenuPopup menuItem = (MenuPopup)selected;
+                if (menuItem != null)
                 {
-                    switch (obj.Key)
+                    switch (menuItem.Key)
                     {
                         case 1:
                             DependencyService.Get<Infra.Common.Services.IClipboardService>()?.CopyToClipboard(_bookingInfo.BookingPerson.BookingCode);
