@@ -48,7 +48,7 @@ namespace GarsaTec.MyTicket.ViewModels
 
         int OTPType           { get; set; }
 
-        YeuCauTraVeInput inputReQuestTraVe { get; set; }
+        YeuCauTraVeInput inputRequestTraVe { get; set; }
         public string MaXacNhan
         {
             get => _maXacNhan;
@@ -237,7 +237,7 @@ namespace GarsaTec.MyTicket.ViewModels
                             // This sends the same input built in OnNavigatedTo. Its result comes
                             // back through onFinishTaoYeuCauTraVeEvent rather than through the
                             // returned task.
-                            _task = _myTicketServices.TaoYeuCauTraVeAsync(inputReQuestTraVe);
+                            _task = _myTicketServices.TaoYeuCauTraVeAsync(inputRequestTraVe);
                         }
                         else
                         {
@@ -257,9 +257,9 @@ namespace GarsaTec.MyTicket.ViewModels
             {
                 // A resend is allowed only after the input was built on navigation. Once
                 // _isSendMaXacNhan is set, later taps do nothing while it stays true.
-                if(inputReQuestTraVe != null  && !_isSendMaXacNhan)
+                if(inputRequestTraVe != null  && !_isSendMaXacNhan)
                 {
-                    _task = _myTicketServices.TaoYeuCauTraVeAsync(inputReQuestTraVe);
+                    _task = _myTicketServices.TaoYeuCauTraVeAsync(inputRequestTraVe);
                     _isSendMaXacNhan = true;
                 }
             }
@@ -435,7 +435,7 @@ namespace GarsaTec.MyTicket.ViewModels
                 // The "bookingtrave" parameter is required. Its BookingPerson is read straight
                 // away, without a null check.
                 _bookingTraVe = parameters.GetValue<BookingInfoTraVe>("bookingtrave");
-                inputReQuestTraVe = new YeuCauTraVeInput() 
+                inputRequestTraVe = new YeuCauTraVeInput() 
                                 { 
                                     BookingCode = _bookingTraVe.BookingPerson.BookingCode, 
                                     Mobile      = _bookingTraVe.BookingPerson.Mobile, 
@@ -453,11 +453,11 @@ namespace GarsaTec.MyTicket.ViewModels
                         {
                             if(item.IsCheckedTraVe)
                             {
-                                // TicketID is cast to long. The fee, fee code and refund amount
-                                // are copied as they are.
-                                inputReQuestTraVe.ListTicketChonTra.Add(new ListTicketChonTra() 
+                                // The ticket id, fee, fee code and refund amount are copied as
+                                // they are.
+                                inputRequestTraVe.ListTicketChonTra.Add(new ListTicketChonTra() 
                                 { 
-                                    TicketID = (long)item.TicketID,
+                                    TicketID = item.TicketID,
                                     LePhi = item.LePhi,
                                     MaLP  = item.MaLP,
                                     TienTra = item.TienTra
@@ -476,9 +476,9 @@ namespace GarsaTec.MyTicket.ViewModels
                         {
                             if(item.IsCheckedTraVe)
                             {
-                                inputReQuestTraVe.ListTicketChonTra.Add(new ListTicketChonTra() 
+                                inputRequestTraVe.ListTicketChonTra.Add(new ListTicketChonTra() 
                                 { 
-                                    TicketID = (long)item.TicketID,
+                                    TicketID = item.TicketID,
                                     LePhi = item.LePhi,
                                     MaLP  = item.MaLP,
                                     TienTra = item.TienTra
