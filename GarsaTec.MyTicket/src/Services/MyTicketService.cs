@@ -1,4 +1,5 @@
 using Infra.Common.DTO;
+using Infra.Common.DTO.Enums;
 using Infra.Common.Events;
 using Infra.Common.Form.Helpers;
 using Infra.Common.Form.Services;
@@ -44,9 +45,9 @@ namespace GarsaTec.MyTicket.Services
             return Task.Run(async () =>
             {
                 ResponseDetail<BookingInfoOutput> result = await DatabaseApiAdapter.GetBookingInfosAsync(input);
-                // A call counts as successful only when StatusCode is 0 and Data is present;
-                // anything else publishes "ERROR" with no data.
-                if ((result.StatusCode == 0) && (result.Data != null))
+                // A call counts as successful only when StatusCode is Success and Data is
+                // present; anything else publishes "ERROR" with no data.
+                if ((result.StatusCode == StatusCodeEnum.Success) && (result.Data != null))
                 {
                     _eventAggregator.GetEvent<FinishGetBookingsEvent>().Publish(new BackGrndMsg("Finish_GetBookingInfos", "Get_information_about_successful_booking".GetStringTransplated(), result.Data));
                 }
@@ -64,7 +65,7 @@ namespace GarsaTec.MyTicket.Services
             return Task.Run(async () =>
             {
                 ResponseDetail<BookingInfoTraVeOutput> result = await DatabaseApiAdapter.GetBookingInfoTraVeAsync(input);
-                if ((result.StatusCode == 0) && (result.Data != null))
+                if ((result.StatusCode == StatusCodeEnum.Success) && (result.Data != null))
                 {
                     _eventAggregator.GetEvent<FinishGetBookingTraVeEvent>().Publish(new BackGrndMsg("Finish_GetBookingInfoTraVe", "Get_information_about_successful_booking_and_payment".GetStringTransplated(), result.Data));
                 }
@@ -82,7 +83,7 @@ namespace GarsaTec.MyTicket.Services
             return Task.Run(async () =>
             {
                 ResponseDetail<YeuCauTraVeOutput> result = await DatabaseApiAdapter.TaoYeuCauTraVeAsync(input);
-                if ((result.StatusCode == 0) && (result.Data != null))
+                if ((result.StatusCode == StatusCodeEnum.Success) && (result.Data != null))
                 {
                     _eventAggregator.GetEvent<FinishTaoYeuCauTraVeEvent>().Publish(new BackGrndMsg("Finish_TaoYeuCauTraVeAsync", "Get_information_to_create_successful_ticket_payment".GetStringTransplated(), result.Data));
                 }
@@ -100,7 +101,7 @@ namespace GarsaTec.MyTicket.Services
             return Task.Run(async () =>
             {
                 ResponseDetail<ConfirmRequestTraVeOutput> result = await DatabaseApiAdapter.ConfirmRequestTraVeAsync(input);
-                if ((result.StatusCode == 0) && (result.Data != null))
+                if ((result.StatusCode == StatusCodeEnum.Success) && (result.Data != null))
                 {
                     _eventAggregator.GetEvent<FinishConfirmRequestTraVeEvent>().Publish(new BackGrndMsg("Finish_ConfirmRequestTraVeAsync", "Successful_ticket_return".GetStringTransplated(), result.Data));
                 }
@@ -118,7 +119,7 @@ namespace GarsaTec.MyTicket.Services
             return Task.Run(async () =>
             {
                 ResponseDetail<UpdateBookingOutput> result = await DatabaseApiAdapter.UpdatePaymentMethodAsync(input);
-                if ((result.StatusCode == 0) && (result.Data != null))
+                if ((result.StatusCode == StatusCodeEnum.Success) && (result.Data != null))
                 {
                     // A successful call can still carry a refused update. Only Status 1 counts as
                     // success, and any other status is published as "ERROR" together with the
@@ -148,7 +149,7 @@ namespace GarsaTec.MyTicket.Services
         public async Task<BookingStatusOutput> GetBookingStatusAsync(BookingStatusInput input)
         {
             ResponseDetail<BookingStatusOutput> result = await DatabaseApiAdapter.GetBookingStatusAsync(input);
-            if ((result.StatusCode == 0) && (result.Data != null))
+            if ((result.StatusCode == StatusCodeEnum.Success) && (result.Data != null))
             {
                 return result.Data;
             }
@@ -167,7 +168,7 @@ namespace GarsaTec.MyTicket.Services
                 if (!isDownLoadAll)
                 {
                     ResponseDetail<BookingInfoOutput> result = await DatabaseApiAdapter.GetBookingInfosAsync(new BookingInfoInput {  bookingCode = booking.BookingPerson.BookingCode, mobile = booking.BookingPerson.Mobile, email = booking.BookingPerson.Email});
-                    if ((result.StatusCode == 0) && (result.Data != null) && (result.Data.BookingInfos != null))
+                    if ((result.StatusCode == StatusCodeEnum.Success) && (result.Data != null) && (result.Data.BookingInfos != null))
                     {
                         BookingInfoItem serverTicket = result.Data.BookingInfos.Where(x => x.TicketId == ve.TicketId).FirstOrDefault();
                         if (serverTicket != null && !string.IsNullOrEmpty(serverTicket.PDFUrl))
@@ -234,7 +235,7 @@ namespace GarsaTec.MyTicket.Services
             ObservableCollection<BookingInfoItem> dsVe = new ObservableCollection<BookingInfoItem>();
 
             ResponseDetail<BookingInfoOutput> result = await DatabaseApiAdapter.GetBookingInfosAsync(new BookingInfoInput { bookingCode = booking.BookingPerson.BookingCode, mobile = booking.BookingPerson.Mobile, email = booking.BookingPerson.Email });
-            if ((result.StatusCode == 0) && (result.Data != null) && (result.Data.BookingInfos != null))
+            if ((result.StatusCode == StatusCodeEnum.Success) && (result.Data != null) && (result.Data.BookingInfos != null))
             {
                 if (booking.VeChieuDi != null && booking.VeChieuDi.DanhSachVe != null)
                 {
@@ -444,12 +445,12 @@ namespace GarsaTec.MyTicket.Services
 
         /// <summary>
         /// Uses the current user name and token from Settings. Returns true only when StatusCode is
-        /// 0, Data is present and Data.Successed is set.
+        /// Success, Data is present and Data.Successed is set.
         /// </summary>
         public async Task<bool> DeleteBookingByTaiKhoanIDAsync(BookingCodeItem input)
         {
             ResponseDetail<UpdateDataByUserOutput> result = await DatabaseApiAdapter.DeleteBookingByTaiKhoanID(input, Settings.Current.UserName, Settings.Current.AccessToken1);
-            return (result.StatusCode == 0) && (result.Data != null) && (result.Data.Successed);
+            return (result.StatusCode == StatusCodeEnum.Success) && (result.Data != null) && (result.Data.Successed);
         }
     }
 }
