@@ -311,7 +311,7 @@ namespace GarsaTec.MyTicket.Views
             /// </summary>
             private static string Translate(string key)
             {
-                return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+                return (string)new TranslateExtension { Text = key }.ProvideValue(null);
             }
         }
     }

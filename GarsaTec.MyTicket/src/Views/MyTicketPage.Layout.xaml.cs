@@ -265,7 +265,7 @@ namespace GarsaTec.MyTicket.Views
             var footer = new Grid { Padding = new Thickness(8) };
             var loadingLabel = new Label
             {
-                Text = (string)((IMarkupExtension)new TranslateExtension { Text = "Loading" }).ProvideValue(null),
+                Text = (string)new TranslateExtension { Text = "Loading" }.ProvideValue(null),
                 VerticalOptions = LayoutOptions.Center,
                 HorizontalOptions = LayoutOptions.Center
             };

@@ -122,11 +122,10 @@ namespace GarsaTec.MyTicket.Controls.Popups
 
             private static string Translate(string key)
             {
-                var translate = new TranslateExtension { Text = key };
                 // ProvideValue is called with a null service provider, so the lookup must not need
                 // one; the text is read once when the row is built and does not update if the
                 // language changes afterwards.
-                return (string)((IMarkupExtension)translate).ProvideValue(null);
+                return (string)new TranslateExtension { Text = key }.ProvideValue(null);
             }
         }
     }
