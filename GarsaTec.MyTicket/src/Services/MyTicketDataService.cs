@@ -38,14 +38,13 @@ namespace GarsaTec.MyTicket.Services
             }
             catch (Exception)
             {
-                var obj = default(T);
                 try
                 {
                     Barrel.Current.Empty(name);
                 }
                 catch (Exception) { }
 
-                return obj;
+                return default(T);
             }
         }
 
