@@ -22,13 +22,13 @@ namespace GarsaTec.TimVe.Cells.SoDoToa
         protected override DataTemplate OnSelectTemplate(object item, BindableObject container)
         {
             
-            if (item is DMToaXeVatLy ttuat)
+            if (item is DMToaXeVatLy toaxe)
             {
                 try
                 {
                     // The result is discarded; the call only acts as a check, so a coach whose
                     // category lookup throws falls to the catch and gets the empty cell.
-                    ttuat.ToaXe.GetCoachCategory();
+                    toaxe.ToaXe.GetCoachCategory();
 
                     // The binding is set on the one shared template, so every coach view links to
                     // the current container's context.
