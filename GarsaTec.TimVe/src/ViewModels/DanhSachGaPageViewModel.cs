@@ -227,10 +227,10 @@ namespace GarsaTec.TimVe.ViewModels
             // rebuilt each time from DanhSachGaBak, so a shorter query widens the results again.
             // The query is built from _gaDiText when the command runs, so the bound text must
             // already be set. TenGa, SKeys and MaGa must not be null.
-            var dsGains = DanhSachGaBak.Where(x => x.TenGa.ToLower().Contains(_gaDiText.ToLower())
+            var dsGa = DanhSachGaBak.Where(x => x.TenGa.ToLower().Contains(_gaDiText.ToLower())
                                        || x.SKeys.ToLower().Contains(_gaDiText.ToLower())
                                        || x.MaGa.ToLower().Contains(_gaDiText.ToLower()));
-            _danhSachGa = new ObservableCollection<DMGa>(dsGains);
+            _danhSachGa = new ObservableCollection<DMGa>(dsGa);
             RaisePropertyChanged(nameof(DanhSachGa));
         }
 
@@ -238,22 +238,22 @@ namespace GarsaTec.TimVe.ViewModels
         private void OnTextChangedGaDenCommandExecuted()
         {
             // Same filter as the departure field, using the arrival text instead.
-            var dsGains = DanhSachGaBak.Where(x => x.TenGa.ToLower().Contains(_gaDenText.ToLower())
+            var dsGa = DanhSachGaBak.Where(x => x.TenGa.ToLower().Contains(_gaDenText.ToLower())
                                        || x.SKeys.ToLower().Contains(_gaDenText.ToLower())
                                        || x.MaGa.ToLower().Contains(_gaDenText.ToLower()));
-            _danhSachGa = new ObservableCollection<DMGa>(dsGains);
+            _danhSachGa = new ObservableCollection<DMGa>(dsGa);
             RaisePropertyChanged(nameof(DanhSachGa));
         }
 
         public DelegateCommand<object> ItemSelectedGaCommand { get; }
         async public void OnItemSelectedGaCommandExecuted(object item)
         {
-            var gain = item as DMGa;
+            var ga = item as DMGa;
             if (_isGaDi)
             {
-                _gaDi = gain;
+                _gaDi = ga;
             }
-            else _gaDen = gain;
+            else _gaDen = ga;
 
             // Both stations must hold a real Id (greater than 0) before the pair is returned to
             // the caller. Until then the picker flips to the other field. This reads Id on both
@@ -311,11 +311,11 @@ namespace GarsaTec.TimVe.ViewModels
         }
 
         public DelegateCommand<object> TapGaTextCommand { get; }
-        public void OnTapGaTextCommandExecuted(object obj)
+        public void OnTapGaTextCommandExecuted(object field)
         {
             // The parameter is compared to "gadi". Any other value, including null, activates the
             // arrival field.
-            if ((obj as string) == "gadi")
+            if ((field as string) == "gadi")
             {
                 _isGaDi = true;
                 // When the user goes back to a field, its current station is shown again, undoing
@@ -335,12 +335,12 @@ namespace GarsaTec.TimVe.ViewModels
 
         async public void OnTapCungChangCommandExecuted(object obj)
         {
-            var cc = obj as CungChangCache;
-            if (cc != null)
+            var cungChang = obj as CungChangCache;
+            if (cungChang != null)
             {
                 var returnParams = new NavigationParameters();
-                returnParams.Add("GaDi", cc.GaDi);
-                returnParams.Add("GaDen", cc.GaDen);
+                returnParams.Add("GaDi", cungChang.GaDi);
+                returnParams.Add("GaDen", cungChang.GaDen);
                 // A recent route returns both stations at once and skips picking them one by one.
                 // A null or wrong-typed parameter only refreshes the bindings.
                 await _navigationService.GoBackAsync(returnParams);
@@ -360,19 +360,19 @@ namespace GarsaTec.TimVe.ViewModels
         {
             for (int i = 0; i < _dsGaSapXep.Count; i++)
             {
-                var pharm = _commonDataServices.getListGaBacNam().Where(x => x.MaGa.ToUpper() == _dsGaSapXep[i]).FirstOrDefault();
+                var ga = _commonDataServices.getListGaBacNam().Where(x => x.MaGa.ToUpper() == _dsGaSapXep[i]).FirstOrDefault();
 
-                if (pharm != null)
+                if (ga != null)
                 {
-                    if (!pharm.IsShow)
+                    if (!ga.IsShow)
                     {
-                        pharm.IsShow = true;
+                        ga.IsShow = true;
                     }
                     // Inserting at Math.Min(i, Count) keeps the major stations in list order even
                     // when some codes are missing from the station list. For example, if "SGO" is
                     // absent, "DNA" (i=2) goes in at position 1, right after "HNO", instead of
                     // failing on an out-of-range index.
-                    DanhSachGaBak.Insert(Math.Min(i, DanhSachGaBak.Count), pharm);
+                    DanhSachGaBak.Insert(Math.Min(i, DanhSachGaBak.Count), ga);
                 }
             }
             // The remaining stations are appended after the major ones, ordered by MaGa. The
