@@ -443,7 +443,7 @@ namespace GarsaTec.TimVe.ViewModels
             {
                 // The countdown is appended only while positive. For example, 125 seconds shows as
                 // "(02:05)".
-                return "Continue".GetStringTransplated() + (Settings.Duration > 0 ? " (" + TimeSpan.FromSeconds((double)Settings.Duration).ToString(@"mm\:ss") + ")" : "");
+                return "Continue".GetStringTransplated() + (Settings.Duration > 0 ? " (" + TimeSpan.FromSeconds(Settings.Duration).ToString(@"mm\:ss") + ")" : "");
             }
         }
 
@@ -1058,11 +1058,11 @@ namespace GarsaTec.TimVe.ViewModels
                             await LeaveGroupByName("LeaveGroup", _toaXeHienTai.DMTauVatLyId.ToString() + _toaXeHienTai.Id.ToString());
                         }
                         _isLoading = false;
-                        NavigationParameters tramaTrungGianParams = new NavigationParameters
+                        NavigationParameters hanhKhachParams = new NavigationParameters
                         {
                             { "taudi",_tau }
                         };
-                        _task = _navigationService.NavigateAsync("ThongTinHanhKhach", tramaTrungGianParams);
+                        _task = _navigationService.NavigateAsync("ThongTinHanhKhach", hanhKhachParams);
                     }
                 }
                 else
@@ -1155,12 +1155,12 @@ namespace GarsaTec.TimVe.ViewModels
                         {
                             await LeaveGroupByName("LeaveGroup", _toaXeHienTai.DMTauVatLyId.ToString() + _toaXeHienTai.Id.ToString());
                         }
-                        NavigationParameters tramaTrungGianParams = new NavigationParameters
+                        NavigationParameters hanhKhachParams = new NavigationParameters
                     {
                         { "taudi", TauDi},
                         { "tauve", TauVe}
                     };
-                        _task = _navigationService.NavigateAsync("ThongTinHanhKhach", tramaTrungGianParams);
+                        _task = _navigationService.NavigateAsync("ThongTinHanhKhach", hanhKhachParams);
                     }
                 }
             }
@@ -1280,7 +1280,7 @@ namespace GarsaTec.TimVe.ViewModels
                     Settings.DanhSachVeXinChieuVe.Remove(seat);
                 }
             }
-            cho.Status.Status = (short)3;
+            cho.Status.Status = 3;
             cho.ThoiHanGiuVe = DateTime.Now;
             cho.RaiseObjChange();
             // Unlike the hold handler, this pick does not filter out expired holds. If the chosen
@@ -1321,7 +1321,7 @@ namespace GarsaTec.TimVe.ViewModels
                             var seat = union.Where(x => x.TicketId == item.TicketId).FirstOrDefault();
                             if (seat != null)
                             {
-                                seat.Status.Status = (short)3;
+                                seat.Status.Status = 3;
                                 seat.RaiseObjChange();
                             }
                         }
@@ -1434,16 +1434,16 @@ namespace GarsaTec.TimVe.ViewModels
         {
             // The expired holds are copied here, on the UI thread that changes the lists; the
             // subscriber removes seats from the same lists later on the UI thread.
-            var minutils = Settings.DanhSachVeXinChieuDi.Concat(Settings.DanhSachVeXinChieuVe).Where(x => (x.ThoiHanGiuVe - DateTime.Now).TotalSeconds <= 0).ToList();
+            var expired = Settings.DanhSachVeXinChieuDi.Concat(Settings.DanhSachVeXinChieuVe).Where(x => (x.ThoiHanGiuVe - DateTime.Now).TotalSeconds <= 0).ToList();
             return Task.Run(() =>
             {
-                if (minutils != null && minutils.Count() > 0)
+                if (expired != null && expired.Count() > 0)
                 {
-                    foreach (var item in minutils)
+                    foreach (var item in expired)
                     {
                         _eventAggregator.GetEvent<FinishNhaVeEvent>().Publish(new BackGrndMsg("Finish_NhaVe", "Nhả vé thành công", item));
                     }
-                    minutils = null;
+                    expired = null;
                 }
             });
         }
@@ -1617,12 +1617,12 @@ namespace GarsaTec.TimVe.ViewModels
             {
                 if (data.Status == 2)
                 {
-                    seat.Status.Status = (short)2;
+                    seat.Status.Status = 2;
                     seat.Status.Duration = data.Duration;
                 }
                 else if (data.Status == 1)
                 {
-                    seat.Status.Status = (short)1;
+                    seat.Status.Status = 1;
                 }
                 else
                 {
@@ -1633,7 +1633,7 @@ namespace GarsaTec.TimVe.ViewModels
             {
                 if (data.Status == 3)
                 {
-                    seat.Status.Status = (short)3;
+                    seat.Status.Status = 3;
                 }
                 else if (data.Status == 2)
                 {
