@@ -74,7 +74,7 @@ namespace GarsaTec.TimVe.Services
                 {
                     // On failure the message carries no text and no list, so subscribers must not
                     // read the payload of an "ERROR" message.
-                    _eventAggregator.GetEvent<FinishTimKiemTauEvent>().Publish(new BackGrndMsg("ERROR", (string)null, null));
+                    _eventAggregator.GetEvent<FinishTimKiemTauEvent>().Publish(new BackGrndMsg("ERROR", null, null));
                 }
             });
         }
@@ -215,7 +215,7 @@ namespace GarsaTec.TimVe.Services
                             cho.Status.Status = 0;
                             cho.Status.Duration = result.Data.Duration;
                             cho.ThoiHanGiuVe = DateTime.Now.AddSeconds(result.Data.Duration);
-                            mes = new BackGrndMsg("Finish_XinVe", (string)null, cho);
+                            mes = new BackGrndMsg("Finish_XinVe", null, cho);
                             break;
                         case 2:
                             cho.Status.Status = 1;
@@ -235,7 +235,7 @@ namespace GarsaTec.TimVe.Services
                         default:
                             // For an unknown status an "ERROR" event is published here, and mes
                             // stays null, so nothing more is published below.
-                            _eventAggregator.GetEvent<FinishXinVeEvent>().Publish(new BackGrndMsg("ERROR", (string)null, cho));
+                            _eventAggregator.GetEvent<FinishXinVeEvent>().Publish(new BackGrndMsg("ERROR", null, cho));
                             break;
                     }
                     cho.RaiseObjChange();
