@@ -110,15 +110,15 @@ namespace GarsaTec.TimVe.ViewModels
 
                 // The date keys are lower case, while the station keys are "GaDi" and "GaDen".
                 // They must match what the date screen sends back.
-                if (parameters.TryGetValue<DateTime>("ngaydi", out DateTime d1))
+                if (parameters.TryGetValue<DateTime>("ngaydi", out DateTime ngayDi))
                 {
-                    _ngayDi = d1;
+                    _ngayDi = ngayDi;
                     RaisePropertyChanged("NgayDiText");
                 }
 
-                if (parameters.TryGetValue<DateTime>("ngayve", out DateTime d2))
+                if (parameters.TryGetValue<DateTime>("ngayve", out DateTime ngayVe))
                 {
-                    _ngayVe = d2;
+                    _ngayVe = ngayVe;
                     RaisePropertyChanged("NgayVeText");
                 }
 
@@ -472,7 +472,7 @@ namespace GarsaTec.TimVe.ViewModels
 
         private async void OnTimKiemTauCommandExecuted()
         {
-            TimKiemTauInput __input;
+            TimKiemTauInput input;
 
             // A station whose Id is 0 is still the placeholder, so the search asks for a station
             // first. If a navigation is still running, nothing happens and the search goes no
@@ -561,7 +561,7 @@ namespace GarsaTec.TimVe.ViewModels
 
             // The search is sent with station codes, not Ids, and with seat type and booking code
             // left empty.
-            __input = new TimKiemTauInput()
+            input = new TimKiemTauInput()
             {
                 MaGaDi = _gaDi.MaGa,
                 MaGaDen = _gaDen.MaGa,
@@ -575,7 +575,7 @@ namespace GarsaTec.TimVe.ViewModels
             if (task == null || (task != null && task.IsCompleted))
             {
                 NavigationParameters _params = new NavigationParameters();
-                _params.Add("input", __input);
+                _params.Add("input", input);
                 task = _navigationService.NavigateAsync("DanhSachTau", _params);
             }
         }
