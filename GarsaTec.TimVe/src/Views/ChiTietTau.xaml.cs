@@ -18,12 +18,12 @@ namespace GarsaTec.TimVe.Views
         {
             InitializeComponent();
             // The held-seat cards are built in code, one per seat of DanhSachVeXin.
-            BindableLayout.SetItemTemplate(dsVeXin, new DataTemplate(LoadToaTemplate));
+            BindableLayout.SetItemTemplate(dsVeXin, new DataTemplate(LoadVeXinTemplate));
         }
 
-        private View LoadToaTemplate()
+        private View LoadVeXinTemplate()
         {
-            var toaLayout = new StackLayout
+            var veXinLayout = new StackLayout
             {
                 Spacing = 0,
                 Margin = new Thickness(0, 0, 5, 0)
@@ -31,19 +31,19 @@ namespace GarsaTec.TimVe.Views
 
             var tapGesture = new TapGestureRecognizer { NumberOfTapsRequired = 1 };
             // The source is the page itself, so the path reaches the page's view model, while the
-            // card's own BindingContext is the coach item.
+            // card's own BindingContext is the held seat.
             tapGesture.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.NhaVeCommand", source: this));
-            // Passes the whole coach item to the command, so the handler knows which card was
+            // Passes the whole held seat to the command, so the handler knows which card was
             // tapped.
             tapGesture.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
-            toaLayout.GestureRecognizers.Add(tapGesture);
+            veXinLayout.GestureRecognizers.Add(tapGesture);
 
-            var toaGrid = new Grid();
+            var veXinGrid = new Grid();
             // Columns 27 + 25 = 52 match the image's WidthRequest, and the single 45 row matches
             // its HeightRequest, so the captions sit over the image.
-            toaGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(45) });
-            toaGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(27) });
-            toaGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(25) });
+            veXinGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(45) });
+            veXinGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(27) });
+            veXinGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(25) });
 
             var toaImage = new CachedImage
             {
@@ -58,7 +58,7 @@ namespace GarsaTec.TimVe.Views
             Grid.SetColumn(toaImage, 0);
             // Spans both columns so the image covers the whole card behind the two captions.
             Grid.SetColumnSpan(toaImage, 2);
-            toaGrid.Children.Add(toaImage);
+            veXinGrid.Children.Add(toaImage);
 
             var iconLabel = new Label
             {
@@ -73,21 +73,21 @@ namespace GarsaTec.TimVe.Views
             Grid.SetRow(iconLabel, 0);
             Grid.SetColumn(iconLabel, 0);
             Grid.SetColumnSpan(iconLabel, 2);
-            toaGrid.Children.Add(iconLabel);
+            veXinGrid.Children.Add(iconLabel);
 
             var toaSoLabel = CreateInfoLabel("Coach", "ToaSo", new Thickness(0, 0, 0, 10));
             Grid.SetRow(toaSoLabel, 0);
             Grid.SetColumn(toaSoLabel, 0);
-            toaGrid.Children.Add(toaSoLabel);
+            veXinGrid.Children.Add(toaSoLabel);
 
             // The extra right margin of 5 keeps the seat caption off the card's right edge.
             var choSoLabel = CreateInfoLabel("Seat", "ChoSoText", new Thickness(0, 0, 5, 10));
             Grid.SetRow(choSoLabel, 0);
             Grid.SetColumn(choSoLabel, 1);
-            toaGrid.Children.Add(choSoLabel);
+            veXinGrid.Children.Add(choSoLabel);
 
-            toaLayout.Children.Add(toaGrid);
-            return toaLayout;
+            veXinLayout.Children.Add(veXinGrid);
+            return veXinLayout;
         }
 
         private Label CreateInfoLabel(string titleKey, string valuePath, Thickness margin)
