@@ -517,7 +517,7 @@ namespace GarsaTec.TimVe.Views
                 ngayDenBinding.StringFormat = " {0:dd/MM/yyyy}";
 
 
-                var stackLayout = new StackLayout
+                var middleLayout = new StackLayout
                 {
                     HorizontalOptions = LayoutOptions.FillAndExpand
                 };
@@ -545,7 +545,7 @@ namespace GarsaTec.TimVe.Views
 
                 var hr = new BoxView
                 {
-                    Color = Color.FromRgba(204, 208, 212, 255),
+                    Color = SeparatorColor,
                     HeightRequest = 1,
                     VerticalOptions = LayoutOptions.Center,
                     HorizontalOptions = LayoutOptions.FillAndExpand
@@ -565,7 +565,7 @@ namespace GarsaTec.TimVe.Views
                     Text = "\uf054",
                     FontSize = 14,
                     FontFamily = GetResource<string>("FontAwesomeSolid"),
-                    TextColor = Color.FromRgba(152, 152, 152, 255),
+                    TextColor = ArrowColor,
                     HorizontalOptions = LayoutOptions.End,
                     VerticalOptions = LayoutOptions.Center,                        
                 };
@@ -618,21 +618,21 @@ namespace GarsaTec.TimVe.Views
                 ngayDenLabel.HorizontalTextAlignment = TextAlignment.Center;
                 ngayDenLabel.VerticalTextAlignment = TextAlignment.Center;
 
-                stackLayout.Children.Add(thoiGianDiTauLabel);
+                middleLayout.Children.Add(thoiGianDiTauLabel);
                 thoiGianDiTauLabel.SetBinding(Label.TextProperty, thoiGianDiTauBinding);
 
-                stackLayout.Children.Add(hr);
+                middleLayout.Children.Add(hr);
 
-                stackLayout.Children.Add(tongChoConLabel);
+                middleLayout.Children.Add(tongChoConLabel);
                 tongChoConLabel.SetBinding(Label.TextProperty, tongChoConBinding);
 
-                stackLayout.SetValue(StackLayout.HorizontalOptionsProperty, LayoutOptions.FillAndExpand);
-                stackLayout.SetValue(Grid.RowProperty, 0);
-                stackLayout.SetValue(Grid.ColumnProperty, 2);
+                middleLayout.SetValue(StackLayout.HorizontalOptionsProperty, LayoutOptions.FillAndExpand);
+                middleLayout.SetValue(Grid.RowProperty, 0);
+                middleLayout.SetValue(Grid.ColumnProperty, 2);
                 // The middle stack spans rows 0 to 2 so the travel time, divider line and seat
                 // count stay centred vertically between the two time columns.
-                stackLayout.SetValue(Grid.RowSpanProperty, 3);
-                stackLayout.VerticalOptions = LayoutOptions.CenterAndExpand;
+                middleLayout.SetValue(Grid.RowSpanProperty, 3);
+                middleLayout.VerticalOptions = LayoutOptions.CenterAndExpand;
 
                 tenGaDiLabel.SetValue(Grid.RowProperty, 2);
                 tenGaDiLabel.SetValue(Grid.ColumnProperty, 1);
@@ -649,7 +649,7 @@ namespace GarsaTec.TimVe.Views
                 // visible effect.
                 rightArrow.SetValue(Label.FontSizeProperty, 14);
                 rightArrow.SetValue(Label.FontFamilyProperty, Application.Current.Resources["FontAwesomeSolid"]);
-                rightArrow.SetValue(Label.TextColorProperty, Color.FromRgba(152, 152, 152, 255));
+                rightArrow.SetValue(Label.TextColorProperty, ArrowColor);
                 rightArrow.SetValue(Label.HorizontalOptionsProperty, LayoutOptions.End);
                 rightArrow.SetValue(Label.VerticalOptionsProperty, LayoutOptions.Center);
                 rightArrow.SetValue(Grid.RowProperty, 0);
@@ -693,22 +693,22 @@ namespace GarsaTec.TimVe.Views
                 grid.Children.Add(gioDenLabel);
                 grid.Children.Add(ngayDiLabel);
                 grid.Children.Add(ngayDenLabel);
-                grid.Children.Add(stackLayout);
+                grid.Children.Add(middleLayout);
                 grid.Children.Add(tenGaDiLabel);
                 grid.Children.Add(tenGaDenLabel);
                 grid.Children.Add(rightArrow);
 
                 // The white stack sits inside the frame so the card background stays white
                 // whatever colour the frame has.
-                StackLayout stackLayout1 = new StackLayout()
+                StackLayout cardLayout = new StackLayout()
                 { BackgroundColor = Color.White,
                    
                 };
-                stackLayout1.Children.Add(grid);
+                cardLayout.Children.Add(grid);
 
                 Frame frame = new Frame()
                 {
-                    Content = stackLayout1,
+                    Content = cardLayout,
                     CornerRadius = 5,
                     HasShadow = false,
                     Margin = new Thickness(10,5,10,5),
