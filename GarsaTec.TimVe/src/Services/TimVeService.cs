@@ -43,25 +43,25 @@ namespace GarsaTec.TimVe.Services
                 if (result.StatusCode == 0 && result.Data != null)
                 {
                     var dsTau = new ObservableCollection<DMTau>();
-                    foreach (var s in result.Data.ListTau)
+                    foreach (var tau in result.Data.ListTau)
                     {
                         // Server times are converted to local time in place, so calling this again
                         // on the same objects would shift them twice.
-                        s.NgayXP = s.NgayXP.ToLocalTime();
-                        s.NgayDi = s.NgayDi.ToLocalTime();
-                        s.NgayDen = s.NgayDen.ToLocalTime();
+                        tau.NgayXP = tau.NgayXP.ToLocalTime();
+                        tau.NgayDi = tau.NgayDi.ToLocalTime();
+                        tau.NgayDen = tau.NgayDen.ToLocalTime();
                         // A train can be booked if it has free seats left, or if at least one
                         // coach has ToaXeStatus 1 even when TongChoCon is 0 or less.
-                        if (s.TongChoCon > 0
-                            || (s.ToaXes != null && s.ToaXes.Where(x => x.ToaXeStatus == 1).FirstOrDefault() != null))
+                        if (tau.TongChoCon > 0
+                            || (tau.ToaXes != null && tau.ToaXes.Where(x => x.ToaXeStatus == 1).FirstOrDefault() != null))
                         {
-                            s.IsEnabled = true;
+                            tau.IsEnabled = true;
                         }
                         else
                         {
-                            s.IsEnabled = false;
+                            tau.IsEnabled = false;
                         }
-                        dsTau.Add(s);
+                        dsTau.Add(tau);
                     }
 
                     // Short pause before publishing so the UI can finish its current update; the
