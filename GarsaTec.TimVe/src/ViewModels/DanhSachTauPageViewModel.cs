@@ -386,9 +386,9 @@ namespace GarsaTec.TimVe.ViewModels
             }
             else if(parameters.GetNavigationMode() == NavigationMode.Back && parameters.GetValue<Boolean>("isbackroot"))
             {
-                var p = new NavigationParameters();
-                p.Add("isbackroot", true);
-                _navigationService.GoBackAsync(p, null, false);
+                var backRootParams = new NavigationParameters();
+                backRootParams.Add("isbackroot", true);
+                _navigationService.GoBackAsync(backRootParams, null, false);
                 return;
             }
         }
@@ -601,9 +601,9 @@ namespace GarsaTec.TimVe.ViewModels
         /// accepted step clears the shown state with _isLoading and starts a new search for the new
         /// date. The shown list is only replaced when the result event arrives.
         /// </summary>
-        void OnThayDoiNgayDiCommandExecuted(object obj)
+        void OnThayDoiNgayDiCommandExecuted(object direction)
         {
-            if (obj as string == "giam")
+            if (direction as string == "giam")
             {
                 // The return leg may not go earlier than the chosen outbound date.
                 if (Settings.IsKhuHoi && !_isChieuDi)
