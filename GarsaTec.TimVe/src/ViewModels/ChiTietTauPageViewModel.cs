@@ -122,18 +122,18 @@ namespace GarsaTec.TimVe.ViewModels
             // "UpdateStatusFromServer" callback runs on the SignalR receive thread, not the UI
             // thread.
             TicketHubConnection = new HubConnection(Configuration.Msg_Url + "wss");
-            TickHubProxy = TicketHubConnection.CreateHubProxy("TicketHub");
-            TickHubProxy.On<ClientTicketStatus>("JoinGroupTauCount", (data) =>
+            TicketHubProxy = TicketHubConnection.CreateHubProxy("TicketHub");
+            TicketHubProxy.On<ClientTicketStatus>("JoinGroupTauCount", (data) =>
             {
 
             });
-            TickHubProxy.On<ClientTicketStatus>("UpdateStatusFromServer", (data) =>
+            TicketHubProxy.On<ClientTicketStatus>("UpdateStatusFromServer", (data) =>
             {
                 UpdateStatusFromServer(data);
             });
         }
         private HubConnection TicketHubConnection;
-        private IHubProxy TickHubProxy;
+        private IHubProxy TicketHubProxy;
         private bool _isConnected;
         [Obsolete]
         public bool IsConnected
@@ -1737,7 +1737,7 @@ namespace GarsaTec.TimVe.ViewModels
                     }
                     if (IsConnected)
                     {
-                        await TickHubProxy.Invoke(groupName, data);
+                        await TicketHubProxy.Invoke(groupName, data);
                     }
                 }
                 catch (Exception)
@@ -1754,7 +1754,7 @@ namespace GarsaTec.TimVe.ViewModels
                 {
                     if (IsConnected)
                     {
-                        await TickHubProxy.Invoke(groupName, data);
+                        await TicketHubProxy.Invoke(groupName, data);
                         TicketHubConnection.Stop();
                         IsConnected = false;
                     }
