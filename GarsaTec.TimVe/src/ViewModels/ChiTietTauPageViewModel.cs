@@ -421,7 +421,7 @@ namespace GarsaTec.TimVe.ViewModels
         }
 
         /// <summary>
-        /// Prices appear to be stored in thousands and are multiplied by 1000 here. For example,
+        /// Prices are stored in thousands and are multiplied by 1000 here. For example,
         /// GiaVe 250 plus BaoHiem 1 gives 251000, shown as "251,000 đ". An empty list formats 0
         /// with "#,###,###", which yields an empty number before " đ".
         /// </summary>
