@@ -43,25 +43,25 @@ namespace GarsaTec.TimVe.Services
                 if (result.StatusCode == 0 && result.Data != null)
                 {
                     var dsTau = new ObservableCollection<DMTau>();
-                    foreach (var s in result.Data.ListTau)
+                    foreach (var tau in result.Data.ListTau)
                     {
                         // Server times are converted to local time in place, so calling this again
                         // on the same objects would shift them twice.
-                        s.NgayXP = s.NgayXP.ToLocalTime();
-                        s.NgayDi = s.NgayDi.ToLocalTime();
-                        s.NgayDen = s.NgayDen.ToLocalTime();
+                        tau.NgayXP = tau.NgayXP.ToLocalTime();
+                        tau.NgayDi = tau.NgayDi.ToLocalTime();
+                        tau.NgayDen = tau.NgayDen.ToLocalTime();
                         // A train can be booked if it has free seats left, or if at least one
                         // coach has ToaXeStatus 1 even when TongChoCon is 0 or less.
-                        if (s.TongChoCon > 0
-                            || (s.ToaXes != null && s.ToaXes.Where(x => x.ToaXeStatus == 1).FirstOrDefault() != null))
+                        if (tau.TongChoCon > 0
+                            || (tau.ToaXes != null && tau.ToaXes.Where(x => x.ToaXeStatus == 1).FirstOrDefault() != null))
                         {
-                            s.IsEnabled = true;
+                            tau.IsEnabled = true;
                         }
                         else
                         {
-                            s.IsEnabled = false;
+                            tau.IsEnabled = false;
                         }
-                        dsTau.Add(s);
+                        dsTau.Add(tau);
                     }
 
                     // Short pause before publishing so the UI can finish its current update; the
@@ -74,7 +74,7 @@ namespace GarsaTec.TimVe.Services
                 {
                     // On failure the message carries no text and no list, so subscribers must not
                     // read the payload of an "ERROR" message.
-                    _eventAggregator.GetEvent<FinishTimKiemTauEvent>().Publish(new BackGrndMsg("ERROR", (string)null, null));
+                    _eventAggregator.GetEvent<FinishTimKiemTauEvent>().Publish(new BackGrndMsg("ERROR", null, null));
                 }
             });
         }
@@ -215,7 +215,7 @@ namespace GarsaTec.TimVe.Services
                             cho.Status.Status = 0;
                             cho.Status.Duration = result.Data.Duration;
                             cho.ThoiHanGiuVe = DateTime.Now.AddSeconds(result.Data.Duration);
-                            mes = new BackGrndMsg("Finish_XinVe", (string)null, cho);
+                            mes = new BackGrndMsg("Finish_XinVe", null, cho);
                             break;
                         case 2:
                             cho.Status.Status = 1;
@@ -235,7 +235,7 @@ namespace GarsaTec.TimVe.Services
                         default:
                             // For an unknown status an "ERROR" event is published here, and mes
                             // stays null, so nothing more is published below.
-                            _eventAggregator.GetEvent<FinishXinVeEvent>().Publish(new BackGrndMsg("ERROR", (string)null, cho));
+                            _eventAggregator.GetEvent<FinishXinVeEvent>().Publish(new BackGrndMsg("ERROR", null, cho));
                             break;
                     }
                     cho.RaiseObjChange();
