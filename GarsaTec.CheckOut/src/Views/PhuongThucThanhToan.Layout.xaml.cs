@@ -156,7 +156,7 @@ namespace GarsaTec.CheckOut.Views
                 Spacing = 0
             };
             paymentListLayout.SetBinding(BindableLayout.ItemsSourceProperty, "DSPhuongThucThanhToanTrucTuyen");
-            var itemTemplateLoader = new b { root = this };
+            var itemTemplateLoader = new PaymentMethodRowTemplate { root = this };
             var itemTemplate = new DataTemplate(itemTemplateLoader.LoadDataTemplate);
             itemTemplateLoader.parentValues = new object[] { itemTemplate, paymentListLayout, contentLayout, scrollView, rootLayout, this };
             BindableLayout.SetItemTemplate(paymentListLayout, itemTemplate);

@@ -7,7 +7,7 @@ namespace GarsaTec.CheckOut.Views
 {
 	public partial class PhuongThucThanhToan : ContentPage
 	{
-		sealed partial class b
+		sealed partial class PaymentMethodRowTemplate
 		{
 			/// <summary>
 			/// The page that owns the template; set by the page when it builds the list.
