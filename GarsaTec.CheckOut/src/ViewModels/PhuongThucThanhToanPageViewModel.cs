@@ -78,13 +78,13 @@ namespace GarsaTec.CheckOut.ViewModels
             set { SetProperty(ref _dsPhuongThucThanhToanTrucTuyen, value, () => RaisePropertyChanged(nameof(DSPhuongThucThanhToanTrucTuyen))); }
         }
 
-        private int _look_ts;
-        public int Look_TS
+        private int _lock_ts;
+        public int Lock_TS
         {
-            get => _look_ts;
+            get => _lock_ts;
             set
             {
-                SetProperty(ref _look_ts, value, () => RaisePropertyChanged(nameof(Look_TS)));
+                SetProperty(ref _lock_ts, value, () => RaisePropertyChanged(nameof(Lock_TS)));
             }
         }
 
@@ -160,8 +160,7 @@ namespace GarsaTec.CheckOut.ViewModels
             _dsPhuongThucThanhToanTrucTuyen = new ObservableCollection<PThucThanhToan>();
             _phuongThucTTHienTai = new PThucThanhToan();
             _phuongThucTTTraSau = new PThucThanhToan();
-            // Look_TS is filled from the LOCK_TS setting.
-            _look_ts = _commonDataServices.GetSettings().LOCK_TS;
+            _lock_ts = _commonDataServices.GetSettings().LOCK_TS;
             _book_ts = _commonDataServices.GetSettings().BOOK_TS;
             _isFromVeCuaToi = false;
             _bookingInfo = new BookingInfo();
@@ -295,7 +294,7 @@ namespace GarsaTec.CheckOut.ViewModels
             // refreshed by hand. The pay-later state also depends on the ngayDiTau that was just
             // read.
             RaisePropertyChanged(nameof(PhuongThucTTTraSau));
-            RaisePropertyChanged(nameof(Look_TS));
+            RaisePropertyChanged(nameof(Lock_TS));
             RaisePropertyChanged(nameof(IconPayLater));
 
             //Kiem tra PayLater co duoc phep dung hay ko

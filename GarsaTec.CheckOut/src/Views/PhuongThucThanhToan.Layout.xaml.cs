@@ -191,7 +191,7 @@ namespace GarsaTec.CheckOut.Views
             laterText.Spans.Add(new Span { Text = Translate("You_have") });
             laterText.Spans.Add(new Span { Text = " " });
             var holdHoursSpan = new Span();
-            holdHoursSpan.SetBinding(Span.TextProperty, "Look_TS");
+            holdHoursSpan.SetBinding(Span.TextProperty, "Lock_TS");
             laterText.Spans.Add(holdHoursSpan);
             laterText.Spans.Add(new Span { Text = " " });
             laterText.Spans.Add(new Span { Text = Translate("hours_to_wait_for_payment") });
