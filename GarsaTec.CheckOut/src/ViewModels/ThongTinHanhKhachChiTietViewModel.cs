@@ -461,7 +461,7 @@ namespace GarsaTec.CheckOut.ViewModels
                 {
                     if ((_hanhKhach.VeChieuDi != null && _hanhKhach.VeChieuDi.TicketId == v.TicketID) || (_hanhKhach.VeChieuVe != null && _hanhKhach.VeChieuVe.TicketId == v.TicketID))
                     {
-                        v.MaPT = (int)_doiTuong.MaPT;
+                        v.MaPT = _doiTuong.MaPT;
                     }
                 }
 

@@ -192,7 +192,7 @@ namespace GarsaTec.CheckOut.ViewModels
                             LoaiCho = veChieuDi.LoaiCho,
                             MaGaDen = TauDi.MaGaDen,
                             MaGaDi = TauDi.MaGaDi,
-                            MaPT = (int)thongTinHK.DoiTuong.MaPT,
+                            MaPT = thongTinHK.DoiTuong.MaPT,
                             MacTau = TauDi.MacTau,
                             NgayDi = TauDi.NgayDi.ToString("yyyy-MM-dd"),
                             NgayXP = TauDi.NgayXP.ToString("yyyy-MM-dd"),
@@ -246,7 +246,7 @@ namespace GarsaTec.CheckOut.ViewModels
                                 ToaXe = thongTinHK.VeChieuVe.ToaXe,
                                 ToaSo = thongTinHK.VeChieuVe.ToaSo,
                                 RefTicketID = (int)thongTinHK.VeChieuVe.RefTicketID,
-                                MaPT = (int)thongTinHK.DoiTuong.MaPT,
+                                MaPT = thongTinHK.DoiTuong.MaPT,
                                 IsVeChieuVe = true
                             });
                             // The outbound and return lines of one passenger point to each other
@@ -318,7 +318,7 @@ namespace GarsaTec.CheckOut.ViewModels
                                     LoaiCho = VeChieuVe.LoaiCho,
                                     MaGaDen = TauVe.MaGaDen,
                                     MaGaDi = TauVe.MaGaDi,
-                                    MaPT = (int)thongTinHK.DoiTuong.MaPT,
+                                    MaPT = thongTinHK.DoiTuong.MaPT,
                                     MacTau = TauVe.MacTau,
                                     NgayDi = TauVe.NgayDi.ToString("yyyy-MM-dd"),
                                     NgayXP = TauVe.NgayXP.ToString("yyyy-MM-dd"),

@@ -15,7 +15,7 @@ namespace GarsaTec.CheckOut.Views
         {
             // ProvideValue receives null, so the translation must not depend on a service
             // provider.
-            return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+            return (string)new TranslateExtension { Text = key }.ProvideValue(null);
         }
 
         private static Style GetStyle(string key)

@@ -30,7 +30,7 @@ namespace GarsaTec.CheckOut.Views
         {
             // Invokes the markup extension directly so code-built labels get the same localized
             // text as XAML; no service provider is passed.
-            return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+            return (string)new TranslateExtension { Text = key }.ProvideValue(null);
         }
 
         /// <summary>

@@ -346,10 +346,9 @@ namespace GarsaTec.CheckOut.Views
 
         private static string Translate(string key)
         {
-            var extension = new Infra.Common.Form.Helpers.TranslateExtension { Text = key };
             // The extension is invoked directly with a null service provider so translated text
             // can be produced in code.
-            return (string)((Xamarin.Forms.Xaml.IMarkupExtension)extension).ProvideValue(null);
+            return (string)new Infra.Common.Form.Helpers.TranslateExtension { Text = key }.ProvideValue(null);
         }
     }
 }
