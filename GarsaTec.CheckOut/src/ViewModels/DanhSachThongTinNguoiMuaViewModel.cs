@@ -154,7 +154,7 @@ namespace GarsaTec.CheckOut.ViewModels
                                 // synced; an entry saved locally without one stays local-only.
                                 if (nguoimua.Id > 0)
                                 {
-                                    var rs = await _checkOutService.UpdateThongTinNguoiDatVeByUserAsync(new ThongTinNguoiDatVeItem()
+                                    await _checkOutService.UpdateThongTinNguoiDatVeByUserAsync(new ThongTinNguoiDatVeItem()
                                     {
                                         Id = nguoimua.Id,
                                         HoTen = nguoimua.HoTen,
@@ -364,7 +364,7 @@ namespace GarsaTec.CheckOut.ViewModels
                     // Id; local removal follows either way, and its result is not checked.
                     if (!String.IsNullOrEmpty(Settings.Current.UserName) && item.Id > 0)
                     {
-                        var rs = await _checkOutService.DeleteThongTinNguoiDatVeByIDAsync(new ThongTinNguoiDatVeItem()
+                        await _checkOutService.DeleteThongTinNguoiDatVeByIDAsync(new ThongTinNguoiDatVeItem()
                         {
                             Id = item.Id
                         });

@@ -989,14 +989,13 @@ namespace GarsaTec.CheckOut.ViewModels
                         long idThongTinNguoiDiTau = 0;
                         if (!String.IsNullOrEmpty(Settings.Current.UserName))
                         {
-                            var res = await _checkOutServices.UpdateThongTinNguoiDiTauByUserAsync(new ThongTinNguoiDiTauItem()
+                            idThongTinNguoiDiTau = await _checkOutServices.UpdateThongTinNguoiDiTauByUserAsync(new ThongTinNguoiDiTauItem()
                             {
                                 HoTen = item.HoTen,
                                 SoGiayTo = item.SoGiayTo,
                                 Id = 0,
                                 PThuc = item.DoiTuong.MaPT
                             });
-                            idThongTinNguoiDiTau = res;
                         }
                         item.Id = idThongTinNguoiDiTau;
                         item.UserName = Settings.Current.UserName;
@@ -1063,12 +1062,11 @@ namespace GarsaTec.CheckOut.ViewModels
                         long id = 0;
                         if (!String.IsNullOrEmpty(Settings.Current.UserName))
                         {
-                            var res = await _checkOutServices.AddCungChangByUserAsync(new CungChangItem()
+                            id = await _checkOutServices.AddCungChangByUserAsync(new CungChangItem()
                             {
                                 MaGaDi = Settings.GaDi.MaGa,
                                 MaGaDen = Settings.GaDen.MaGa
                             });
-                            id = res;
                         }
                         listCungChangCache.Add(new CungChangCache()
                         {
@@ -1092,12 +1090,11 @@ namespace GarsaTec.CheckOut.ViewModels
                     long id = 0;
                     if (!String.IsNullOrEmpty(Settings.Current.UserName))
                     {
-                        var res = await _checkOutServices.AddCungChangByUserAsync(new CungChangItem()
+                        id = await _checkOutServices.AddCungChangByUserAsync(new CungChangItem()
                         {
                             MaGaDi = Settings.GaDi.MaGa,
                             MaGaDen = Settings.GaDen.MaGa
                         });
-                        id = res;
                     }
                     listCungChangCache.Add(new CungChangCache()
                     {
@@ -1123,14 +1120,13 @@ namespace GarsaTec.CheckOut.ViewModels
                             long id = 0;
                             if (!String.IsNullOrEmpty(Settings.Current.UserName))
                             {
-                                var res = await _checkOutServices.UpdateThongTinHoaDonByUserAsync(new ThongTinHoaDonItem()
+                                id = await _checkOutServices.UpdateThongTinHoaDonByUserAsync(new ThongTinHoaDonItem()
                                 {
                                     Id = 0,
                                     CongTy = _nguoiDatVe.CongTy,
                                     MST = _nguoiDatVe.MST,
                                     DiaChi = _nguoiDatVe.DiaChi
                                 });
-                                id = res;
                             }
                             listHoaDonCache.Add(new ThongTinHoaDon()
                             {
@@ -1171,14 +1167,13 @@ namespace GarsaTec.CheckOut.ViewModels
                         long id = 0;
                         if (!String.IsNullOrEmpty(Settings.Current.UserName))
                         {
-                            var res = await _checkOutServices.UpdateThongTinHoaDonByUserAsync(new ThongTinHoaDonItem()
+                            id = await _checkOutServices.UpdateThongTinHoaDonByUserAsync(new ThongTinHoaDonItem()
                             {
                                 Id = 0,
                                 CongTy = _nguoiDatVe.CongTy,
                                 MST = _nguoiDatVe.MST,
                                 DiaChi = _nguoiDatVe.DiaChi
                             });
-                            id = res;
                         }
                         listHoaDonCache.Add(new ThongTinHoaDon()
                         {
