@@ -49,10 +49,10 @@ namespace GarsaTec.CheckOut.Controls.Popups
 
         private async void TapGestureRecognizer_Tapped(object sender, EventArgs e)
         {
-            PThuc Item = (PThuc)((sender as StackLayout).BindingContext);
-            _doiTuongHienTai = Item;
+            PThuc item = (PThuc)((sender as StackLayout).BindingContext);
+            _doiTuongHienTai = item;
 
-            if (Item.MaPT == 2 || Item.MaPT == 7 || Item.MaPT == 13)
+            if (item.MaPT == 2 || item.MaPT == 7 || item.MaPT == 13)
             {
                 // These three types need a birth date, so the popup stays open. The choice is sent
                 // back later from dpNgaySinh_DateSelected.
@@ -67,24 +67,24 @@ namespace GarsaTec.CheckOut.Controls.Popups
 
         private async void dpNgaySinh_DateSelected(object sender, DateChangedEventArgs e)
         {
-            DateTime dgiamNgaySinh = new DateTime(dpNgaySinh.Date.Year,dpNgaySinh.Date.Month,dpNgaySinh.Date.Day);
+            DateTime ngaySinh = new DateTime(dpNgaySinh.Date.Year,dpNgaySinh.Date.Month,dpNgaySinh.Date.Day);
             DateTime ngayDiTau = new DateTime(_ngayGioDiTau.Year, _ngayGioDiTau.Month, _ngayGioDiTau.Day);
             // Both dates are cut to midnight first, so the comparison is by calendar day, not time
             // of day. Type 13 needs the birth date on or before the departure date minus 60 years;
             // types 2 and 7 need it on or after departure minus 10 years. Example: departure
             // 2030-05-20 gives a type 13 limit of 2070-05-20 minus 60, i.e. 1970-05-20, so a birth
             // on 1970-05-21 fails.
-            if ((_doiTuongHienTai.MaPT == 13 && ngayDiTau.AddYears(-60) < dgiamNgaySinh) ||
-                (_doiTuongHienTai.MaPT == 2 || _doiTuongHienTai.MaPT == 7) && dgiamNgaySinh < ngayDiTau.AddYears(-10))
+            if ((_doiTuongHienTai.MaPT == 13 && ngayDiTau.AddYears(-60) < ngaySinh) ||
+                (_doiTuongHienTai.MaPT == 2 || _doiTuongHienTai.MaPT == 7) && ngaySinh < ngayDiTau.AddYears(-10))
             {
                 await _pageDialogService.DisplayAlertAsync("Notification".GetStringTransplated(),
                     "Confirm_select_object1".GetStringTransplated(), "Close".GetStringTransplated());
                 // When the age check fails, the choice falls back to type 1 if the list has it. If
                 // it doesn't, the failing type is still sent back unchanged.
-                PThuc o = DanhSachDoiTuong.Where(x => x.MaPT == 1).FirstOrDefault();
-                if (o != null)
+                PThuc nguoiLon = DanhSachDoiTuong.Where(x => x.MaPT == 1).FirstOrDefault();
+                if (nguoiLon != null)
                 {
-                    _doiTuongHienTai = o;
+                    _doiTuongHienTai = nguoiLon;
                 }
 
             }
@@ -93,7 +93,7 @@ namespace GarsaTec.CheckOut.Controls.Popups
             {
                 // This warning doesn't block anything: a child type with a birth date within 6
                 // years of departure is still accepted, and the birth date is sent on.
-                if (dgiamNgaySinh > ngayDiTau.AddYears(-6))
+                if (ngaySinh > ngayDiTau.AddYears(-6))
                 {
                     await _pageDialogService.DisplayAlertAsync("Notification".GetStringTransplated(),
                     "Confirm_select_object".GetStringTransplated(), "Close".GetStringTransplated());
