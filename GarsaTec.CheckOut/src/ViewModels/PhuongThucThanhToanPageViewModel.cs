@@ -249,11 +249,11 @@ namespace GarsaTec.CheckOut.ViewModels
 
             // Only the first pay-later entry is used. If none exists, the blank PThucThanhToan
             // from the constructor stays as PhuongThucTTTraSau.
-            var temp = _commonDataServices.getDSPhuongThucTT().Where((X) => X.MaPTTT.ToUpper() == "PAYLATER").FirstOrDefault();
-            if (temp != null)
+            var phuongThucTraSau = _commonDataServices.getDSPhuongThucTT().Where((X) => X.MaPTTT.ToUpper() == "PAYLATER").FirstOrDefault();
+            if (phuongThucTraSau != null)
             {
-                MappingCongThanhToan(temp);
-                _phuongThucTTTraSau = temp;
+                MappingCongThanhToan(phuongThucTraSau);
+                _phuongThucTTTraSau = phuongThucTraSau;
 
                 // When the incoming choice is pay later, the catalogue instance replaces it. That
                 // way IsActive and the bound PhuongThucTTTraSau are the same object.
@@ -337,13 +337,13 @@ namespace GarsaTec.CheckOut.ViewModels
                 // back-navigation parameters; no booking is updated.
                 if (!_isFromVeCuaToi)
                 {
-                    var parram = new NavigationParameters
+                    var navigationParams = new NavigationParameters
                   {
                       { "frompage", "thanhtoan" },
                       { "phuongthucthanhtoan", _phuongThucTTHienTai },
                   };
 
-                    await _navigationService.GoBackAsync(parram);
+                    await _navigationService.GoBackAsync(navigationParams);
                 }
                 else
                 {
@@ -378,13 +378,13 @@ namespace GarsaTec.CheckOut.ViewModels
         /// </summary>
         public void OnItemSelectedCommandExecuted(Object item)
         {
-            var temp = item as PThucThanhToan;
-            if (temp.IsActive == false)
+            var phuongThuc = item as PThucThanhToan;
+            if (phuongThuc.IsActive == false)
             {
                 _phuongThucTTHienTai.IsActive = false;
                 _phuongThucTTHienTai.RaisePropertyChange(nameof(_phuongThucTTHienTai.BackGroundColor));
-                temp.IsActive = !temp.IsActive;
-                _phuongThucTTHienTai = temp;
+                phuongThuc.IsActive = !phuongThuc.IsActive;
+                _phuongThucTTHienTai = phuongThuc;
                 _phuongThucTTHienTai.RaisePropertyChange(nameof(_phuongThucTTHienTai.BackGroundColor));
 
                 if (_phuongThucTTHienTai.MaPTTT == "SML")
@@ -412,8 +412,8 @@ namespace GarsaTec.CheckOut.ViewModels
         {
             if (IsEnabledPayLater)
             {
-                var temp = item as PThucThanhToan;
-                if (temp.IsActive == false)
+                var phuongThucTraSau = item as PThucThanhToan;
+                if (phuongThucTraSau.IsActive == false)
                 {
                     // SML card flags are cleared so they do not linger once pay later is chosen.
                     if (_phuongThucTTHienTai.MaPTTT == "SML")
@@ -422,8 +422,8 @@ namespace GarsaTec.CheckOut.ViewModels
                         IsCheckedTheQuocTe = false;
                     }
 
-                    temp.IsActive = !temp.IsActive;
-                    _phuongThucTTHienTai = temp;
+                    phuongThucTraSau.IsActive = !phuongThucTraSau.IsActive;
+                    _phuongThucTTHienTai = phuongThucTraSau;
 
                     // Select plus ToList is used only for its side effect of deactivating every
                     // online gateway.
@@ -433,7 +433,7 @@ namespace GarsaTec.CheckOut.ViewModels
                         c.RaisePropertyChange(nameof(c.BackGroundColor));
                         return c;
                     }).ToList();
-                    temp.RaisePropertyChange(nameof(temp.BackGroundColor));
+                    phuongThucTraSau.RaisePropertyChange(nameof(phuongThucTraSau.BackGroundColor));
                 }
             }
             else
