@@ -302,20 +302,20 @@ namespace GarsaTec.CheckOut.ViewModels
                                 }
 
                             }
-                            HanhKhach VeChieuVe = GetItemHanhKhach(item, false);
-                            if (VeChieuVe != null)
+                            HanhKhach veChieuVe = GetItemHanhKhach(item, false);
+                            if (veChieuVe != null)
                             {
-                                thongTinHK.VeChieuVe = VeChieuVe;
+                                thongTinHK.VeChieuVe = veChieuVe;
                                 // RefTicketID is 0 because this return ticket has no outbound
                                 // ticket to point to.
                                 dsVeChieuDi.Add(new ListInputKhuyenMaiVeDetail()
                                 {
-                                    ChoSo = VeChieuVe.ChoSo,
+                                    ChoSo = veChieuVe.ChoSo,
                                     GaDenKM = TauVe.GaDenKM,
                                     GaDiKM = TauVe.GaDiKM,
-                                    GiaVe = VeChieuVe.GiaVe,
+                                    GiaVe = veChieuVe.GiaVe,
                                     GioDi = TauVe.GioDi.ToString("hh\\:mm\\:ss"),
-                                    LoaiCho = VeChieuVe.LoaiCho,
+                                    LoaiCho = veChieuVe.LoaiCho,
                                     MaGaDen = TauVe.MaGaDen,
                                     MaGaDi = TauVe.MaGaDi,
                                     MaPT = thongTinHK.DoiTuong.MaPT,
@@ -323,13 +323,13 @@ namespace GarsaTec.CheckOut.ViewModels
                                     NgayDi = TauVe.NgayDi.ToString("yyyy-MM-dd"),
                                     NgayXP = TauVe.NgayXP.ToString("yyyy-MM-dd"),
                                     TicketID = (int)item.TicketId,
-                                    ToaXe = VeChieuVe.ToaXe,
-                                    ToaSo = VeChieuVe.ToaSo,
+                                    ToaXe = veChieuVe.ToaXe,
+                                    ToaSo = veChieuVe.ToaSo,
                                     RefTicketID = 0,
                                     IsVeChieuVe = true
 
                                 });
-                                VeChieuVe.LoaiKhach = thongTinHK.DoiTuong;
+                                veChieuVe.LoaiKhach = thongTinHK.DoiTuong;
                                 _danhSachHK.Add(thongTinHK);
                             }
                         }
@@ -940,10 +940,10 @@ namespace GarsaTec.CheckOut.ViewModels
         private async void onFinishSaveBookingsEvent(BackGrndMsg msg)
         {
             var code = msg.Code;
-            var _message = msg.Message;
+            var message = msg.Message;
             if (code != "ERROR")
             {
-                BookingInfoInput _bookinginfoInput = new BookingInfoInput
+                BookingInfoInput bookingInfoInput = new BookingInfoInput
                 {
                     bookingCode = _nguoiDatVe.BookingCode,
                     mobile = _nguoiDatVe.Mobile,
@@ -957,7 +957,7 @@ namespace GarsaTec.CheckOut.ViewModels
 
                 Settings.IsAddBookingToForm = true;
 
-                await _checkOutServices.GetBookingInfosAsync(_bookinginfoInput);
+                await _checkOutServices.GetBookingInfosAsync(bookingInfoInput);
                 // A non-PAYLATER method needs result to be a SaveBookingOutput, because
                 // RedirectUrl and PaymentId are read from it.
                 if (_phuongThucThanhToan.MaPTTT.ToUpper() != "PAYLATER")
@@ -966,7 +966,7 @@ namespace GarsaTec.CheckOut.ViewModels
                                                         "hanhkhach",
                                                         _nguoiDatVe.BookingCode,
                                                         result.RedirectUrl,
-                                                        _bookinginfoInput,
+                                                        bookingInfoInput,
                                                         result.PaymentId,
                                                         GetTongTienText(),
                                                         _pageDialogService,
@@ -975,7 +975,7 @@ namespace GarsaTec.CheckOut.ViewModels
                 }
                 else
                 {
-                    MessagingCenter.Send(this, "hanhkhach_thanhtoanloi", _bookinginfoInput.bookingCode);
+                    MessagingCenter.Send(this, "hanhkhach_thanhtoanloi", bookingInfoInput.bookingCode);
                 }
                 var listHKCache = _dataService.getListHanhKhachCache();
                 foreach (ThongTinHanhKhach item in _danhSachHK)
@@ -1210,10 +1210,10 @@ namespace GarsaTec.CheckOut.ViewModels
                 // the root page.
                 await _navigationService.GoBackAsync(navigationParams, null, true);
             }
-            else if (!string.IsNullOrEmpty(_message))
+            else if (!string.IsNullOrEmpty(message))
             {
                 await _pageDialogService.DisplayAlertAsync(TranslateExtension.GetStringTransplated("Error_message")
-                                                , _message
+                                                , message
                                                 , TranslateExtension.GetStringTransplated("Close"));
             }
             IsLoading = false;
@@ -1222,7 +1222,7 @@ namespace GarsaTec.CheckOut.ViewModels
         private async void onFinishGetKhuyenMaiOnlyEvent(BackGrndMsg msg)
         {
             var code = msg.Code;
-            var _message = msg.Message;
+            var message = msg.Message;
             if (code != "ERROR")
             {
                 // Each ticket gets the discounts whose TicketID matches its own, and the one with
@@ -1249,17 +1249,17 @@ namespace GarsaTec.CheckOut.ViewModels
                     RaisePropertyChanged(nameof(TongTienText));
                 }
             }
-            else if (!string.IsNullOrEmpty(_message))
+            else if (!string.IsNullOrEmpty(message))
             {
                 await _pageDialogService.DisplayAlertAsync(TranslateExtension.GetStringTransplated("Error_message")
-                                                , _message
+                                                , message
                                                 , TranslateExtension.GetStringTransplated("Close"));
             }
         }
         private async void onFinishCheckAdultTicketEvent(BackGrndMsg msg)
         {
             var code = msg.Code;
-            var _message = msg.Message;
+            var message = msg.Message;
             if (code != "ERROR")
             {
                 CheckAdultTicketOutput result = msg.Data as CheckAdultTicketOutput;
@@ -1276,7 +1276,7 @@ namespace GarsaTec.CheckOut.ViewModels
             else
             {
                 await _pageDialogService.DisplayAlertAsync(TranslateExtension.GetStringTransplated("Error_message")
-                                                , _message
+                                                , message
                                                 , TranslateExtension.GetStringTransplated("Close"));
             }
         }
@@ -1529,22 +1529,22 @@ namespace GarsaTec.CheckOut.ViewModels
 
         private string GetTongTienText()
         {
-            int _totalMoney = 0;
+            int totalMoney = 0;
             foreach (var item in _danhSachHK)
             {
                 if (item.VeChieuDi != null)
                 {
-                    _totalMoney += item.VeChieuDi.TienThu;
+                    totalMoney += item.VeChieuDi.TienThu;
                 }
                 if (item.VeChieuVe != null)
                 {
-                    _totalMoney += item.VeChieuVe.TienThu;
+                    totalMoney += item.VeChieuVe.TienThu;
                 }
             }
             // TienThu is counted in thousands of dong. For example, a total of 1234 is shown as
             // "1,234,000 đ". A total of 0 gives an empty number, because the "#" format shows no
             // digit for zero.
-            return $"{(_totalMoney * 1000).ToString("#,###,###")} đ";
+            return $"{(totalMoney * 1000).ToString("#,###,###")} đ";
         }
     }
 }
