@@ -42,8 +42,8 @@ namespace GarsaTec.CheckOut.ViewModels
         IPageDialogService _pageDialogService;
         bool _IsLoading;
         /// <summary>
-        /// The three aggregator subscriptions made here are removed again in Destroy. The
-        /// MessagingCenter subscriptions are never removed in the shown code.
+        /// The three aggregator subscriptions and the two MessagingCenter subscriptions made here
+        /// are removed again in Destroy.
         /// </summary>
         public ThongTinHanhKhachViewModel(INavigationService navigationService,
                                             ICheckOutDataService dataService,
