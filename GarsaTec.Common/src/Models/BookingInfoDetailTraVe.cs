@@ -22,7 +22,7 @@ namespace GarsaTec.Common.Models
         /// <summary>
         /// Text is translated on every read, so it follows the current language.
         /// </summary>
-        public string ChieuDiText => IsChieuDi ? Infra.Common.Form.Helpers.TranslateExtension.GetStringTransplated("Departing_direction") : Infra.Common.Form.Helpers.TranslateExtension.GetStringTransplated("Return_direction");
+        public string ChieuDiText => IsChieuDi ? TranslateExtension.GetStringTransplated("Departing_direction") : TranslateExtension.GetStringTransplated("Return_direction");
         /// <summary>
         /// The English weekday name, such as "Monday", is the translation key. It comes from
         /// NgayDi, not NgayXP.
