@@ -124,9 +124,9 @@ namespace GarsaTec.CheckOut.ViewModels
             // applies the change and then pops itself, returning to the page that opened the list.
             if (parameters.GetNavigationMode() == NavigationMode.Back)
             {
-                if (parameters.TryGetValue<bool>("isupdate", out bool param) == true)
+                if (parameters.TryGetValue<bool>("isupdate", out bool isUpdate) == true)
                 {
-                    if (param == true)
+                    if (isUpdate == true)
                     {
                         // Matching is by Key, which this screen assigns as a new GUID for every
                         // entry it adds, so it identifies an entry even when its contact fields
@@ -174,8 +174,8 @@ namespace GarsaTec.CheckOut.ViewModels
 
                         // A new entry is skipped as a duplicate only when all four fields match
                         // exactly, so a difference in case or spacing makes a separate entry.
-                        var checkExits = _dsNguoiGarsaTec.Where(x => (x.SoGiayTo == _nguoiDatVe.SoGiayTo && x.HoTen == _nguoiDatVe.HoTen && x.Email == _nguoiDatVe.Email && x.Mobile == _nguoiDatVe.Mobile)).FirstOrDefault();
-                        if (checkExits == null)
+                        var duplicate = _dsNguoiGarsaTec.Where(x => (x.SoGiayTo == _nguoiDatVe.SoGiayTo && x.HoTen == _nguoiDatVe.HoTen && x.Email == _nguoiDatVe.Email && x.Mobile == _nguoiDatVe.Mobile)).FirstOrDefault();
+                        if (duplicate == null)
                         {
                             // A copy of the buyer is added to the cache, so a later change of the
                             // buyer (picking or editing another entry) leaves this entry as saved.
@@ -386,15 +386,15 @@ namespace GarsaTec.CheckOut.ViewModels
                     // entry, so the booking never keeps the deleted details.
                     if (listItems !=null && listItems.Count() > 0)
                     {
-                        var fItem = listItems.FirstOrDefault();
-                        _nguoiDatVe.Id = fItem.Id;
-                        _nguoiDatVe.Key = fItem.Key;
-                        _nguoiDatVe.UserName = fItem.UserName;
-                        _nguoiDatVe.HoTen = fItem.HoTen;
-                        _nguoiDatVe.SoGiayTo = fItem.SoGiayTo;
-                        _nguoiDatVe.Mobile = fItem.Mobile;
-                        _nguoiDatVe.Email = fItem.Email;
-                        _nguoiDatVe.TaiKhoanID = fItem.TaiKhoanID;
+                        var firstItem = listItems.FirstOrDefault();
+                        _nguoiDatVe.Id = firstItem.Id;
+                        _nguoiDatVe.Key = firstItem.Key;
+                        _nguoiDatVe.UserName = firstItem.UserName;
+                        _nguoiDatVe.HoTen = firstItem.HoTen;
+                        _nguoiDatVe.SoGiayTo = firstItem.SoGiayTo;
+                        _nguoiDatVe.Mobile = firstItem.Mobile;
+                        _nguoiDatVe.Email = firstItem.Email;
+                        _nguoiDatVe.TaiKhoanID = firstItem.TaiKhoanID;
                         _nguoiDatVe.RaiseObjChange();
                     }
                     else
