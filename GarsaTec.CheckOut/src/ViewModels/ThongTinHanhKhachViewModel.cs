@@ -1453,12 +1453,12 @@ namespace GarsaTec.CheckOut.ViewModels
         HanhKhach GetVeChieuVe(HanhKhach veChieuDi)
         {
             HanhKhach hanhKhach = null;
-            foreach (DMLoaiChoVatLy dMLoaiChoVatLy in Settings.DanhSachVeXinChieuVe)
+            foreach (DMLoaiChoVatLy cho in Settings.DanhSachVeXinChieuVe)
             {
                 // The ticket is built before the pairing check, so unused candidates are simply
                 // dropped.
-                HanhKhach item = GetItemHanhKhach(dMLoaiChoVatLy, false);
-                if (listTicketChieuVe.Count == 0 || listTicketChieuVe.IndexOf(dMLoaiChoVatLy.TicketId) == -1)
+                HanhKhach item = GetItemHanhKhach(cho, false);
+                if (listTicketChieuVe.Count == 0 || listTicketChieuVe.IndexOf(cho.TicketId) == -1)
                 {
                     if (item.MaGaDi == veChieuDi.MaGaDen && item.MaGaDen == veChieuDi.MaGaDi && item.NgayDi >= veChieuDi.NgayDi)
                     {
