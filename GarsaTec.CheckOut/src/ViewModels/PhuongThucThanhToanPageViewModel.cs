@@ -78,13 +78,13 @@ namespace GarsaTec.CheckOut.ViewModels
             set { SetProperty(ref _dsPhuongThucThanhToanTrucTuyen, value, () => RaisePropertyChanged(nameof(DSPhuongThucThanhToanTrucTuyen))); }
         }
 
-        private int _look_ts;
-        public int Look_TS
+        private int _lock_ts;
+        public int Lock_TS
         {
-            get => _look_ts;
+            get => _lock_ts;
             set
             {
-                SetProperty(ref _look_ts, value, () => RaisePropertyChanged(nameof(Look_TS)));
+                SetProperty(ref _lock_ts, value, () => RaisePropertyChanged(nameof(Lock_TS)));
             }
         }
 
@@ -160,8 +160,7 @@ namespace GarsaTec.CheckOut.ViewModels
             _dsPhuongThucThanhToanTrucTuyen = new ObservableCollection<PThucThanhToan>();
             _phuongThucTTHienTai = new PThucThanhToan();
             _phuongThucTTTraSau = new PThucThanhToan();
-            // Look_TS is filled from the LOCK_TS setting.
-            _look_ts = _commonDataServices.GetSettings().LOCK_TS;
+            _lock_ts = _commonDataServices.GetSettings().LOCK_TS;
             _book_ts = _commonDataServices.GetSettings().BOOK_TS;
             _isFromVeCuaToi = false;
             _bookingInfo = new BookingInfo();
@@ -250,11 +249,11 @@ namespace GarsaTec.CheckOut.ViewModels
 
             // Only the first pay-later entry is used. If none exists, the blank PThucThanhToan
             // from the constructor stays as PhuongThucTTTraSau.
-            var temp = _commonDataServices.getDSPhuongThucTT().Where((X) => X.MaPTTT.ToUpper() == "PAYLATER").FirstOrDefault();
-            if (temp != null)
+            var phuongThucTraSau = _commonDataServices.getDSPhuongThucTT().Where((X) => X.MaPTTT.ToUpper() == "PAYLATER").FirstOrDefault();
+            if (phuongThucTraSau != null)
             {
-                MappingCongThanhToan(temp);
-                _phuongThucTTTraSau = temp;
+                MappingCongThanhToan(phuongThucTraSau);
+                _phuongThucTTTraSau = phuongThucTraSau;
 
                 // When the incoming choice is pay later, the catalogue instance replaces it. That
                 // way IsActive and the bound PhuongThucTTTraSau are the same object.
@@ -295,7 +294,7 @@ namespace GarsaTec.CheckOut.ViewModels
             // refreshed by hand. The pay-later state also depends on the ngayDiTau that was just
             // read.
             RaisePropertyChanged(nameof(PhuongThucTTTraSau));
-            RaisePropertyChanged(nameof(Look_TS));
+            RaisePropertyChanged(nameof(Lock_TS));
             RaisePropertyChanged(nameof(IconPayLater));
 
             //Kiem tra PayLater co duoc phep dung hay ko
@@ -338,13 +337,13 @@ namespace GarsaTec.CheckOut.ViewModels
                 // back-navigation parameters; no booking is updated.
                 if (!_isFromVeCuaToi)
                 {
-                    var parram = new NavigationParameters
+                    var navigationParams = new NavigationParameters
                   {
                       { "frompage", "thanhtoan" },
                       { "phuongthucthanhtoan", _phuongThucTTHienTai },
                   };
 
-                    await _navigationService.GoBackAsync(parram);
+                    await _navigationService.GoBackAsync(navigationParams);
                 }
                 else
                 {
@@ -379,13 +378,13 @@ namespace GarsaTec.CheckOut.ViewModels
         /// </summary>
         public void OnItemSelectedCommandExecuted(Object item)
         {
-            var temp = item as PThucThanhToan;
-            if (temp.IsActive == false)
+            var phuongThuc = item as PThucThanhToan;
+            if (phuongThuc.IsActive == false)
             {
                 _phuongThucTTHienTai.IsActive = false;
                 _phuongThucTTHienTai.RaisePropertyChange(nameof(_phuongThucTTHienTai.BackGroundColor));
-                temp.IsActive = !temp.IsActive;
-                _phuongThucTTHienTai = temp;
+                phuongThuc.IsActive = !phuongThuc.IsActive;
+                _phuongThucTTHienTai = phuongThuc;
                 _phuongThucTTHienTai.RaisePropertyChange(nameof(_phuongThucTTHienTai.BackGroundColor));
 
                 if (_phuongThucTTHienTai.MaPTTT == "SML")
@@ -413,8 +412,8 @@ namespace GarsaTec.CheckOut.ViewModels
         {
             if (IsEnabledPayLater)
             {
-                var temp = item as PThucThanhToan;
-                if (temp.IsActive == false)
+                var phuongThucTraSau = item as PThucThanhToan;
+                if (phuongThucTraSau.IsActive == false)
                 {
                     // SML card flags are cleared so they do not linger once pay later is chosen.
                     if (_phuongThucTTHienTai.MaPTTT == "SML")
@@ -423,8 +422,8 @@ namespace GarsaTec.CheckOut.ViewModels
                         IsCheckedTheQuocTe = false;
                     }
 
-                    temp.IsActive = !temp.IsActive;
-                    _phuongThucTTHienTai = temp;
+                    phuongThucTraSau.IsActive = !phuongThucTraSau.IsActive;
+                    _phuongThucTTHienTai = phuongThucTraSau;
 
                     // Select plus ToList is used only for its side effect of deactivating every
                     // online gateway.
@@ -434,7 +433,7 @@ namespace GarsaTec.CheckOut.ViewModels
                         c.RaisePropertyChange(nameof(c.BackGroundColor));
                         return c;
                     }).ToList();
-                    temp.RaisePropertyChange(nameof(temp.BackGroundColor));
+                    phuongThucTraSau.RaisePropertyChange(nameof(phuongThucTraSau.BackGroundColor));
                 }
             }
             else

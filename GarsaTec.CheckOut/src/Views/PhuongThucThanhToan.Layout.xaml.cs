@@ -15,7 +15,7 @@ namespace GarsaTec.CheckOut.Views
         {
             // ProvideValue receives null, so the translation must not depend on a service
             // provider.
-            return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+            return (string)new TranslateExtension { Text = key }.ProvideValue(null);
         }
 
         private static Style GetStyle(string key)
@@ -156,7 +156,7 @@ namespace GarsaTec.CheckOut.Views
                 Spacing = 0
             };
             paymentListLayout.SetBinding(BindableLayout.ItemsSourceProperty, "DSPhuongThucThanhToanTrucTuyen");
-            var itemTemplateLoader = new b { root = this };
+            var itemTemplateLoader = new PaymentMethodRowTemplate { root = this };
             var itemTemplate = new DataTemplate(itemTemplateLoader.LoadDataTemplate);
             itemTemplateLoader.parentValues = new object[] { itemTemplate, paymentListLayout, contentLayout, scrollView, rootLayout, this };
             BindableLayout.SetItemTemplate(paymentListLayout, itemTemplate);
@@ -191,7 +191,7 @@ namespace GarsaTec.CheckOut.Views
             laterText.Spans.Add(new Span { Text = Translate("You_have") });
             laterText.Spans.Add(new Span { Text = " " });
             var holdHoursSpan = new Span();
-            holdHoursSpan.SetBinding(Span.TextProperty, "Look_TS");
+            holdHoursSpan.SetBinding(Span.TextProperty, "Lock_TS");
             laterText.Spans.Add(holdHoursSpan);
             laterText.Spans.Add(new Span { Text = " " });
             laterText.Spans.Add(new Span { Text = Translate("hours_to_wait_for_payment") });
